@@ -53,7 +53,7 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 		projectile = transform.FindChild("Projectile");
 		if (projectile == null)
 		{
-			Galdara.Log("Projectile is null in " + Galdara.Fullname(this.gameObject));
+			Tk.Log("Projectile is null in " + Tk.Fullname(this.gameObject));
 			return;
 		}
 		if (projectilePrefab)
@@ -89,7 +89,7 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 
 	public override bool OnAnimEvent()
 	{
-		Galdara.Log("TkAnimEventAction_Projectile.OnAnimEvent()");
+		Tk.Log("TkAnimEventAction_Projectile.OnAnimEvent()");
 		// Appends the helper's name on every event, so repeated events keep lengthening the name.
 		name += "_" + eventHelper.name;
 		CalculateDistance();

@@ -46,7 +46,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		projectile = transform.FindChild("Projectile");
 		if (projectile == null)
 		{
-			Galdara.Log("Projectile is null in " + Galdara.Fullname(this.gameObject));
+			Tk.Log("Projectile is null in " + Tk.Fullname(this.gameObject));
 			return;
 		}
 		
@@ -77,7 +77,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 	/// </summary>
 	public override bool OnAnimEvent()
 	{
-		Galdara.Log("TkAnimEventAction_Projectile.OnAnimEvent()");
+		Tk.Log("TkAnimEventAction_Projectile.OnAnimEvent()");
 		
 		GameObject eventHelperGameObject = eventHelper.gameObject;
 		if (!eventHelperGameObject) return true;

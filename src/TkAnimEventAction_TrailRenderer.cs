@@ -20,16 +20,16 @@ public class TkAnimEventAction_TrailRenderer : TkAnimEventAction
 		GameObject.Destroy(gameObject, duration);
 
 		// Points are looked up by name under the event helper's object.
-		GameObject startPoint = Galdara.FindChild(eventHelper.gameObject, startPointName);
+		GameObject startPoint = Tk.FindChild(eventHelper.gameObject, startPointName);
 		if (!startPoint)
 		{
-			Galdara.LogWarning("Cannot find start point " + startPointName + " for " + gameObject.name);
+			Tk.LogWarning("Cannot find start point " + startPointName + " for " + gameObject.name);
 		}
 
-		GameObject endPoint = Galdara.FindChild(eventHelper.gameObject, endPointName);
+		GameObject endPoint = Tk.FindChild(eventHelper.gameObject, endPointName);
 		if (!endPoint)
 		{
-			Galdara.LogWarning("Cannot find end point " + endPointName + " for " + gameObject.name);
+			Tk.LogWarning("Cannot find end point " + endPointName + " for " + gameObject.name);
 		}
 		
 		if (startPoint && endPoint)

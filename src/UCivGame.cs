@@ -159,6 +159,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
     /// UCivType.COUNT.
     /// </summary>
     public static int playerCount = 5; // Will be changed through cpp
+    public const int CIV_COUNT = 6;
 	/// <summary>
 	/// These per-civ arrays are indexed by civ after asserts against UCivType.COUNT, so their
 	/// length of 6 must cover every civ index.

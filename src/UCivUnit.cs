@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
+using AOT;
 
 public class UCivUnit : UCivCppMonoBehaviour
 {
@@ -30,6 +31,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 	public Color color;
 
 	public static int defaultLayer = 0;
+	public const int MAX_UNITS = 256;
 	public static UCivUnit[,] allUnits = new UCivUnit[6, 256];
 	public static UCivUnitStaticAttributes[] staticAttributesOfType = new UCivUnitStaticAttributes[(int)UCivUnitType.COUNT];
 	public static bool bShowAll = true;

@@ -1,0 +1,6 @@
+public enum EKeyAction
+{
+    Up,
+    QuickUp,
+    Hold,
+}

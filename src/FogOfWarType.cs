@@ -1,0 +1,6 @@
+public enum FogOfWarType
+{
+    Unexplored,
+    Explored,
+    ISee,
+}

@@ -1,0 +1,8 @@
+public enum MapMode
+{
+    Normal,
+    Tournament,
+    Challenge,
+    Local,
+    Version,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Inspector: picks an audio bus id.</summary>
+public class TkInspectorAudioBusAttribute : PropertyAttribute
+{
+}

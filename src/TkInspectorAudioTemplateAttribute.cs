@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Inspector: picks an audio template.</summary>
+public class TkInspectorAudioTemplateAttribute : PropertyAttribute
+{
+}

@@ -1,0 +1,13 @@
+public enum UCivAnimationId
+{
+    Idle,
+    IdleFortify,
+    Run,
+    Death,
+    FoundCity,
+    Promotion,
+    Surrender,
+    Florish,
+    Heal,
+    Unknown,
+}

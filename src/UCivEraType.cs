@@ -1,0 +1,8 @@
+public enum UCivEraType
+{
+    Ancient,
+    Medieval,
+    Industrial,
+    Modern,
+    COUNT,
+}

@@ -1,0 +1,6 @@
+public enum UCivGenderType
+{
+    MALE,
+    FEMALE,
+    COUNT,
+}

@@ -1,0 +1,7 @@
+public enum UCivResourceType
+{
+    Food,
+    Production,
+    Trade,
+    COUNT,
+}

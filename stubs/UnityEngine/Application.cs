@@ -1,0 +1,85 @@
+// Stand-in for UnityEngine.Time, Application, Screen and AsyncOperation (Unity engine, not available here): simulated time, platform facts, scene reload.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float timeScale = 1f;
+        public static float time { get { return (float)EngineHost.s_time; } }
+        public static float deltaTime { get { return EngineHost.frameStep * timeScale; } }
+        public static float unscaledDeltaTime { get { return EngineHost.frameStep; } }
+        public static float realtimeSinceStartup { get { return (float)EngineHost.s_realtime; } }
+        public static int frameCount { get { return EngineHost.s_frame; } }
+    }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static SystemLanguage systemLanguage { get { return EngineHost.systemLanguage; } }
+        public static NetworkReachability internetReachability { get { return EngineHost.internetReachability; } }
+        public static int loadedLevel { get { return 0; } }
+        public static string persistentDataPath
+        {
+            get { Directory.CreateDirectory(EngineHost.persistentDataPath); return EngineHost.persistentDataPath; }
+        }
+
+        public static AsyncOperation LoadLevelAsync(int index)
+        {
+            if (index == 0) return new AsyncOperation(EngineHost.LoadScene0);
+            Debug.LogError("Level " + index + " is not in this build (only scene 0)");
+            return new AsyncOperation(null);
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width { get { return 1024; } }
+        public static int height { get { return 768; } }
+    }
+
+    // Scene loading reports progress over three frames, then reloads scene 0 on the fourth and is done.
+    public class AsyncOperation : YieldInstruction
+    {
+        readonly Action m_load;
+        int m_steps;
+
+        internal AsyncOperation(Action load)
+        {
+            m_load = load;
+            if (load == null) { isDone = true; progress = 1f; }
+            else EngineHost.s_asyncOps.Add(this);
+        }
+
+        public bool isDone { get; private set; }
+        public float progress { get; private set; }
+
+        internal void Step()
+        {
+            if (isDone) return;
+            if (++m_steps < 4) { progress = 0.3f * m_steps; return; }
+            m_load();
+            progress = 1f;
+            isDone = true;
+        }
+    }
+
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
+        WindowsEditor = 7, IPhonePlayer = 8, XBOX360 = 10, Android = 11, LinuxPlayer = 13
+    }
+
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = Hugarian
+    }
+}

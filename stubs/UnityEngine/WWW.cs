@@ -1,0 +1,77 @@
+// Stand-in for UnityEngine.WWW (Unity engine, not available here): real HTTP GET/POST via HttpClient; a check a frame or more after the start waits for the reply, so runs repeat.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public sealed class WWW : IDisposable
+    {
+        static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
+        readonly Task m_task;
+        readonly int m_frame;
+        byte[] m_bytes = new byte[0];
+        string m_error;
+
+        public WWW(string url) : this(url, null, null) { }
+        public WWW(string url, byte[] postData) : this(url, postData, null) { }
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            m_frame = EngineHost.s_frame;
+            var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+            if (postData != null)
+            {
+                req.Content = new ByteArrayContent(postData);
+                req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+            }
+            if (headers != null)
+                foreach (var h in headers)
+                {
+                    if (req.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
+                    {
+                        req.Content.Headers.Remove(h.Key);
+                        req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                    }
+                    else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
+                }
+            m_task = Send(req);
+        }
+
+        async Task Send(HttpRequestMessage req)
+        {
+            try
+            {
+                using (HttpResponseMessage r = await s_http.SendAsync(req, m_cancel.Token).ConfigureAwait(false))
+                {
+                    m_bytes = await r.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                    if (!r.IsSuccessStatusCode) m_error = (int)r.StatusCode + " " + r.ReasonPhrase;
+                }
+            }
+            catch (Exception e)
+            {
+                m_error = e.Message;
+            }
+        }
+
+        public string url { get; private set; }
+        public bool isDone
+        {
+            get
+            {
+                if (EngineHost.s_frame > m_frame) m_task.Wait();
+                return m_task.IsCompleted;
+            }
+        }
+        public float progress { get { return isDone ? 1f : 0f; } }
+        public string error { get { return isDone ? m_error : null; } }
+        public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
+        public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
+
+        public void Dispose() { m_cancel.Cancel(); }
+    }
+}
