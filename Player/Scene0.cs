@@ -18,6 +18,12 @@ public static class Scene0
     public static void Start()
     {
         EngineHost.Reset();
+        // This machine's settings: the game server is the stand-in on 127.0.0.1 (stubs/Server).
+        if (!PlayerPrefs.HasKey("IP Address"))
+        {
+            PlayerPrefs.SetString("IP Address", "127.0.0.1");
+            PlayerPrefs.SetInt("isSafe", 0);
+        }
         EngineHost.loadScene0 = Build;
         EngineHost.LoadScene0();
     }

@@ -20,24 +20,44 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
-            if (!s_cache.TryGetValue(path, out Object a))
+            string file = Find(path + ".json");
+            if (file == null) return null;
+            if (!s_cache.TryGetValue(file, out Object a))
             {
-                string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
-                if (!File.Exists(file)) return null;
                 try
                 {
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
-                        a = new Loader(path).Load(doc.RootElement, o => s_cache[path] = o);
+                        a = new Loader(path).Load(doc.RootElement, o => s_cache[file] = o);
                 }
                 catch (Exception e)
                 {
                     Debug.LogError("Resources.Load(\"" + path + "\"): " + e.Message);
-                    s_cache.Remove(path);
+                    s_cache.Remove(file);
                     return null;
                 }
             }
             if (a == null || type == null || type.IsInstanceOfType(a)) return a;
             return a is GameObject g && typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : null;
+        }
+
+        // Unity's resource paths ignore case.
+        static string Find(string path)
+        {
+            string dir = Path.Combine(AppContext.BaseDirectory, "Resources");
+            foreach (string part in path.Split('/'))
+            {
+                string next = Path.Combine(dir, part);
+                if (!File.Exists(next) && !Directory.Exists(next))
+                {
+                    next = null;
+                    if (Directory.Exists(dir))
+                        foreach (string e in Directory.EnumerateFileSystemEntries(dir))
+                            if (string.Equals(Path.GetFileName(e), part, StringComparison.OrdinalIgnoreCase)) { next = e; break; }
+                    if (next == null) return null;
+                }
+                dir = next;
+            }
+            return File.Exists(dir) ? dir : null;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(null); }
@@ -47,16 +67,17 @@ namespace UnityEngine
             lock (s_types)
             {
                 if (s_types.TryGetValue(name, out Type t)) return t;
-                for (int pass = 0; pass < 3 && t == null; pass++)
+                for (int pass = 0; pass < 2 && t == null; pass++)
                 {
                     foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
                     {
                         t = asm.GetType(name) ?? asm.GetType("UnityEngine." + name);
                         if (t != null) break;
-                        if (pass > 0)
-                            foreach (AssemblyName r in asm.GetReferencedAssemblies())
-                                try { Assembly.Load(r); } catch (Exception) { }
                     }
+                    // As in the player, every script assembly beside the game is loaded.
+                    if (t == null && pass == 0)
+                        foreach (string dll in Directory.GetFiles(AppContext.BaseDirectory, "*.dll"))
+                            try { Assembly.LoadFrom(dll); } catch (Exception) { }
                 }
                 return s_types[name] = t;
             }

@@ -23,7 +23,17 @@ namespace UnityEngine
         {
             this.url = url;
             m_frame = EngineHost.s_frame;
-            var req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+            HttpRequestMessage req;
+            try
+            {
+                req = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+            }
+            catch (Exception e)
+            {
+                m_error = e.Message;
+                m_task = Task.CompletedTask;
+                return;
+            }
             if (postData != null)
             {
                 req.Content = new ByteArrayContent(postData);
