@@ -20,6 +20,11 @@ static class Game
     /// <summary>Boots scene 0 on an emptied data folder; prepare may write files into it first.</summary>
     public static void Boot(Action<string> prepare = null)
     {
+        // A game still running from the last test ends the way the program ends one (level and statics cleared).
+        if (UCivGame.inGame && UCivGame.instance)
+        {
+            UCivGame.instance.OnEndGame();
+        }
         if (Directory.Exists(dataPath))
         {
             Directory.Delete(dataPath, true);
