@@ -1,5 +1,6 @@
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
@@ -30,9 +31,9 @@ public class A_GameLifecycleTests
         t.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, v);
     }
 
-    static void PlayAtTurn(int turn)
+    static void PlaySlot(string slot)
     {
-        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), Game.Slot.Replace("turn=1\n", "turn=" + turn + "\n")));
+        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), slot));
         Game.PassCheck();
         UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
         Assert.True(Game.Until(() => UCivGame.inGame));
@@ -122,5 +123,128 @@ public class A_GameLifecycleTests
             EngineHost.systemLanguage = SystemLanguage.English;
             UCivGame.SwitchLanguage(UCivLanguage.ENU, true);
         }
+    }
+
+    /// <summary>Runs the request's handler on the game thread (the next frame's slice), as a core callback arriving there would.</summary>
+    static void OnGameThread(EThreadRequestType t, params object[] a)
+    {
+        UCivThreadUtil.gameThreadRequests.SubmitRequest(t, false, a);
+        Game.Frames(1);
+    }
+
+    [Fact]
+    public void A5_CreateCallbacksBuildTheLevelAndAreQueuedFromTheGameThread()
+    {
+        Game.Play();
+        Assert.Equal(2, UCivCity.allCities.Count);
+        Assert.Equal(11, UCivUnit.allUnits[0, 1].pos.x);
+        Assert.Single(Object.FindObjectsOfType(typeof(UCivResource)));
+        UCivUnit settler = UCivUnit.allUnits[0, 0];
+        settler.RequestMove(10, 12);
+        Assert.True(Game.Until(() => UCivCity.allCities.Count == 3));
+        Assert.Equal(new[] { 0, 10, 12 }, new[] { UCivCity.allCities[2].civ, UCivCity.allCities[2].pos.x, UCivCity.allCities[2].pos.y });
+        Game.Frames(2);
+        Assert.False(settler);
+        System.IntPtr attr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(UCivUnitAttributes)));
+        Marshal.StructureToPtr(new UCivUnitAttributes { type = 9, who = 1, index = 7, x = 20, y = 13 }, attr, false);
+        OnGameThread(EThreadRequestType.CsCreateUnit, System.IntPtr.Zero, attr, 0);
+        Assert.False(UCivUnit.allUnits[1, 7]);
+        OnGameThread(EThreadRequestType.CsCreateResource, System.IntPtr.Zero, 2, 5, 5);
+        Assert.True(UCivUnit.allUnits[1, 7]);
+        Assert.Single(Object.FindObjectsOfType(typeof(UCivResource)));
+        Game.Frames(1);
+        Assert.Equal(2, Object.FindObjectsOfType(typeof(UCivResource)).Length);
+        Marshal.FreeHGlobal(attr);
+    }
+
+    static string Playing(string bus)
+    {
+        return string.Join(",", TkAudioSystem.FindBus(bus).playbackInstances.FindAll(p => p && !p.isStopping).ConvertAll(p => p.audioSource.clip.name));
+    }
+
+    static Vector2 LogoClip()
+    {
+        return GameObject.Find("LoadingControl/View/SoftLogo").GetComponent<UIPanel>().clipOffset;
+    }
+
+    [Fact]
+    public void A6_BeginGameOpensGameViewTurnsPassAndEndGameReloadsScene0()
+    {
+        Game.Menu();
+        Assert.Equal("TitleMusic", Playing("BGM"));
+        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
+        Assert.True(Game.Until(() => UCivGame.inGame));
+        UCivGameUI ui = UCivGameUI.instance;
+        Assert.True(UCivUIGameView.mInstance.gameObject.activeSelf);
+        Assert.False(ui.uiBGCamera.enabled || ui.backgrounds[0].activeSelf || ui.backgrounds[1].activeSelf);
+        Assert.Null(GameObject.Find("LoadingControl"));
+        Assert.Equal("GameMusic_Ancient", Playing("BGM"));
+        ui.SelectUnit(UCivUnit.allUnits[0, 1]);
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.Null(ui.selectedUnit);
+        Assert.True(ui.howToWinButton.activeSelf);
+        Assert.False(UCivUIGameView.mInstance.endturnWidget.activeSelf);
+        Assert.True(Game.Until(() => ui.eventMask.activeSelf));
+        Assert.Equal(1, UCivGame.instance.GetCurrentTurn());
+        Assert.True(Game.Until(() => !ui.eventMask.activeSelf));
+        Assert.Equal(2, UCivGame.instance.GetCurrentTurn());
+        UCivGame old = UCivGame.instance;
+        old.OnEndGame();
+        Assert.Contains("Game time: ", Game.Log);
+        Assert.Empty(UCivCity.allCities);
+        Assert.Null(UCivUnit.allUnits[0, 1]);
+        Assert.Equal(0, old.GetCurrentTurn());
+        Game.Frames(1);
+        Assert.Equal(0.3f * 780, LogoClip().x, 0.01f);
+        Assert.True(Game.Until(() => UCivGame.instance != old && UCivUIMainMenuView.instance.gameObject.activeSelf));
+        Assert.False(UCivGame.inGame);
+    }
+
+    [Fact]
+    public void A7_SpaceStationShowsBuiltPartsOnMapAndViewThenLaunches()
+    {
+        PlaySlot(Game.Slot + "space=2,1,0\n");
+        UCivGame g = UCivGame.instance;
+        g.ShowSpaceStation();
+        UCivUISpaceShipView view = null;
+        Assert.True(Game.Until(() => (view = Object.FindObjectOfType(typeof(UCivUISpaceShipView)) as UCivUISpaceShipView) && g.spaceShip.ship));
+        Game.Frames(1);
+        Assert.Equal(new[] { "Space Station", "14 turns", "50%", "37%", "2", "1", "0" }, new[] { view.titleLabel.text, view.etaLabel.text,
+            view.powerLabel.text, view.progressLabel.text, view.partLabels[0].text, view.partLabels[1].text, view.partLabels[2].text });
+        Assert.Equal(0.375f, view.progressBar.value);
+        Assert.False(view.launchIndicator.activeSelf);
+        GameObject ship = g.spaceShip.ship;
+        Assert.Equal(new[] { true, true, false }, new[] { ship.transform.FindChild("Part0").gameObject.activeSelf,
+            ship.transform.FindChild("Part1").gameObject.activeSelf, ship.transform.FindChild("Part2").gameObject.activeSelf });
+        Assert.Same(UCivTileInteraction.GetTile(9, 12).transform, ship.transform.parent);
+        Assert.False(g.RunSpaceStation(0, -1, 9, 12));
+        Assert.True(Game.Until(() => g.spaceShip.bLaunched, 300));
+        Assert.False(ship.activeSelf);
+        Assert.True(g.RunSpaceStation(0, -1, 9, 12));
+    }
+
+    [Fact]
+    public void A8_MoveCameraAndGameSleepHoldTheGameThreadUntilDone()
+    {
+        Game.Play();
+        UCivGameUI ui = UCivGameUI.instance;
+        OnGameThread(EThreadRequestType.CsMoveCamera, 20, 12, 1, 0f);
+        Assert.True(UCivThreadUtil.GameThreadSuspended);
+        Game.Frames(1);
+        Assert.False(ui.AllowUserTouch());
+        Assert.True(Game.Until(() => !UCivThreadUtil.GameThreadSuspended));
+        Assert.True(ui.AllowUserTouch());
+        Assert.Equal(0f, (UCivTileInteraction.GetTile(20, 12).transform.position - UCivGame.instance.camCtrl.focus).magnitude, 0.01f);
+        OnGameThread(EThreadRequestType.CsMoveCamera, 99, 99, 1, 0f);
+        Game.Frames(1);
+        Assert.False(UCivThreadUtil.GameThreadSuspended);
+        OnGameThread(EThreadRequestType.CsMoveCamera, 10, 12, 0, 0f);
+        Game.Frames(1);
+        Assert.False(UCivThreadUtil.GameThreadSuspended);
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Game.Until(() => UCivThreadUtil.suspendReason == "CsGameSleep"));
+        float start = Time.time;
+        Assert.True(Game.Until(() => UCivThreadUtil.suspendReason != "CsGameSleep"));
+        Assert.InRange(Time.time - start, 0.3f, 0.35f);
     }
 }
