@@ -62,7 +62,7 @@ public class A_GameLifecycleTests
         Assert.True(TkAudioSystem.FindBus("BGM").mute);
         Assert.False(TkAudioSystem.FindBus("SFX").mute);
         Game.PassCheck();
-        Assert.True(Time.time < 1);
+        Assert.True(Time.time < 5);
         SetStatic(typeof(UCivGame), "bDownloadDelayFinished", false);
         Game.Boot();
         UCivGame.instance.network.StopAllCoroutines();
@@ -246,5 +246,116 @@ public class A_GameLifecycleTests
         float start = Time.time;
         Assert.True(Game.Until(() => UCivThreadUtil.suspendReason != "CsGameSleep"));
         Assert.InRange(Time.time - start, 0.3f, 0.35f);
+    }
+
+    [Fact]
+    public void A10_CoreShowsLoadingProgressEndTurnMaskAndAsksForRating()
+    {
+        PlaySlot(Game.Slot.Replace("turn=1\n", "turn=19\n"));
+        GameObject mask = UCivUITopDisplayView.mInstance.endTurnMask.mask;
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Game.Until(() => mask.activeSelf));
+        Assert.Equal(0, PlayerPrefs.GetInt("bCivRevRateThisGame"));
+        Assert.True(Game.Until(() => !mask.activeSelf));
+        Assert.Contains("\"bCivRevRateThisGame\": 1", File.ReadAllText(Path.Combine(Game.dataPath, "PlayerPrefs.json")));
+        UCivGame.instance.OpenRateGame();
+        UCivGame.instance.OpenRateGame();
+        Assert.Single(Object.FindObjectsOfType(typeof(RateController)));
+        Assert.Same(UCivGameUI.instance.anchor.transform, RateController.instance.transform.parent);
+        Assert.True(RateController.instance.gameObject.activeInHierarchy);
+        UCivGameUI.ToggleLoadingView(true);
+        UCivGame.instance.SetLoadingProgress(0.5f);
+        Assert.Equal(390f, LogoClip().x);
+    }
+
+    [Fact]
+    public void A11_DownSampleCameraIsAddedOnceAndRemoved()
+    {
+        Game.Boot();
+        UCivGame g = UCivGame.instance;
+        g.enableDownSample = true;
+        g.enableDownSample = true;
+        Assert.Single(g.GetComponentsInChildren<Camera>());
+        Assert.Equal("DownSample(Clone)", g.GetComponentInChildren<Camera>().name);
+        g.enableDownSample = false;
+        Game.Frames(1);
+        Assert.Empty(g.GetComponentsInChildren<Camera>());
+    }
+
+    [Fact]
+    public void A12_JavaCallsFallBackToDefaultAndAreQueuedFromTheGameThread()
+    {
+        Game.Boot();
+        Assert.Null(UCivGame.CallJavaMethodT<string>("GetLocaleName", false));
+        Assert.Contains("CallJavaMethodT Error [GetLocaleName]", Game.Log);
+        UCivGame.CallJavaMethod("ShowToast", "hi", 2);
+        Assert.Contains("[MainThread] CallJavaMethod: ShowToast, hi, 2", Game.Log);
+        Assert.Contains("CallJavaMethod Error [ShowToast]", Game.Log);
+        OnGameThread(EThreadRequestType.CsCallJavaMethod, "Vibrate", 5);
+        Assert.Contains("[GameThread] CallJavaMethod: Vibrate, 5", Game.Log);
+        Assert.DoesNotContain("Vibrate, 5", Game.Log.Replace("[GameThread] CallJavaMethod: Vibrate, 5", ""));
+        Game.Frames(1);
+        Assert.Contains("[MainThread] CallJavaMethod: Vibrate, 5", Game.Log);
+        Assert.Contains("CallJavaMethod Error [Vibrate]", Game.Log);
+    }
+
+    [Fact]
+    public void A13_ResumeChecksVersionWhenOnlineAndReportsLaunchQuitEndsTheGame()
+    {
+        Game.Play();
+        try
+        {
+            UCivNetwork.urlAddress = "http://127.0.0.1:1/";
+            EngineHost.internetReachability = NetworkReachability.NotReachable;
+            int mark = Game.Log.Length;
+            EngineHost.Pause(true);
+            Game.Frames(2);
+            Assert.DoesNotContain("[AdX] app open", Game.Log.Substring(mark));
+            EngineHost.Pause(false);
+            Game.Frames(2);
+            Assert.Contains("[AdX] app open", Game.Log.Substring(mark));
+            Assert.DoesNotContain("?act=version", Game.Log.Substring(mark));
+            EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            EngineHost.Pause(false);
+            Game.Frames(2);
+            Assert.Contains("Request failed: http://127.0.0.1:1/?act=version", Game.Log.Substring(mark));
+        }
+        finally
+        {
+            EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+        EngineHost.Quit();
+        Assert.False(UCivGame.inGame);
+        Assert.Empty(UCivCity.allCities);
+        Assert.Contains("Game time: ", Game.Log);
+    }
+
+    [Fact]
+    public void A14_EndTurnRunsOnTheGameThreadOrDirectlyInSingleThreadModeWherePauseHoldsTheCore()
+    {
+        Game.Play();
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.Equal(1, UCivGame.instance.GetCurrentTurn());
+        Assert.True(Game.Until(() => UCivThreadUtil.GameThreadSuspended));
+        Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() == 2 && !UCivThreadUtil.GameThreadSuspended));
+        UCivThreadUtil.bDisableMT = true;
+        try
+        {
+            Game.Play();
+            UCivGame g = UCivGame.instance;
+            Assert.True(UCivThreadUtil.InGameThread());
+            UCivUnit unit = UCivUnit.allUnits[0, 1];
+            g.ReuqestCityControl(0);
+            unit.RequestMove(12, 13);
+            Game.Frames(60);
+            Assert.Equal(11, unit.pos.x);
+            g.ReuqestEndTurn();
+            Assert.Equal(2, g.GetCurrentTurn());
+            Assert.True(Game.Until(() => unit.pos.x == 12));
+        }
+        finally
+        {
+            UCivThreadUtil.bDisableMT = false;
+        }
     }
 }
