@@ -913,6 +913,7 @@ EX void CsToCpp_UCivGame_Stop(void *p)
 {
     (void)p;
     resetGame();
+    if (dG.OnCppDestroy && oGame.id) dG.OnCppDestroy(oGame.id);   /* the core's game object goes: C# saves its settings */
 }
 EX void CsToCpp_UCivGame_Update(void *p, float dt)
 {
