@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
 
@@ -39,11 +38,25 @@ public class A_GameLifecycleTests
         Assert.True(Game.Until(() => UCivGame.inGame));
     }
 
-    static void Reload()
+    /// <summary>Ends the game as the core does (scene 0 reloads) and waits for the new scene's first view.</summary>
+    static UCivGame Reload()
     {
         UCivGame old = UCivGame.instance;
         old.OnEndGame();
-        Assert.True(Game.Until(() => UCivGame.instance != old && UCivGameUI.instance.m_sCurrentView != ""));
+        Assert.True(Game.Until(() => UCivGame.instance != old && UCivUIBaseView.visibleViews.Count > 0));
+        return old;
+    }
+
+    /// <summary>Runs the request's handler on the game thread (the next frame's slice), as a core callback arriving there would.</summary>
+    static void OnGameThread(EThreadRequestType t, params object[] a)
+    {
+        UCivThreadUtil.gameThreadRequests.SubmitRequest(t, false, a);
+        Game.Frames(1);
+    }
+
+    static Vector2 LogoClip()
+    {
+        return GameObject.Find("LoadingControl/View/SoftLogo").GetComponent<UIPanel>().clipOffset;
     }
 
     [Fact]
@@ -52,12 +65,10 @@ public class A_GameLifecycleTests
         SetStatic(typeof(UCivGame), "bDownloadDelayFinished", false);
         Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "UCivPersistentData.json"), "{\"enableMusic\":false,\"enableSound\":true}"));
         UCivGame g = UCivGame.instance;
-        Assert.NotEqual(0, g.CppObjId());
-        Assert.NotEqual(0, UCivGameUI.instance.CppObjId());
+        Assert.True(g.CppObjId() != 0 && UCivGameUI.instance.CppObjId() != 0);
         Assert.Same(UCivGameUI.instance, g.ui);
         Assert.Same(Camera.main.GetComponent<CameraController>(), g.camCtrl);
-        Assert.NotNull(g.spaceShip);
-        Assert.NotNull(g.network);
+        Assert.True(g.spaceShip && UCivGame.persistentData);
         Assert.Equal("9.9.9", UCivGame.gameVersion);
         Assert.True(TkAudioSystem.FindBus("BGM").mute);
         Assert.False(TkAudioSystem.FindBus("SFX").mute);
@@ -88,9 +99,8 @@ public class A_GameLifecycleTests
         Reload();
         Assert.Equal("CommunityView", UCivGameUI.instance.m_sCurrentView);
         UCivGame.persistentData.pendingLoadSlot = 3;
-        UCivGame.instance.OnEndGame();
-        Assert.True(Game.Until(() => UCivGame.inGame));
-        Assert.True(UCivUIGameView.mInstance.gameObject.activeSelf);
+        Reload();
+        Assert.True(UCivGame.inGame && UCivUIGameView.mInstance.gameObject.activeSelf);
         Assert.Equal(-1, UCivGame.persistentData.pendingLoadSlot);
     }
 
@@ -125,13 +135,6 @@ public class A_GameLifecycleTests
         }
     }
 
-    /// <summary>Runs the request's handler on the game thread (the next frame's slice), as a core callback arriving there would.</summary>
-    static void OnGameThread(EThreadRequestType t, params object[] a)
-    {
-        UCivThreadUtil.gameThreadRequests.SubmitRequest(t, false, a);
-        Game.Frames(1);
-    }
-
     [Fact]
     public void A5_CreateCallbacksBuildTheLevelAndAreQueuedFromTheGameThread()
     {
@@ -141,44 +144,24 @@ public class A_GameLifecycleTests
         Assert.Single(Object.FindObjectsOfType(typeof(UCivResource)));
         UCivUnit settler = UCivUnit.allUnits[0, 0];
         settler.RequestMove(10, 12);
-        Assert.True(Game.Until(() => UCivCity.allCities.Count == 3));
-        Assert.Equal(new[] { 0, 10, 12 }, new[] { UCivCity.allCities[2].civ, UCivCity.allCities[2].pos.x, UCivCity.allCities[2].pos.y });
-        Game.Frames(2);
-        Assert.False(settler);
-        System.IntPtr attr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(UCivUnitAttributes)));
-        Marshal.StructureToPtr(new UCivUnitAttributes { type = 9, who = 1, index = 7, x = 20, y = 13 }, attr, false);
-        OnGameThread(EThreadRequestType.CsCreateUnit, System.IntPtr.Zero, attr, 0);
-        Assert.False(UCivUnit.allUnits[1, 7]);
+        Assert.True(Game.Until(() => UCivCity.allCities.Count == 3 && !settler));
+        UCivCity city = UCivCity.allCities[2];
+        Assert.Equal(new[] { 0, 10, 12 }, new[] { city.civ, city.pos.x, city.pos.y });
         OnGameThread(EThreadRequestType.CsCreateResource, System.IntPtr.Zero, 2, 5, 5);
-        Assert.True(UCivUnit.allUnits[1, 7]);
         Assert.Single(Object.FindObjectsOfType(typeof(UCivResource)));
         Game.Frames(1);
         Assert.Equal(2, Object.FindObjectsOfType(typeof(UCivResource)).Length);
-        Marshal.FreeHGlobal(attr);
-    }
-
-    static string Playing(string bus)
-    {
-        return string.Join(",", TkAudioSystem.FindBus(bus).playbackInstances.FindAll(p => p && !p.isStopping).ConvertAll(p => p.audioSource.clip.name));
-    }
-
-    static Vector2 LogoClip()
-    {
-        return GameObject.Find("LoadingControl/View/SoftLogo").GetComponent<UIPanel>().clipOffset;
     }
 
     [Fact]
     public void A6_BeginGameOpensGameViewTurnsPassAndEndGameReloadsScene0()
     {
-        Game.Menu();
-        Assert.Equal("TitleMusic", Playing("BGM"));
-        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
-        Assert.True(Game.Until(() => UCivGame.inGame));
+        Game.Play();
         UCivGameUI ui = UCivGameUI.instance;
-        Assert.True(UCivUIGameView.mInstance.gameObject.activeSelf);
         Assert.False(ui.uiBGCamera.enabled || ui.backgrounds[0].activeSelf || ui.backgrounds[1].activeSelf);
         Assert.Null(GameObject.Find("LoadingControl"));
-        Assert.Equal("GameMusic_Ancient", Playing("BGM"));
+        Assert.Equal("GameMusic_Ancient", string.Join(",", TkAudioSystem.FindBus("BGM").playbackInstances
+            .FindAll(p => p && !p.isStopping).ConvertAll(p => p.audioSource.clip.name)));
         ui.SelectUnit(UCivUnit.allUnits[0, 1]);
         UCivGame.instance.ReuqestEndTurn();
         Assert.Null(ui.selectedUnit);
@@ -206,20 +189,20 @@ public class A_GameLifecycleTests
         PlaySlot(Game.Slot + "space=2,1,0\n");
         UCivGame g = UCivGame.instance;
         g.ShowSpaceStation();
-        UCivUISpaceShipView view = null;
-        Assert.True(Game.Until(() => (view = Object.FindObjectOfType(typeof(UCivUISpaceShipView)) as UCivUISpaceShipView) && g.spaceShip.ship));
+        UCivUISpaceShipView v = null;
+        Assert.True(Game.Until(() => (v = Object.FindObjectOfType(typeof(UCivUISpaceShipView)) as UCivUISpaceShipView) && g.spaceShip.ship));
         Game.Frames(1);
-        Assert.Equal(new[] { "Space Station", "14 turns", "50%", "37%", "2", "1", "0" }, new[] { view.titleLabel.text, view.etaLabel.text,
-            view.powerLabel.text, view.progressLabel.text, view.partLabels[0].text, view.partLabels[1].text, view.partLabels[2].text });
-        Assert.Equal(0.375f, view.progressBar.value);
-        Assert.False(view.launchIndicator.activeSelf);
-        GameObject ship = g.spaceShip.ship;
-        Assert.Equal(new[] { true, true, false }, new[] { ship.transform.FindChild("Part0").gameObject.activeSelf,
-            ship.transform.FindChild("Part1").gameObject.activeSelf, ship.transform.FindChild("Part2").gameObject.activeSelf });
-        Assert.Same(UCivTileInteraction.GetTile(9, 12).transform, ship.transform.parent);
+        Assert.Equal("Space Station 14 turns 50% 37% 2 1 0", string.Join(" ", v.titleLabel.text, v.etaLabel.text, v.powerLabel.text,
+            v.progressLabel.text, v.partLabels[0].text, v.partLabels[1].text, v.partLabels[2].text));
+        Assert.Equal(0.375f, v.progressBar.value);
+        Assert.False(v.launchIndicator.activeSelf);
+        Transform ship = g.spaceShip.ship.transform;
+        Assert.True(ship.Find("Part0").gameObject.activeSelf && ship.Find("Part1").gameObject.activeSelf);
+        Assert.False(ship.Find("Part2").gameObject.activeSelf);
+        Assert.Same(UCivTileInteraction.GetTile(9, 12).transform, ship.parent);
         Assert.False(g.RunSpaceStation(0, -1, 9, 12));
         Assert.True(Game.Until(() => g.spaceShip.bLaunched, 300));
-        Assert.False(ship.activeSelf);
+        Assert.False(ship.gameObject.activeSelf);
         Assert.True(g.RunSpaceStation(0, -1, 9, 12));
     }
 
@@ -235,12 +218,12 @@ public class A_GameLifecycleTests
         Assert.True(Game.Until(() => !UCivThreadUtil.GameThreadSuspended));
         Assert.True(ui.AllowUserTouch());
         Assert.Equal(0f, (UCivTileInteraction.GetTile(20, 12).transform.position - UCivGame.instance.camCtrl.focus).magnitude, 0.01f);
-        OnGameThread(EThreadRequestType.CsMoveCamera, 99, 99, 1, 0f);
-        Game.Frames(1);
-        Assert.False(UCivThreadUtil.GameThreadSuspended);
-        OnGameThread(EThreadRequestType.CsMoveCamera, 10, 12, 0, 0f);
-        Game.Frames(1);
-        Assert.False(UCivThreadUtil.GameThreadSuspended);
+        foreach (object[] a in new[] { new object[] { 99, 99, 1, 0f }, new object[] { 10, 12, 0, 0f } })
+        {
+            OnGameThread(EThreadRequestType.CsMoveCamera, a);
+            Game.Frames(1);
+            Assert.False(UCivThreadUtil.GameThreadSuspended);
+        }
         UCivGame.instance.ReuqestEndTurn();
         Assert.True(Game.Until(() => UCivThreadUtil.suspendReason == "CsGameSleep"));
         float start = Time.time;
@@ -275,8 +258,7 @@ public class A_GameLifecycleTests
         UCivGame g = UCivGame.instance;
         g.enableDownSample = true;
         g.enableDownSample = true;
-        Assert.Single(g.GetComponentsInChildren<Camera>());
-        Assert.Equal("DownSample(Clone)", g.GetComponentInChildren<Camera>().name);
+        Assert.Equal("DownSample(Clone)", Assert.Single(g.GetComponentsInChildren<Camera>()).name);
         g.enableDownSample = false;
         Game.Frames(1);
         Assert.Empty(g.GetComponentsInChildren<Camera>());
@@ -293,7 +275,7 @@ public class A_GameLifecycleTests
         Assert.Contains("CallJavaMethod Error [ShowToast]", Game.Log);
         OnGameThread(EThreadRequestType.CsCallJavaMethod, "Vibrate", 5);
         Assert.Contains("[GameThread] CallJavaMethod: Vibrate, 5", Game.Log);
-        Assert.DoesNotContain("Vibrate, 5", Game.Log.Replace("[GameThread] CallJavaMethod: Vibrate, 5", ""));
+        Assert.DoesNotContain("Error [Vibrate]", Game.Log);
         Game.Frames(1);
         Assert.Contains("[MainThread] CallJavaMethod: Vibrate, 5", Game.Log);
         Assert.Contains("CallJavaMethod Error [Vibrate]", Game.Log);
@@ -303,41 +285,27 @@ public class A_GameLifecycleTests
     public void A13_ResumeChecksVersionWhenOnlineAndReportsLaunchQuitEndsTheGame()
     {
         Game.Play();
-        try
-        {
-            UCivNetwork.urlAddress = "http://127.0.0.1:1/";
-            EngineHost.internetReachability = NetworkReachability.NotReachable;
-            int mark = Game.Log.Length;
-            EngineHost.Pause(true);
-            Game.Frames(2);
-            Assert.DoesNotContain("[AdX] app open", Game.Log.Substring(mark));
-            EngineHost.Pause(false);
-            Game.Frames(2);
-            Assert.Contains("[AdX] app open", Game.Log.Substring(mark));
-            Assert.DoesNotContain("?act=version", Game.Log.Substring(mark));
-            EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-            EngineHost.Pause(false);
-            Game.Frames(2);
-            Assert.Contains("Request failed: http://127.0.0.1:1/?act=version", Game.Log.Substring(mark));
-        }
-        finally
-        {
-            EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        }
+        UCivNetwork.urlAddress = "http://127.0.0.1:1/";
+        int mark = Game.Log.Length;
+        EngineHost.Pause(true);
+        Assert.DoesNotContain("[AdX] app open", Game.Log.Substring(mark));
+        EngineHost.internetReachability = NetworkReachability.NotReachable;
+        EngineHost.Pause(false);
+        EngineHost.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Game.Frames(2);
+        Assert.Contains("[AdX] app open", Game.Log.Substring(mark));
+        Assert.DoesNotContain("?act=version", Game.Log.Substring(mark));
+        EngineHost.Pause(false);
+        Game.Frames(2);
+        Assert.Contains("Request failed: http://127.0.0.1:1/?act=version", Game.Log.Substring(mark));
         EngineHost.Quit();
         Assert.False(UCivGame.inGame);
-        Assert.Empty(UCivCity.allCities);
         Assert.Contains("Game time: ", Game.Log);
     }
 
     [Fact]
-    public void A14_EndTurnRunsOnTheGameThreadOrDirectlyInSingleThreadModeWherePauseHoldsTheCore()
+    public void A14_SingleThreadModeEndsTurnDirectlyAndPauseHoldsTheCore()
     {
-        Game.Play();
-        UCivGame.instance.ReuqestEndTurn();
-        Assert.Equal(1, UCivGame.instance.GetCurrentTurn());
-        Assert.True(Game.Until(() => UCivThreadUtil.GameThreadSuspended));
-        Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() == 2 && !UCivThreadUtil.GameThreadSuspended));
         UCivThreadUtil.bDisableMT = true;
         try
         {

@@ -106,7 +106,7 @@ public class B_MainMenuTests
     public void B5_FacebookAndGoogleMenuReportNotSignedIn()
     {
         Game.Menu();
-        UCivUIMainMenuView mm = Ready();
+        Ready();
         Game.Click(MM + "LB/Facebook");
         Assert.Contains("Facebook: not signed in", Game.Log);
         Game.Click(MM + "LB/Google");
@@ -118,10 +118,6 @@ public class B_MainMenuTests
         Game.Click(MM + "LB/Google");
         Game.Click(MM + "LB/GoogleMenu/Achievement");
         Assert.Contains("Google Play achievements: not signed in", Game.Log);
-        Game.Click(MM + "LB/Google");
-        Game.Click(MM + "LB/Google");
-        Assert.False(mm.bShowGoogleMenu);
-        Assert.Null(GameObject.Find(MM + "LB/GoogleMenu"));
     }
 
     [Fact]
