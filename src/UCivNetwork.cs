@@ -453,7 +453,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         CreateOrReplaceLocalDataFromBytes(pathPrefix, id, dataBytes, bTournament);
         UpdateExtraInfo(pathPrefix, beginTime, endTime);
         if (!string.IsNullOrEmpty(checksum))
-            File.Create(pathPrefix + "/" + checksum);
+            File.Create(pathPrefix + "/" + checksum).Close();
     }
 
     private void CreateOrReplaceLocalDataFromBytes(string pathPrefix, string id, byte[] dataBytes, bool bTournament)
@@ -462,7 +462,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         CreateDataFromStream(pathPrefix, ms);
 
         string[] checkFiles = new string[] { "Info.xml", "CivGame.civscen", "CivGame.txt" };
-        File.Create(pathPrefix + "/" + GetHashFromFiles(pathPrefix, id, checkFiles));
+        File.Create(pathPrefix + "/" + GetHashFromFiles(pathPrefix, id, checkFiles)).Close();
     }
 
     private void UpdateExtraInfo(string pathPrefix, string beginTime, string endTime)
