@@ -336,6 +336,10 @@ public class UCivNetwork : UCivCppMonoBehaviour
                                 else
                                 {
                                     UpdateExtraInfo(ChallengeDataDir + id, info.open, info.end);
+                                    if (id == "4thJuly_Dom_Chal_Sav")
+                                    {
+                                        bInitChallengeDownload = true;
+                                    }
                                 }
                                 return;
                             }
