@@ -1990,7 +1990,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         {
             if (HasPlayerLogin())
             {
-                GetEventDataFromFile(GetSubStringOfPlayerID(playerID), out localEventData);
+                GetEventDataFromFile(OnlineDataDir + GetSubStringOfPlayerID(playerID), out localEventData);
             }
             return false;
         }
