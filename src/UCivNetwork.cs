@@ -1081,8 +1081,11 @@ public class UCivNetwork : UCivCppMonoBehaviour
 				{
 					ChallengeInfo info = new ChallengeInfo(data.version, data.challenge_id, data.score, data.count);
 					infoList.Add(info);
-					return true;
 				}
+			}
+			if (infoList.Count > 0)
+			{
+				return true;
 			}
 		}
 
