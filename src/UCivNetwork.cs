@@ -773,9 +773,8 @@ public class UCivNetwork : UCivCppMonoBehaviour
                     ZipEntry zipEntry = new ZipEntry("");
                     zout.PutNextEntry(zipEntry);
                     bf.Serialize(zout, obj);
-
-                    return ms.GetBuffer();
                 }
+                return ms.ToArray();
             }
         }
         // DeSerialization.
