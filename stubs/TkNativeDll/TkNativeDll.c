@@ -31,7 +31,8 @@
  *     ShowMovePath, NeedShowTechPanel).
  *   - PlaySound: "BGM/GameMusic" right after OnBeginGame, "UI/Advance_confirm" when a research completes.
  *   - Era of civ 0 = researched techs / 6 (never lower); SetEra when it rises.
- *   - GetPlayerRecord when a game begins and a player is signed in; SyncronizePlayerData on SendGameTime (game end).
+ *   - GetPlayerRecord when a game begins and a player is signed in; SyncronizePlayerData on SendGameTime (game end)
+ *     and when UpdatePlayerConnection signs a player in.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -972,6 +973,7 @@ EX void CsToCpp_UCivNetwork_UpdatePlayerConnection(void *p)
     if (cfg("player_id", b, sizeof b) && dNet.SetPlayerID) dNet.SetPlayerID(b);
     if (cfg("session_id", b, sizeof b) && dNet.SetSessionID) dNet.SetSessionID(b);
     if (cfg("alias", b, sizeof b) && dNet.SetPlayerAlias) dNet.SetPlayerAlias(b);
+    if (signedIn() && dNet.SyncronizePlayerData) dNet.SyncronizePlayerData();
 }
 EX void CsToCpp_UCivGame_UpdateURLAddress(void *p) { CsToCpp_UCivNetwork_UpdateURLAddress(p); }
 EX void CsToCpp_UCivGame_UpdatePlayerConnection(void *p) { CsToCpp_UCivNetwork_UpdatePlayerConnection(p); }

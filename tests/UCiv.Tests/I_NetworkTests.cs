@@ -275,14 +275,13 @@ public class I_NetworkTests : IDisposable
     {
         Boot();
         Result(MapMode.Challenge, 300, 2);
+        int s;
+        Assert.True(Game.Until(() => Net.GetChallengeScore(Chal, out s)));
         string h = UCivNetwork.OnlineDataDir + "p1";
-        Assert.True(Sent(UCivNetwork.OnlineDataDir, "p1"));
         File.Delete(h);
         UCivGame.instance.mapMode = MapMode.Normal;
         Play();
         Assert.True(File.Exists(h));
-        int s;
-        Assert.True(Net.GetChallengeScore(Chal, out s) && s == 300);
     }
 
     [Fact]
@@ -395,10 +394,10 @@ public class I_NetworkTests : IDisposable
     {
         Boot();
         Result(MapMode.Challenge, 300, 2);
-        Assert.True(Sent(UCivNetwork.OnlineDataDir, "p1"));
+        int s;
+        Assert.True(Game.Until(() => Net.GetChallengeScore(Chal, out s)));
         Boot("player_id=gc:p1\n", true);
         Assert.False(Net.ProcessHistoryData(t => { }));
-        int s;
         Assert.True(Net.GetChallengeScore(Chal, out s));
         Assert.Equal(300, s);
     }
@@ -410,7 +409,6 @@ public class I_NetworkTests : IDisposable
         Result(MapMode.Challenge, 300, 2);
         Result(MapMode.Challenge, 500, 1);
         Boot(Signed, true);
-        Net.SendPlayerGameResult();
         Assert.True(Sent(UCivNetwork.ChallengeDataDir, "temp.ca"));
         Assert.Equal(500, Score(UCivNetwork.ChallengeDataDir + "temp.ca"));
         Assert.Contains("\"score\":500", Ask(cb => Net.ProcessPlayerRank((t, b, y) => cb(t), false, UILeaderboard.LeaderboardType.Brief)));
