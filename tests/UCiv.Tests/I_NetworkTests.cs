@@ -191,7 +191,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void I7_B4_EventSaveIsGuardedBySaveCheckInExtra()
+    public void I7_EventSaveIsGuardedBySaveCheckInExtra()
     {
         Boot();
         string d = UCivNetwork.TournamentDataDir + Tour + "/";
@@ -240,7 +240,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void I10_ResultsKeptWhileTheServerWasDownAreResentWhenAGameEnds()
+    public void I10_ResultsKeptWhileTheServerWasDownAreResentAfterTheNextGame()
     {
         Boot();
         server.Stop();
@@ -307,16 +307,33 @@ public class I_NetworkTests : IDisposable
         Assert.Contains("\"total\":0", Ask(cb => Net.ProcessGlobalLeaderboardData((t, b, y) => cb(t), true, UILeaderboard.LeaderboardType.Full, 1, 10)));
     }
 
+    /// <summary>The friends leaderboard as a player with these Google friends asks for it.</summary>
+    static string Friends(bool tour, params string[] friends)
+    {
+        bool ok = false;
+        string r = Ask(cb =>
+        {
+            ReceiveMessage.m_googleFriends.AddRange(Array.ConvertAll(friends, f => new ReceiveMessage.Friend { playerID = f }));
+            ok = Net.ProcessFriendsLeaderboardData((t, b, y) => cb(t), tour, UILeaderboard.LeaderboardType.Brief);
+            ReceiveMessage.m_googleFriends.Clear();
+        });
+        Assert.True(ok);
+        return r;
+    }
+
     [Fact]
     public void I15_FriendsLeaderboardHoldsFriendsAndSelf()
     {
         Boot();
+        UCivNetwork.SetPlayerID("gc:p2");
+        Result(MapMode.Tournament, 600, 90);
+        Assert.True(Sent(UCivNetwork.TournamentDataDir, "p2.ca"));
+        UCivNetwork.SetPlayerID("gc:p1");
         Result(MapMode.Tournament, 500, 80);
         Assert.True(Sent(UCivNetwork.TournamentDataDir));
-        string r = null;
-        Assert.True(Net.ProcessFriendsLeaderboardData((t, b, y) => r = t, true, UILeaderboard.LeaderboardType.Brief));
-        Assert.True(Game.Until(() => r != null));
-        Assert.Contains("\"total\":1,\"entries\":[{\"rank\":1,\"player_id\":\"gc:p1\"", r);
+        Assert.Contains("\"total\":1,", Friends(true));
+        Assert.Contains("\"total\":2,\"entries\":[{\"rank\":1,\"player_id\":\"gc:p2\"", Friends(true, "gc:p2"));
+        Assert.Contains("\"total\":0,", Friends(false, "gc:p2"));
     }
 
     [Fact]
