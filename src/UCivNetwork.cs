@@ -336,6 +336,10 @@ public class UCivNetwork : UCivCppMonoBehaviour
                                 else
                                 {
                                     UpdateExtraInfo(ChallengeDataDir + id, info.open, info.end);
+                                    if (id == "4thJuly_Dom_Chal_Sav")
+                                    {
+                                        bInitChallengeDownload = true;
+                                    }
                                 }
                                 return;
                             }
@@ -453,7 +457,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         CreateOrReplaceLocalDataFromBytes(pathPrefix, id, dataBytes, bTournament);
         UpdateExtraInfo(pathPrefix, beginTime, endTime);
         if (!string.IsNullOrEmpty(checksum))
-            File.Create(pathPrefix + "/" + checksum);
+            File.Create(pathPrefix + "/" + checksum).Close();
     }
 
     private void CreateOrReplaceLocalDataFromBytes(string pathPrefix, string id, byte[] dataBytes, bool bTournament)
@@ -462,7 +466,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         CreateDataFromStream(pathPrefix, ms);
 
         string[] checkFiles = new string[] { "Info.xml", "CivGame.civscen", "CivGame.txt" };
-        File.Create(pathPrefix + "/" + GetHashFromFiles(pathPrefix, id, checkFiles));
+        File.Create(pathPrefix + "/" + GetHashFromFiles(pathPrefix, id, checkFiles)).Close();
     }
 
     private void UpdateExtraInfo(string pathPrefix, string beginTime, string endTime)
@@ -769,9 +773,8 @@ public class UCivNetwork : UCivCppMonoBehaviour
                     ZipEntry zipEntry = new ZipEntry("");
                     zout.PutNextEntry(zipEntry);
                     bf.Serialize(zout, obj);
-
-                    return ms.GetBuffer();
                 }
+                return ms.ToArray();
             }
         }
         // DeSerialization.
@@ -1077,8 +1080,11 @@ public class UCivNetwork : UCivCppMonoBehaviour
 				{
 					ChallengeInfo info = new ChallengeInfo(data.version, data.challenge_id, data.score, data.count);
 					infoList.Add(info);
-					return true;
 				}
+			}
+			if (infoList.Count > 0)
+			{
+				return true;
 			}
 		}
 
@@ -1986,7 +1992,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         {
             if (HasPlayerLogin())
             {
-                GetEventDataFromFile(GetSubStringOfPlayerID(playerID), out localEventData);
+                GetEventDataFromFile(OnlineDataDir + GetSubStringOfPlayerID(playerID), out localEventData);
             }
             return false;
         }
