@@ -24,6 +24,7 @@
  *   - MoveCamera(wait 0): at game start and turn start, to the first idle human unit (else the first human city).
  *   - GameSleep(0.3 s) and OnShowEndTurnMask(true/false), ShowEndTurnSandglass, ShowEndturn around each EndTurn.
  *   - SetRateCame(true) when the turn reaches 20.
+ *   - Tutorial game: the first SendTutorialEvent of a type shows that step and activates HUD widget <type>.
  *   - Found city: a Settler (any kind) ordered onto its own tile plays uaFOUNDCITY, becomes a city and is removed.
  *   - Heal command plays uaHEAL (moves used); ICBM move order: MoveTo target, WaitICBMFireEnds, moves used.
  *   - Advisor: a turn begins with no research chosen -> AdvisorMenu UCiv_Create + ShowAdvice, on the main thread
@@ -1054,6 +1055,7 @@ EX void CsToCpp_UCivGameUI_SendTutorialEvent(void *p, int type)
     if (!G.running || !G.tutorial || type < 0 || type >= 64 || G.tutSeen[type]) return;
     G.tutSeen[type] = 1;
     if (dUI.ShowTutorial && oUI.id) dUI.ShowTutorial(oUI.id, type);
+    if (dUI.ActiveTutorialWidget && oUI.id) dUI.ActiveTutorialWidget(oUI.id, type);
 }
 EX void CsToCpp_UCivGameUI_IsInTutorial(void *p, int *r) { (void)p; if (r) *r = G.running && G.tutorial; }
 EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
