@@ -7,7 +7,7 @@ public class E_GameViewTests : System.IDisposable
 {
     const string GV = "UI Root/Anchor/GameView/";
     const KeyCode A = KeyCode.JoystickButton0, B = KeyCode.JoystickButton1, X = KeyCode.JoystickButton2, Y = KeyCode.JoystickButton3,
-        LB = KeyCode.JoystickButton4, RB = KeyCode.JoystickButton5, Select = KeyCode.JoystickButton6, Start = KeyCode.JoystickButton7,
+        LB = KeyCode.JoystickButton4, RB = KeyCode.JoystickButton5,
         DUp = KeyCode.JoystickButton8, DDown = KeyCode.JoystickButton9, DLeft = KeyCode.JoystickButton10, DRight = KeyCode.JoystickButton11;
 
     static UCivUIGameView View
@@ -192,12 +192,12 @@ public class E_GameViewTests : System.IDisposable
         Assert.True(Active(GV + "Objective/High"));
         Game.Frames(200);
         Assert.False(Active(GV + "Objective/High"));
-        UCivGame.instance.ReuqestEndTurn();
+        DragEndTurn();
         Assert.True(Game.Until(() => Text(GV + "Objective/Hint/Turn") == "4"));
     }
 
     [Fact]
-    public void E6_CityControlPicksTheNearestOwnPopulatedCity()
+    public void E6_CityControlOpensTheOwnCityNearestTheScreenCentre()
     {
         Play("city=1,20,12,2,1\n", "city=1,20,12,2,1\ncity=0,30,12,2,0\n");
         CameraController cam = UCivGame.instance.camCtrl;
@@ -214,6 +214,9 @@ public class E_GameViewTests : System.IDisposable
     {
         Play("research=3,4\n", "");
         Assert.True(Game.Until(() => Active("UI Root/Anchor/AdvisorView") && Status(View.techPanel) == UISlideToggleWidget.PanelStatus.Open));
+        Assert.Equal("No Tech Available", View.techLabel.text);
+        Key(B, 65);
+        Assert.False(Active("UI Root/Anchor/Top/Confirm"));
         UICamera.Click(Game.Find(GV + "Tech/Grid/TechItem4"));
         Assert.False(Active("UI Root/Anchor/AdvisorView"));
         Assert.Equal("Horseback Riding (6)", View.techLabel.text);
@@ -236,12 +239,12 @@ public class E_GameViewTests : System.IDisposable
     [Fact]
     public void E8_HudFollowsTheCoreThroughAnEndTurn()
     {
-        Play("unit=0,0,10,12,0,0\nunit=0,9,11,13,0,1", "unit=0,0,10,12,1,0\nunit=0,9,11,13,1,1");
+        Play("unit=0,0,10,12,0,0\nunit=0,9,11,13,0,1", "unit=0,0,10,12,1,0\nunit=0,9,11,13,1,1", "research=3,4", "research=3,16");
         Assert.Equal("[ffffff]4000 BC", Text(GV + "Era"));
         Assert.Equal("+3/10", Text(GV + "Gold"));
         Assert.Equal("+4", Text(GV + "Science"));
-        Assert.Equal("Pottery (4)", View.techLabel.text);
-        Assert.Equal(4f / 18, View.techProgress.value, 3);
+        Assert.Equal("Pottery (1)", View.techLabel.text);
+        Assert.Equal(16f / 18, View.techProgress.value, 3);
         Animation bounce = View.activeUnitButton.GetComponent<Animation>();
         Assert.True(bounce.isPlaying);
         DragEndTurn();
@@ -252,7 +255,7 @@ public class E_GameViewTests : System.IDisposable
         Assert.True(Game.Until(() => !View.endturnSandglass.activeSelf));
         Assert.Equal("[ffffff]3950 BC", Text(GV + "Era"));
         Assert.Equal("+3/13", Text(GV + "Gold"));
-        Assert.Equal("Pottery (3)", View.techLabel.text);
+        Assert.Equal("Pottery (completed)", View.techLabel.text);
         Assert.Equal("ActiveUnit", View.activeUnitButton.GetComponent<UISprite>().spriteName);
         View.CombatMode(true);
         Assert.False(View.gameObject.activeSelf);
