@@ -33,6 +33,10 @@ public class UCivUIAdvisorView : UCivUIBaseView
             {
                 return;
             }
+            if ((int)id >= UCiv_AdvisorButton.ADVISOR_OFF_SET)
+            {
+                UCivAdvisorMenu.mLastAdvisor = id;
+            }
             mModel = Tk.LoadGameObject("Advisors/" + id);
             if (!mModel)
             {
@@ -40,10 +44,6 @@ public class UCivUIAdvisorView : UCivUIBaseView
                 return;
             }
             mModel.name = "AdvisorModel";
-        }
-        if ((int)id >= UCiv_AdvisorButton.ADVISOR_OFF_SET)
-        {
-            UCivAdvisorMenu.mLastAdvisor = id;
         }
         UCivUIAdvisorView view = inView ? UCivGameUI.instance.viewGroup.AdvisorView.GetView() : null;
         mModel.transform.parent = view && view.modelRoot ? view.modelRoot : null;
