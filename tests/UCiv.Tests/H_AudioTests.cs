@@ -19,7 +19,7 @@ public class H_AudioTests
     static TkAudioSource_PlaybackInstance Last(string bus)
     {
         List<TkAudioSource_PlaybackInstance> l = Bus(bus).playbackInstances;
-        return l[l.Count - 1];
+        return l.Count > 0 ? l[l.Count - 1] : null;
     }
 
     static string Clip(TkAudioSource_PlaybackInstance p)
@@ -201,11 +201,13 @@ public class H_AudioTests
         Assert.Equal("ICBM_Explodes", Clip(Last("VFX")));
         Seconds(0.6f);
         Assert.False(loop);
+        UCivUnit.isFiringICBM = false; // the launch's 10 s tail is F12's; leave no launch to later tests
     }
 
     [Fact]
     public void A9_CoreMusicFollowsTheEraAdvisorVoiceTheLeaderAndStopSoundSparesAmbient()
     {
+        UCivGame.inGame = false; // cold start: a game left by an earlier test would make the load view ask to confirm
         Game.Menu();
         Assert.Equal("TitleMusic", Clip(Last("BGM")));
         Seconds(1f);
@@ -244,10 +246,12 @@ public class H_AudioTests
         TkAudioSource_PlaybackInstance title = Last("BGM");
         UCivGame old = UCivGame.instance;
         old.OnEndGame();
-        Assert.True(Game.Until(() => UCivGame.instance != old && Last("BGM") != title && Last("BGM").audioSource.isPlaying));
+        TkAudioSource_PlaybackInstance again = null;
+        Assert.True(Game.Until(() => UCivGame.instance != old && (again = Last("BGM")) && again != title));
         Game.Frames(1);
-        Assert.Equal("TitleMusic", Clip(Last("BGM")));
-        Assert.Equal(0f, Last("BGM").audioSource.volume);
+        Assert.Equal("TitleMusic", Clip(again));
+        Assert.True(again.audioSource.isPlaying);
+        Assert.Equal(0f, again.audioSource.volume);
         Assert.False(UCivGame.persistentData.enableSound);
         Assert.True(Bus("SFX").mute);
     }
