@@ -11,6 +11,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 
 	public float hitTargetDestroyDelay;
 	public TkAnimEventAction hitTargetAction;
+	TkAnimEventAction hitTargetActionInstance;
 
 	public bool alignOrientation = true;
 
@@ -102,11 +103,12 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 			p = gameObject.AddComponent<TkAnimEventHelper>();
 		}
 
-		if (hitTargetAction != null)
+		if (hitTargetAction != null && !hitTargetActionInstance)
 		{
 			TkAnimEventAction c = TkAnimEventAction.CreateFromPrefab(hitTargetAction, p, animEvent);
 			if (c)
 			{
+				hitTargetActionInstance = c;
 				Vector3 v = projectile.transform.position;
 				// The hit effect is placed offset below the rocket, undoing the height lift added
 				// in posAtTime.

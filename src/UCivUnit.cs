@@ -535,8 +535,9 @@ public class UCivUnit : UCivCppMonoBehaviour
 			return false;
 
 		Tk.Log( this + " UpdateUpgradeModel: " + upgradeModelPrefab.name );
+		Quaternion oldRotation = model.transform.localRotation;
 		InitModelAndAnimControl( upgradeModelPrefab.transform );
-		upgradeModelPrefab.transform.localRotation = model.transform.localRotation;
+		upgradeModelPrefab.transform.localRotation = oldRotation;
 
 		return true;
 	}
@@ -1080,6 +1081,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 		}
 	}
 
+	IEnumerator mCoOnSelected, mCoScaleTo;
 	IEnumerator CoOnSelected( bool b, UCivGameUI.EUnitSelectScheme scheme )
 	{
 		if( b )
@@ -1105,13 +1107,13 @@ public class UCivUnit : UCivCppMonoBehaviour
 			// reselecting the same unit.
 			if( b != isSelected )
 			{
-				yield return StartCoroutine( CoScaleTo( kPeakScale ) );
-				yield return StartCoroutine( CoScaleTo( kSelectedScale ) );
+				yield return StartCoroutine( mCoScaleTo = CoScaleTo( kPeakScale ) );
+				yield return StartCoroutine( mCoScaleTo = CoScaleTo( kSelectedScale ) );
 			}
 		}
 		else
 		{
-			yield return StartCoroutine( CoScaleTo( 1f ) );
+			yield return StartCoroutine( mCoScaleTo = CoScaleTo( 1f ) );
 		}
 	}
 
@@ -1151,9 +1153,11 @@ public class UCivUnit : UCivCppMonoBehaviour
 		}
 		// Running selection and scale coroutines are stopped first so a quick reselect does not
 		// leave two of them fighting over the scale.
-		StopCoroutine( "CoOnSelected" );
-		StopCoroutine( "CoScaleTo" );
-		StartCoroutine( CoOnSelected( b, scheme ) );
+		if( mCoOnSelected != null )
+			StopCoroutine( mCoOnSelected );
+		if( mCoScaleTo != null )
+			StopCoroutine( mCoScaleTo );
+		StartCoroutine( mCoOnSelected = CoOnSelected( b, scheme ) );
 
 		isSelected = b;
 		UnitMoveHandler.ShowUnitIndicator( this, b );
@@ -1623,7 +1627,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			else
 			{
 				UCivGame.instance.camCtrl.MoveToFocus( camFocus, true, 1f, -1f, true, false );
-				PlayAnimAndWait( anim, 0f, null );
+				StartCoroutine( PlayAnimAndWait( anim, 0f, null ) );
 			}
 		}
 		// The game thread resumes whether or not an animation was found.
@@ -1674,8 +1678,9 @@ public class UCivUnit : UCivCppMonoBehaviour
 		if( city ){
 			city.gameObject.SetActive( false );
 		}
+		Quaternion oldRotation = model ? model.transform.localRotation : Quaternion.identity;
 		InitModelAndAnimControl( newModel.transform );
-		newModel.transform.localRotation = model.transform.localRotation;
+		newModel.transform.localRotation = oldRotation;
 		UCivUIGameView gameView = UCivGameUI.instance.viewGroup.GameView.GetView();
 		gameView.gameObject.SetActive( false );
 		UCivTileInteraction ti = UCivTileInteraction.GetTile( new UCivTilePos( x, y ) );
