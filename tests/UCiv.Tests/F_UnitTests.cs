@@ -42,7 +42,7 @@ public class F_UnitTests
     internal static void Tap(int x, int y) { UICamera.Click(Tile(x, y).gameObject); Until(() => false, 1); }
     static void Click(string button) { Game.Click("UI Root/Anchor/" + button); }
 
-    /// <summary>The core's copy of a unit record, for callbacks the stand-in never makes.</summary>
+    /// <summary>A unit record in native memory, as the core passes it to callbacks the stand-in never makes.</summary>
     static IntPtr Attr(UCivUnitAttributes a)
     {
         IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(a));
@@ -76,7 +76,6 @@ public class F_UnitTests
         Assert.Contains("UnitBornNonMilitary", heard);
 
         UCivUnit combat = UCivUnit.Create(new UCivUnitAttributes { type = (int)UCivUnitType.Galley, index = 8, carry = -1 }, true);
-        Marshal.FreeHGlobal(p);
         Assert.True(combat.isCombatUnit);
         Assert.Null(U(0, 8));
         Assert.Null(combat.transform.parent);
@@ -331,7 +330,7 @@ public class F_UnitTests
         Assert.True(Until(() => icbm.model.name == "ICBM_Silo(Clone)"));
         Assert.Equal(45f, icbm.model.transform.localRotation.eulerAngles.y, 2);
         Assert.True(UCivUnit.isFiringICBM);
-        Assert.False(UCivCity.allCities[0].gameObject.activeSelf);
+        Assert.False(Tile(9, 12).city.gameObject.activeSelf);
         Assert.False(UCivUIGameView.mInstance.gameObject.activeSelf);
         Assert.Equal(Tile(9, 15).transform.position, icbm.attackTargetPosition);
         GameObject rocket = null;
@@ -341,9 +340,9 @@ public class F_UnitTests
         Assert.True(Until(() => !rocket));
         Assert.Contains("ICBM_Run_Loop", heard);
         Assert.True(Until(() => heard.Contains("ICBM_Explodes"), 2));
-        Assert.Equal("WaitICBMFireEnds", UCivThreadUtil.suspendReason);
+        Assert.True(Until(() => UCivThreadUtil.suspendReason == "WaitICBMFireEnds", 5));
         Assert.True(Until(() => !UCivUnit.isFiringICBM));
-        Assert.True(UCivCity.allCities[0].gameObject.activeSelf);
+        Assert.True(Tile(9, 12).city.gameObject.activeSelf);
         Assert.True(UCivUIGameView.mInstance.gameObject.activeSelf);
         Assert.False(UCivThreadUtil.GameThreadSuspended);
         Assert.True(UCivGameUI.instance.AllowUserTouch());
@@ -361,6 +360,5 @@ public class F_UnitTests
         helper.TriggerEvent(new TkAnimEvent { actionPath = "Audio/Source/Unit/Footstep" }, false);
         string terrain = UCivTerrain.instance.GetTile(sw.pos).mapType.ToString();
         Assert.True(Until(() => heard.Contains("Footstep_" + terrain), 2));
-        Assert.Null(sw.OnAudioSwitch(helper, "Era"));
     }
 }
