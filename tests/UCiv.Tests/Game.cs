@@ -23,8 +23,12 @@ static class Game
         // A game still running from the last test ends the way the program ends one (level and statics cleared).
         if (UCivGame.inGame && UCivGame.instance)
         {
-            UCivGame.instance.OnEndGame();
+            UCivGame old = UCivGame.instance;
+            old.OnEndGame();
+            Until(() => UCivGame.instance != old);
+            EngineHost.Frame();
         }
+        UCivTileInteraction.allowInteraction = true;
         if (Directory.Exists(dataPath))
         {
             Directory.Delete(dataPath, true);
