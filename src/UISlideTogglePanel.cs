@@ -14,6 +14,7 @@ public class UISlideTogglePanel : MonoBehaviour
 
     void Start()
     {
+        mIsOpen = isOpenAtBeginning;
         if (isOpenAtBeginning)
         {
             status = PanelStatus.Open;
