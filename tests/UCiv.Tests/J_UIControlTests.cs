@@ -10,9 +10,17 @@ public class J_UIControlTests
     {
         GameObject go = new GameObject(name);
         go.layer = LayerMask.NameToLayer("UI");
-        go.transform.parent = (parent != null ? parent : GameObject.Find("UI Root")).transform;
+        go.transform.SetParent((parent != null ? parent : GameObject.Find("UI Root")).transform, false);
         go.transform.localPosition = new Vector3(x, y, 0);
         return go;
+    }
+
+    /// <summary>A holder scaled as NGUI's UIRoot scales a 768-high screen, so one screen pixel is one unit below it.</summary>
+    static GameObject Root()
+    {
+        GameObject root = Obj("Root");
+        root.transform.localScale = Vector3.one * (2f / 768f);
+        return root;
     }
 
     /// <summary>Game.Play with extra lines in slot 3, then a frame so the just-opened game view's controls have started.</summary>
@@ -204,6 +212,8 @@ public class J_UIControlTests
     [Fact]
     public void J4_TapsSelectAndMoveALongPressShowsTheTerrainAndADragDoesNothing()
     {
+        // Cold start: a load view left open by an earlier test (the engine reset closes no view) keeps map input off.
+        UCivTileInteraction.allowInteraction = true;
         Play();
         UCivGameUI ui = UCivGameUI.instance;
         UCivUnit settler = UCivUnit.allUnits[0, 0];
@@ -235,5 +245,123 @@ public class J_UIControlTests
         Assert.True(ui.terrainInfoPanel.activeSelf);
         Game.Frames(20);
         Assert.False(ui.terrainInfoPanel.activeSelf);
+    }
+
+    [Fact]
+    public void J1_TechRowsGetLabelAndIconByChildPathARebuildReplacesThemAndMissingPartsAreLogged()
+    {
+        Play();
+        GameObject grid = Game.Find("UI Root/Anchor/GameView/Tech/Grid");
+        Game.Click("UI Root/Anchor/GameView/Tech/Btn");
+        int n = grid.transform.childCount;
+        Assert.True(n > 0);
+        Transform row = grid.transform.GetChild(0);
+        int tech = int.Parse(row.name.Substring("TechItem".Length));
+        Assert.StartsWith(UCivGameUI.instance.control.TechListInfo[tech].ListName + " (", row.Find("Root/Label").GetComponent<UILabel>().text);
+        Assert.Equal("Tech_" + tech, row.Find("Root/TechPic").GetComponent<UISprite>().spriteName);
+        Game.Click("UI Root/Anchor/GameView/Tech/Btn");
+        Assert.Equal(n, grid.transform.childCount);
+        Assert.True(row == null);
+        UI.SetChildLabelText(grid, "Root/Label", "x");
+        UI.SetLabelText(grid, "x");
+        Assert.Contains("Cannot find child label ctrl Root/Label in GameObject Grid", Game.Log);
+        Assert.Contains("Cannot find UILabel in GameObject Grid", Game.Log);
+    }
+
+    [Fact]
+    public void J2_LoadingControlShowsOnlyItsModesAdaptorsAndPlacesThemForTheMode()
+    {
+        Game.Boot();
+        foreach (UI.Mode mode in new[] { UI.Mode.iPad, UI.Mode.iPhone })
+        {
+            UCivGameUI.screenMode = mode;
+            GameObject holder = new GameObject("LoadingControl");
+            holder.AddComponent<UCivUILoadingControl>();
+            UIAdaptor pad = Obj("Pad", holder).AddComponent<UIAdaptor>();
+            pad.visibility = UIAdaptor.VisiblityEnum.PadOnly;
+            UIAdaptor phone = Obj("Phone", holder).AddComponent<UIAdaptor>();
+            phone.visibility = UIAdaptor.VisiblityEnum.PhoneOnly;
+            phone.gameObject.SetActive(false);
+            UIAdaptor both = Obj("Both", holder, 5, 5).AddComponent<UIAdaptor>();
+            both.usingMultiSetting = true;
+            both.padPosition = new Vector3(1, 2, 0);
+            both.padScale = Vector3.one;
+            both.phonePosition = new Vector3(3, 4, 0);
+            both.phoneScale = new Vector3(0.8f, 0.8f, 1);
+            Game.Frames(1);
+            bool isPad = mode == UI.Mode.iPad;
+            Assert.Equal(isPad, pad.gameObject.activeSelf);
+            Assert.Equal(!isPad, phone.gameObject.activeSelf);
+            Assert.Equal(isPad ? both.padPosition : both.phonePosition, both.transform.localPosition);
+            Assert.Equal(isPad ? both.padScale : both.phoneScale, both.transform.localScale);
+        }
+    }
+
+    [Fact]
+    public void J3_ScreenModeFollowsTheUICameraAspectAndScalesItsObject()
+    {
+        Game.Boot();
+        GameObject content = Obj("Content");
+        UIScreenMode screen = content.AddComponent<UIScreenMode>();
+        screen.mode = UI.Mode.iPhone;
+        Game.Frames(1);
+        Assert.Equal(UI.Mode.iPad, screen.mode);
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0), content.transform.localScale);
+        Assert.False(screen.enabled);
+        NGUITools.FindCameraForLayer(content.layer).aspect = 16f / 9f;
+        UICamera.onScreenResize();
+        Assert.Equal(UI.Mode.iPhone, screen.mode);
+        Assert.Equal(new Vector3(0.7f, 0.7f, 0), content.transform.localScale);
+    }
+
+    [Fact]
+    public void J7_SelectorsSnapTheIndicatorToTheNearestOptionAndReportIt()
+    {
+        Game.Boot();
+        GameObject selector = Obj("Selector", Root());
+        selector.AddComponent<BoxCollider>();
+        UISlideButton button = selector.AddComponent<UISlideButton>();
+        button.target = Obj("Strip", selector).transform;
+        button.indicator = Obj("Indicator", selector);
+        button.options = new[] { Obj("A", selector), Obj("B", selector, 100), Obj("C", selector, 200) };
+        button.maxOffset = 200;
+        int chosen = -1;
+        button.OnValueChange = v => chosen = v;
+        Game.Frames(1);
+        UICamera.Press(selector, true);
+        UICamera.Drag(selector, new Vector2(130, 0));
+        Assert.Equal(130f, button.target.localPosition.x, 2);
+        UICamera.Drag(selector, new Vector2(100, 0));
+        Assert.Equal(200f, button.target.localPosition.x, 2);
+        UICamera.Drag(selector, new Vector2(-120, 0));
+        UICamera.Press(selector, false);
+        Game.Frames(10);
+        Assert.Equal(1, chosen);
+        Assert.Equal(new Vector3(100, 0, 0), button.indicator.transform.localPosition);
+        button.SetValue(2);
+        Assert.Equal(new Vector3(200, 0, 0), button.indicator.transform.localPosition);
+        Assert.Equal(1, chosen);
+
+        GameObject view = Obj("GeneratorView", Root());
+        UCivUIGeneratorView generator = view.AddComponent<UCivUIGeneratorView>();
+        GameObject size = Obj("MapSize", view);
+        UISlideOption option = size.AddComponent<UISlideOption>();
+        option.optionRoot = Obj("Options", size);
+        for (int i = 0; i < 3; ++i)
+            Obj("O" + i, option.optionRoot, 105 * i).AddComponent<BoxCollider>().size = new Vector3(105, 50, 0);
+        option.indicator = Obj("Indicator", size);
+        option.target = option.indicator.transform;
+        Game.Frames(1);
+        UICamera.Click(option.optionRoot.transform.GetChild(2).gameObject);
+        Game.Frames(10);
+        Assert.Equal(2, generator.variatorStates["MapSize"]);
+        Assert.Equal(new Vector3(210, 0, 0), option.indicator.transform.localPosition);
+        UICamera.Press(option.indicator, true);
+        UICamera.Drag(option.indicator, new Vector2(-90, 0));
+        Assert.Equal(120f, option.indicator.transform.localPosition.x, 2);
+        UICamera.Press(option.indicator, false);
+        Game.Frames(10);
+        Assert.Equal(1, generator.variatorStates["MapSize"]);
+        Assert.Equal(new Vector3(105, 0, 0), option.indicator.transform.localPosition);
     }
 }
