@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,24 @@ public class J_UIControlTests
         GameObject root = Obj("Root");
         root.transform.localScale = Vector3.one * (2f / 768f);
         return root;
+    }
+
+    /// <summary>A list item T with a collider; its object and widget fields get children of their names, as its prefab would hold them.</summary>
+    static T Item<T>(GameObject parent) where T : Component
+    {
+        GameObject go = Obj(typeof(T).Name, parent);
+        go.AddComponent<BoxCollider>();
+        T item = go.AddComponent<T>();
+        foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
+                continue;
+            if (f.FieldType == typeof(GameObject))
+                f.SetValue(item, Obj(f.Name, go));
+            else if (f.FieldType.IsSubclassOf(typeof(Component)))
+                f.SetValue(item, Obj(f.Name, go).AddComponent(f.FieldType));
+        }
+        return item;
     }
 
     /// <summary>Game.Play with extra lines in slot 3, then a frame so the just-opened game view's controls have started.</summary>
@@ -363,5 +382,307 @@ public class J_UIControlTests
         Game.Frames(10);
         Assert.Equal(1, generator.variatorStates["MapSize"]);
         Assert.Equal(new Vector3(105, 0, 0), option.indicator.transform.localPosition);
+    }
+
+    [Fact]
+    public void J11_CenterListSpringsTheChildNearestTheCentreThereAfterAFlick()
+    {
+        Game.Boot();
+        GameObject view = Obj("ScrollView", Root());
+        UIScrollView scroll = view.AddComponent<UIScrollView>();
+        scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
+        scroll.panel.clipRange = new Vector4(0, 0, 300, 100);
+        GameObject list = Obj("List", view);
+        list.SetActive(false);
+        for (int i = 0; i < 5; ++i)
+            Obj("Item" + i, list, 100 * i).AddComponent<UICheckbox>().radioButtonRoot = list.transform;
+        UICenterScaleList center = list.AddComponent<UICenterScaleList>();
+        center.isDragOnCenter = true;
+        center.isCheckbox = true;
+        int finished = 0;
+        center.onFinished = () => ++finished;
+        list.SetActive(true);
+        Assert.Equal("Item0", center.centeredObject.name);
+        scroll.currentMomentum = new Vector3(-0.08f, 0, 0);
+        Assert.True(Game.Until(() => finished == 2));
+        Vector3[] corners = scroll.panel.worldCorners;
+        Assert.Equal("Item2", center.centeredObject.name);
+        Assert.Equal(((corners[0] + corners[2]) * 0.5f).x, center.centeredObject.transform.position.x, 4);
+        Assert.Equal(-200f, view.transform.localPosition.x, 2);
+        Assert.True(center.centeredObject.GetComponent<UICheckbox>().forceIsChecked);
+        Assert.False(list.transform.GetChild(0).GetComponent<UICheckbox>().forceIsChecked);
+        center.CenterToItem(list.transform.GetChild(4).gameObject, false);
+        Assert.Equal(-400f, view.transform.localPosition.x, 2);
+        Assert.Equal(((corners[0] + corners[2]) * 0.5f).x, ((scroll.panel.worldCorners[0] + scroll.panel.worldCorners[2]) * 0.5f).x, 4);
+        Game.Frames(1);
+        Assert.Equal(3, finished);
+    }
+
+    [Fact]
+    public void J12_DraggingRotatableContentsTurnsThePanelThenItCoastsAndReportsTheEnd()
+    {
+        Game.Boot();
+        GameObject dialObject = Obj("Dial", Root());
+        UIRotatablePanel dial = dialObject.AddComponent<UIRotatablePanel>();
+        dial.translateParams = new Vector2(384, 0);
+        float angle = 0;
+        int finished = 0;
+        dial.OnRotate = a => angle += a;
+        dial.ConstraintOffset = a => 0;
+        dial.onDragFinished = () => ++finished;
+        GameObject knob = Obj("Knob", dialObject);
+        knob.AddComponent<BoxCollider>();
+        knob.AddComponent<UIRotatableContents>();
+        Game.Frames(1);
+        UICamera.Press(knob, true);
+        UICamera.Drag(knob, new Vector2(20, 0));
+        Assert.Equal(0f, angle);
+        UICamera.Drag(knob, new Vector2(30, 0));
+        Assert.Equal(30f, angle, 3);
+        UICamera.Press(knob, false);
+        Assert.Equal(1, finished);
+        Assert.True(Game.Until(() => finished == 2));
+        float coasted = angle;
+        Assert.True(coasted > 31f);
+        Game.Frames(10);
+        Assert.Equal(coasted, angle);
+    }
+
+    [Fact]
+    public void J13_ListPartsReuseCellsFoldItemsSizeTheBarPlaceCornersAndStackTabs()
+    {
+        Game.Boot();
+        GameObject community = Obj("Community", Root());
+        community.AddComponent<UCivUICommunityView>();
+        GameObject list = Obj("List", community);
+        UIScrollView scroll = list.AddComponent<UIScrollView>();
+        scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
+        scroll.panel.clipRange = new Vector4(0, 0, 400, 300);
+        UIReusableTable table = list.AddComponent<UIReusableTable>();
+        table.cellsArray = new[] { Obj("C0", list), Obj("C1", list), Obj("C2", list) };
+        table.cellsCount = 3;
+        table.marginY = -100;
+        table.indexMax = 5;
+        List<string> filled = new List<string>();
+        table.SetCellInfo = (cell, row) => filled.Add(cell + ":" + row);
+        table.InitPosition();
+        SpringPanel.Begin(list, new Vector3(0, 250, 0), 20);
+        Game.Frames(60);
+        Assert.Equal(new[] { "0:3", "1:4" }, filled);
+        Assert.Equal(-300f, table.cellsArray[0].transform.localPosition.y);
+        Assert.Equal(-200f, table.cellsArray[2].transform.localPosition.y);
+
+        UIResizableItem item = Obj("Challenge", list, 0, -600).AddComponent<UIResizableItem>();
+        item.foldedContent = Obj("Small", item.gameObject);
+        item.expandedContent = Obj("Large", item.gameObject);
+        item.expandedFoldScale = new Vector3(1, 0.2f, 1);
+        item.durationTime = 0.2f;
+        item.Resize(false);
+        Assert.False(scroll.enabled);
+        Assert.False(item.foldedContent.activeSelf);
+        Assert.Equal(0.2f, item.expandedContent.transform.localScale.y);
+        Assert.True(Game.Until(() => !list.GetComponent<SpringPanel>().enabled));
+        Assert.Equal(Vector3.one, item.expandedContent.transform.localScale);
+        Assert.Equal(scroll.panel.worldCorners[1].y, item.transform.position.y, 4);
+        item.Resize(true);
+        Assert.True(scroll.enabled && item.foldedContent.activeSelf && !item.expandedContent.activeSelf);
+
+        UISimpleScrollBar bar = Obj("Bar", community).AddComponent<UISimpleScrollBar>();
+        bar.slider = Obj("Thumb", bar.gameObject).AddComponent<UISprite>();
+        bar.scrollDir = UISimpleScrollBar.Direction.Vertical;
+        bar.minLength = 30;
+        bar.maxLength = 200;
+        bar.maxLocation = -300;
+        bar.SetValue(4, 1);
+        Assert.Equal(50, bar.slider.height);
+        Assert.Equal(-75f, bar.slider.transform.localPosition.y);
+        bar.SetValue(10, 12);
+        Assert.Equal(30, bar.slider.height);
+        Assert.Equal(-300f, bar.slider.transform.localPosition.y);
+
+        UISimpleFrame frame = Obj("Frame", community).AddComponent<UISimpleFrame>();
+        frame.frameCorners = new GameObject[4];
+        frame.highlightCorners = new GameObject[4];
+        for (int i = 0; i < 4; ++i)
+        {
+            frame.frameCorners[i] = Obj("F" + i, frame.gameObject);
+            frame.highlightCorners[i] = Obj("H" + i, frame.gameObject);
+        }
+        frame.offsetToCenter = new Vector2(50, 20);
+        frame.UpdateCornersPosition();
+        Assert.Equal(new Vector3(-50, 20, 0), frame.frameCorners[1].transform.localPosition);
+        Assert.Equal(new Vector3(1, -1, 0), frame.highlightCorners[2].transform.localScale);
+        frame.SetHighlightActive(false);
+        Assert.False(frame.highlightCorners[3].activeSelf);
+
+        UIPanelTab[] tabs = new UIPanelTab[2];
+        for (int i = 0; i < 2; ++i)
+        {
+            GameObject tab = Obj("Tab" + i, community);
+            tab.SetActive(false);
+            tabs[i] = tab.AddComponent<UIPanelTab>();
+            tabs[i].tableContent = Obj("Content", tab);
+            tabs[i].tabSprite = tab.AddComponent<UISprite>();
+            tabs[i].tabTitle = Obj("Title", tab).AddComponent<UILabel>();
+            tabs[i].tabTitle.depth = 5;
+            tab.SetActive(true);
+        }
+        for (int top = 0; top < 2; ++top)
+        {
+            tabs[top].SetInfo(true, 3, true);
+            tabs[1 - top].SetInfo(false, 2, true);
+        }
+        Assert.True(tabs[1].tableContent.activeSelf && !tabs[0].tableContent.activeSelf);
+        Assert.Equal(5, tabs[1].tabTitle.depth);
+        Assert.Equal(4, tabs[0].tabTitle.depth);
+        Assert.Equal(0.5f, tabs[0].tabTitle.alpha);
+        Assert.Equal(UCivUIColor.TabUnder, tabs[0].tabSprite.color);
+        Assert.Equal(Color.white, tabs[1].tabSprite.color);
+        Assert.Equal(2, tabs[0].tabSprite.depth);
+    }
+
+    [Fact]
+    public void J14_CityReportDiplomacyAndScenarioRowsFillFromTheCoreAndHighlightWhilePressed()
+    {
+        Game.Boot();
+        GameObject root = Root();
+        UICityReportItem city = Item<UICityReportItem>(root);
+        city.frameCorner.highlightCorners = new[] { Obj("Corner", city.frameCorner.gameObject) };
+        UIScenarioItem scenario = Item<UIScenarioItem>(root);
+        scenario.frameCorner.highlightCorners = new[] { Obj("Corner", scenario.frameCorner.gameObject) };
+        UIDiplomacyItem civ = Item<UIDiplomacyItem>(root);
+        Game.Frames(1);
+        city.SetInfo("Rome", "Granary", 5, 1, 2, 3, "Food", 3);
+        Assert.Equal("Rome|Granary|5|1|2|3|Food", string.Join("|", city.cityNameLabel.text, city.currentBuildLabel.text, city.citySizeNumLabel.text,
+            city.famousPeopleNumLabel.text, city.wondersNumLabel.text, city.buildingsNumLabel.text, city.focusStringLabel.text));
+        Assert.Equal("Build_3", city.mBuildIcon.spriteName);
+        civ.SetInfo(2, "Monarchy", "Content", "10%", "20%", "30%", "40%");
+        Assert.Equal("Charlie Leader", civ.leaderName.text);
+        Assert.Equal("Leader_2", civ.leaderPortrait.spriteName);
+        Assert.Equal("Charlie", civ.civName.text);
+        Assert.Equal("40%", civ.technologyLabel.text);
+        Assert.False(civ.unknownLeader.gameObject.activeSelf);
+        foreach (Component row in new Component[] { city, scenario, civ })
+        {
+            UISprite board = (UISprite)row.GetType().GetField("backBoard").GetValue(row);
+            UICamera.Press(row.gameObject, true);
+            Assert.Equal(UCivUIColor.ButtonBoardHighlight, board.color);
+            UICamera.Press(row.gameObject, false);
+            Assert.Equal(UCivUIColor.ButtonBoardNormal, board.color);
+        }
+        city.startShining(true);
+        scenario.startShining(false);
+        Assert.True(city.frameCorner.highlightCorners[0].activeSelf);
+        Assert.False(scenario.frameCorner.highlightCorners[0].activeSelf);
+        civ.SetInfo(-1, "", "", "", "", "", "");
+        Assert.False(civ.gameObject.activeSelf);
+        Assert.Equal("", civ.leaderName.text);
+        Assert.True(civ.unknownLeader.gameObject.activeSelf);
+        Assert.Equal(Color.white, civ.backBoard.color);
+    }
+
+    [Fact]
+    public void J14_AchievementLeaderboardAndCivilopediaRowsShowTheirValues()
+    {
+        Game.Boot();
+        GameObject root = Root();
+        UIAchievementItem achievement = Item<UIAchievementItem>(root);
+        achievement.progressSlider.foregroundWidget = achievement.progressSlider.gameObject.AddComponent<UISprite>();
+        achievement.SetInfo("Builder", "Found 4 cities", "Builder", 3, 4);
+        Assert.Equal("3/4", achievement.numberLabel.text);
+        Assert.Equal(0.75f, achievement.progressSlider.value);
+        Assert.Equal(1f, achievement.progressSlider.alpha);
+        achievement.SetInfo("Builder", "Found 4 cities", "Builder", 0, 4);
+        Assert.Equal(0f, achievement.progressSlider.alpha);
+
+        UIChallengeLeaderboardItem rank = Item<UIChallengeLeaderboardItem>(root);
+        rank.nameLabel.width = 60;
+        rank.SetItemContent("1", "Alexander the Great", "900", "3", true, false);
+        Assert.Equal("Alex...", rank.nameLabel.text);
+        Assert.True(rank.colorMask.activeSelf);
+        Assert.False(rank.facebook.activeSelf);
+        rank.SetItemContent("2", "Ann", "800", "2", false, true);
+        Assert.Equal("Ann", rank.nameLabel.text);
+        Assert.False(rank.colorMask.activeSelf);
+        Assert.True(rank.facebook.activeSelf);
+
+        UICivilopediaItem entry = Item<UICivilopediaItem>(root);
+        entry.SetInfo("Pottery", null, "Tech_3");
+        Assert.Equal("Pottery", entry.nameLabel.text);
+        Assert.Equal("Tech_3", entry.iconSprite.spriteName);
+    }
+
+    [Fact]
+    public void J14_CityBannerTapsShowTheTipOrEnterCityCombatAndItsBarsFill()
+    {
+        // Cold start: only a game's end (DestroyLevel) empties the city list, and the engine reset ends no game.
+        UCivCity.allCities.Clear();
+        Play();
+        UCivGameUI ui = UCivGameUI.instance;
+        UICityInfo banner = Item<UICityInfo>(Obj("Icons"));
+        banner.cityCombatButton.AddComponent<BoxCollider>();
+        banner.cityCombatButton.AddComponent<UIImageButton>();
+        banner.cityPanelButton.AddComponent<BoxCollider>();
+        banner.foodProgress.AddComponent<UISprite>();
+        banner.index = 1;
+        Game.Frames(1);
+        UICamera.Click(banner.cityCombatButton);
+        Assert.Equal("This city cannot attack now", ui.topDisplayPanel.tipLabel.text);
+        Assert.Equal(UCivGameUI.PickTileMode.Normal, ui.pickMode);
+        banner.CanCombat(true);
+        UICamera.Click(banner.cityCombatButton);
+        Assert.Equal(UCivGameUI.PickTileMode.CityCombat, ui.pickMode);
+        Assert.Equal(1, UCivCity.GetCurrentCityIndex());
+        Game.Click("UI Root/Anchor/Top/CancelCombat");
+        Assert.Equal(UCivGameUI.PickTileMode.Normal, ui.pickMode);
+        UCivCity.SetCurrentCityIndexWithIndex(0);
+        UICamera.Click(banner.cityPanelButton);
+        Assert.Equal(1, UCivCity.GetCurrentCityIndex());
+        Assert.True(Game.Until(() => (UCivGame.instance.camCtrl.focus - UCivCity.allCities[1].transform.position).magnitude < 0.01f));
+        banner.UpdateProductionProgress(30, 60, 10);
+        banner.UpdateFoodProgress(5, 20, 5);
+        Assert.Equal(0.5f, banner.productionProgress.value);
+        Assert.Equal(0.25f, banner.foodProgress.GetComponent<UISprite>().fillAmount);
+    }
+
+    [Fact]
+    public void J15_LabelsLocalizeByKeyArcLabelsBendAndTheOrthoCameraMatchesPixels()
+    {
+        Game.Boot();
+        GameObject root = Root();
+        UILabel quit = Obj("Quit", root).AddComponent<UILabel>();
+        quit.text = "Quit";
+        quit.gameObject.AddComponent<UILocalize>();
+        UILabel other = Obj("Other", root).AddComponent<UILabel>();
+        other.gameObject.AddComponent<UILocalize>().key = "No such key";
+        Game.Frames(1);
+        Assert.Equal("Quit game", quit.text);
+        Assert.Equal("No such key", other.text);
+        Localization.instance.currentLanguage = "French";
+        Assert.Equal("Quit", quit.text);
+        Localization.instance.currentLanguage = "English";
+        Assert.Equal("Quit game", quit.text);
+
+        UILabel_ArcDeformer arc = quit.gameObject.AddComponent<UILabel_ArcDeformer>();
+        arc.bend = 45;
+        BetterList<Vector3> verts = new BetterList<Vector3>();
+        verts.Add(new Vector3(500, 0, 0));
+        verts.Add(new Vector3(500, 0, 0));
+        verts.Add(new Vector3(-500, 10, 0));
+        arc.ApplyEffect(1, verts, null, null);
+        float r = 1000f / Mathf.PI;
+        Assert.Equal(new Vector3(500, 0, 0), verts.buffer[0]);
+        Assert.True((verts.buffer[1] - new Vector3(r, -r, 0)).magnitude < 0.01f);
+        Assert.True((verts.buffer[2] - new Vector3(-r - 10, -r, 0)).magnitude < 0.01f);
+
+        GameObject eye = Obj("Camera", root);
+        Camera cam = eye.AddComponent<Camera>();
+        eye.AddComponent<UIOrthoCamera>();
+        Game.Frames(1);
+        Assert.True(cam.orthographic);
+        Assert.Equal(1f, cam.orthographicSize, 4);
+        cam.rect = new Rect(0, 0, 1, 0.5f);
+        Game.Frames(1);
+        Assert.Equal(0.5f, cam.orthographicSize, 4);
     }
 }
