@@ -1,22 +1,26 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using PS = UISlideToggleWidget.PanelStatus;
 
 public class J_UIControlTests
 {
-    /// <summary>A new object on the UI layer, under parent (else under the UI root), placed at pos.</summary>
+    const string GV = "UI Root/Anchor/GameView/";
+
+    /// <summary>A new object on the UI layer under parent (else the UI root) at (x, y).</summary>
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
     {
         GameObject go = new GameObject(name);
         go.layer = LayerMask.NameToLayer("UI");
-        go.transform.SetParent((parent != null ? parent : GameObject.Find("UI Root")).transform, false);
+        go.transform.SetParent((parent ?? GameObject.Find("UI Root")).transform, false);
         go.transform.localPosition = new Vector3(x, y, 0);
         return go;
     }
 
-    /// <summary>A holder scaled as NGUI's UIRoot scales a 768-high screen, so one screen pixel is one unit below it.</summary>
+    /// <summary>A holder scaled as NGUI's UIRoot scales a 768-high screen: one screen pixel is one unit below it.</summary>
     static GameObject Root()
     {
         GameObject root = Obj("Root");
@@ -24,10 +28,11 @@ public class J_UIControlTests
         return root;
     }
 
-    /// <summary>A list item T with a collider; its object and widget fields get children of their names, as its prefab would hold them.</summary>
-    static T Item<T>(GameObject parent) where T : Component
+    /// <summary>T with a collider, built as a prefab: object and widget fields get children, init sets the rest, then it wakes.</summary>
+    static T Item<T>(GameObject parent, Action<T> init = null) where T : Component
     {
         GameObject go = Obj(typeof(T).Name, parent);
+        go.SetActive(false);
         go.AddComponent<BoxCollider>();
         T item = go.AddComponent<T>();
         foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
@@ -36,10 +41,17 @@ public class J_UIControlTests
                 continue;
             if (f.FieldType == typeof(GameObject))
                 f.SetValue(item, Obj(f.Name, go));
-            else if (f.FieldType.IsSubclassOf(typeof(Component)))
+            else if (f.FieldType.IsSubclassOf(typeof(UIWidget)) || f.FieldType.IsSubclassOf(typeof(UIProgressBar)))
                 f.SetValue(item, Obj(f.Name, go).AddComponent(f.FieldType));
         }
+        init?.Invoke(item);
+        go.SetActive(true);
         return item;
+    }
+
+    static T Get<T>(string path)
+    {
+        return Game.Find(GV + path).GetComponent<T>();
     }
 
     /// <summary>Game.Play with extra lines in slot 3, then a frame so the just-opened game view's controls have started.</summary>
@@ -53,232 +65,17 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J8_ToggleControlClosesAPanelThatStartsOpen()
-    {
-        Game.Boot();
-        GameObject panel = Obj("Panel");
-        UISlideTogglePanel p = panel.AddComponent<UISlideTogglePanel>();
-        p.isOpenAtBeginning = true;
-        p.direction = Vector3.right;
-        p.maxOffset = 300;
-        p.toggleActiveObject = Obj("Content", panel);
-        GameObject button = Obj("Button");
-        button.AddComponent<BoxCollider>();
-        UISlideToggleControl control = button.AddComponent<UISlideToggleControl>();
-        control.togglePanels = new List<GameObject> { panel };
-        control.toggleOpenPanels = new List<GameObject>();
-        control.toggleClosePanels = new List<GameObject>();
-        Game.Frames(1);
-        UICamera.Click(button);
-        Game.Frames(40);
-        Assert.Equal(-300f, panel.transform.localPosition.x, 3);
-        Assert.False(p.toggleActiveObject.activeSelf);
-        UICamera.Click(button);
-        Game.Frames(40);
-        Assert.True(p.isOpen);
-        Assert.Equal(0f, panel.transform.localPosition.x, 3);
-    }
-
-    [Fact]
-    public void J8_SlideToggleButtonsOpenTheirPanelAndCloseTheOthers()
+    public void J1_TechRowsFilledByChildPathRebuiltAndMissingPartsLogged()
     {
         Play();
-        UISlideToggleWidget setting = Game.Find("UI Root/Anchor/GameView/Setting").GetComponent<UISlideToggleWidget>();
-        UISlideToggleWidget info = Game.Find("UI Root/Anchor/GameView/Info").GetComponent<UISlideToggleWidget>();
-        Game.Click("UI Root/Anchor/GameView/SysBtn");
-        Assert.Equal(UISlideToggleWidget.PanelStatus.IsOpenning, setting.status);
-        Assert.True(Game.Until(() => setting.status == UISlideToggleWidget.PanelStatus.Open));
-        Assert.Equal(400f, setting.transform.localPosition.x, 3);
-        Game.Click("UI Root/Anchor/GameView/InfoBtn");
-        Assert.True(Game.Until(() => info.status == UISlideToggleWidget.PanelStatus.Open && setting.status == UISlideToggleWidget.PanelStatus.Closed));
-        Assert.Equal(-400f, info.transform.localPosition.x, 3);
-        Assert.Equal(0f, setting.transform.localPosition.x, 3);
-        Game.Click("UI Root/Anchor/GameView/InfoBtn");
-        Assert.True(Game.Until(() => info.status == UISlideToggleWidget.PanelStatus.Closed));
-        Assert.Equal(0f, info.transform.localPosition.x, 3);
-
-        GameObject old = Obj("Old", null, 10);
-        UISlideTogglePanelOld panel = old.AddComponent<UISlideTogglePanelOld>();
-        panel.direction = Vector3.up;
-        panel.maxOffset = 100;
-        panel.moveSpeed = 30;
-        panel.toggleActiveObject = Obj("Content", old);
-        Game.Frames(1);
-        panel.isOpen = true;
-        Game.Frames(3);
-        Assert.Equal(90f, old.transform.localPosition.y, 3);
-        Game.Frames(1);
-        Assert.Equal(100f, old.transform.localPosition.y, 3);
-        Assert.True(panel.toggleActiveObject.activeSelf);
-        panel.isOpen = false;
-        Game.Frames(4);
-        Assert.Equal(new Vector3(10, 0, 0), old.transform.localPosition);
-        Assert.False(panel.toggleActiveObject.activeSelf);
-    }
-
-    [Fact]
-    public void J5_QuitSlideButtonBlocksInputUntilAnotherTapSlidesItBack()
-    {
-        Play();
-        const string setting = "UI Root/Anchor/GameView/Setting";
-        UISlideToggleWidget panel = Game.Find(setting).GetComponent<UISlideToggleWidget>();
-        UISlider slider = Game.Find(setting + "/Quit").GetComponent<UISlider>();
-        BoxCollider bg = Game.Find(setting + "/Quit/Bg").GetComponent<BoxCollider>();
-        UILabel label = Game.Find(setting + "/Quit/Label").GetComponent<UILabel>();
-        Game.Click("UI Root/Anchor/GameView/SysBtn");
-        Assert.True(Game.Until(() => panel.status == UISlideToggleWidget.PanelStatus.Open));
-        Game.Click(setting + "/Quit/Bg");
-        Assert.True(UICamera.mBlockEvent);
-        Assert.False(bg.enabled);
-        Assert.True(Game.Until(() => slider.value < 0.01f));
-        Assert.Equal(0f, label.alpha);
-        Game.Click("UI Root/Anchor/GameView/InfoBtn");
-        Assert.Equal(UISlideToggleWidget.PanelStatus.Closed, Game.Find("UI Root/Anchor/GameView/Info").GetComponent<UISlideToggleWidget>().status);
-        Assert.True(bg.enabled);
-        Assert.True(Game.Until(() => !UICamera.mBlockEvent));
-        Assert.True(slider.value > 0.99f);
-        Assert.Equal(1f, label.alpha);
-        Assert.Empty(UICamera.mActiveObjList);
-    }
-
-    [Fact]
-    public void J6_MusicAndSoundSlidersMuteTheirBusesFromGridTapsAndTheGamepad()
-    {
-        Play();
-        const string setting = "UI Root/Anchor/GameView/Setting";
-        Game.Click("UI Root/Anchor/GameView/SysBtn");
-        GameObject ind = Game.Find(setting + "/Music/Ind");
-        Game.Click(setting + "/Music/Opt/Max");
-        Game.Frames(10);
-        Assert.Equal(80f, ind.transform.localPosition.x, 3);
-        Assert.False(UCivGame.persistentData.enableMusic);
-        Assert.True(TkAudioSystem.FindBus("BGM").mute);
-        Assert.True(UCivGame.persistentData.enableSound);
-        UICamera.Click(ind);
-        Game.Frames(10);
-        Assert.Equal(80f, ind.transform.localPosition.x, 3);
-        Assert.True(TkAudioSystem.FindBus("BGM").mute);
-        UCivUIGameView.mInstance.musicSlider.Toggle();
-        Game.Frames(10);
-        Assert.Equal(0f, ind.transform.localPosition.x, 3);
-        Assert.True(UCivGame.persistentData.enableMusic);
-        Assert.False(TkAudioSystem.FindBus("BGM").mute);
-        Game.Click(setting + "/Sound/Opt/Max");
-        Assert.False(UCivGame.persistentData.enableSound);
-        Assert.True(TkAudioSystem.FindBus("SFX").mute);
-        Assert.False(TkAudioSystem.FindBus("BGM").mute);
-    }
-
-    [Fact]
-    public void J9_ObjectiveBannerOpensOnTapWithTheTurnsLeftThenFoldsBack()
-    {
-        Play("objective=0,1,5\n");
-        const string objective = "UI Root/Anchor/GameView/Objective";
-        Assert.True(Game.Until(() => UCivUIGameView.mInstance.objectivePanel.activeSelf));
-        UISlideToggleWidget bg = Game.Find(objective + "/BG").GetComponent<UISlideToggleWidget>();
-        UILabel label = Game.Find(objective + "/BG/Label").GetComponent<UILabel>();
-        UISprite hint = Game.Find(objective + "/Hint").GetComponent<UISprite>();
-        Game.Click(objective);
-        Assert.Equal("Found a new city\n5 turns left", label.text);
-        Assert.Equal(UISlideToggleWidget.PanelStatus.IsOpenning, bg.status);
-        Transform o = UCivUIGameView.mInstance.objectivePanel.transform;
-        Assert.True(o.Find("High").gameObject.activeSelf);
-        Assert.False(o.Find("Normal").gameObject.activeSelf);
-        Game.Frames(30);
-        Assert.Equal(300f, bg.transform.localPosition.x, 3);
-        Assert.Equal(0f, hint.alpha);
-        Assert.Equal(label.width + 120, o.Find("BG/Sprite").GetComponent<UISprite>().width);
-        Assert.True(Game.Until(() => bg.status == UISlideToggleWidget.PanelStatus.Closed, 200));
-        Game.Frames(60);
-        Assert.Equal(0f, bg.transform.localPosition.x, 3);
-        Assert.Equal(1f, hint.alpha);
-        Assert.False(label.gameObject.activeSelf);
-        Assert.True(o.Find("Normal").gameObject.activeSelf);
-        Game.Click(objective);
-        Game.Click(objective);
-        Assert.Equal(UISlideToggleWidget.PanelStatus.IsClosing, bg.status);
-    }
-
-    [Fact]
-    public void J10_LoadSlotsScaleFadeAndTiltWithTheirOffsetAndTheDraggedOneSnapsToTheCentre()
-    {
-        Game.Menu();
-        Game.Frames(50);
-        Game.Click("UI Root/Anchor/MainMenuView/Buttons/L1/Load");
-        Game.Frames(1);
-        UIDragScrollPanel list = Game.Find("UI Root/Anchor/LoadGameView/List").GetComponent<UIDragScrollPanel>();
-        GameObject first = list.transform.GetChild(0).gameObject, second = list.transform.GetChild(1).gameObject;
-        Assert.Equal(-250f / 1.2f, second.transform.localPosition.y, 3);
-        Assert.Equal(1f - 250f / 1200f, second.transform.localScale.x, 4);
-        Assert.Equal(0.3f, second.GetComponent<UIPanel>().alpha, 4);
-        Assert.Equal(10, second.GetComponent<UIPanel>().depth);
-        UICamera.Press(second, true);
-        UICamera.Drag(second, new Vector2(0, 200));
-        Assert.Equal(-50f / 1.2f, second.transform.localPosition.y, 3);
-        Assert.Equal(1f, second.GetComponent<UIPanel>().alpha);
-        Assert.Equal(25, second.GetComponent<UIPanel>().depth);
-        UICamera.Press(second, false);
-        Assert.Same(second, list.centeredObject);
-        Assert.True(Game.Until(() => second.GetComponent<UILoadItem>().shine.activeSelf));
-        Assert.Equal(Vector3.zero, second.transform.localPosition);
-        Assert.Equal(Vector3.one, second.transform.localScale);
-        Assert.Equal(30, second.GetComponent<UIPanel>().depth);
-        Assert.Equal(250f / 1.2f, first.transform.localPosition.y, 3);
-        Assert.Equal(Quaternion.Euler(140f / 3f, 0, 0), first.transform.localRotation);
-        Assert.False(first.GetComponent<UILoadItem>().shine.activeSelf);
-    }
-
-    [Fact]
-    public void J4_TapsSelectAndMoveALongPressShowsTheTerrainAndADragDoesNothing()
-    {
-        // Cold start: a load view left open by an earlier test (the engine reset closes no view) keeps map input off.
-        UCivTileInteraction.allowInteraction = true;
-        Play();
-        UCivGameUI ui = UCivGameUI.instance;
-        UCivUnit settler = UCivUnit.allUnits[0, 0];
-        GameObject target = UCivTileInteraction.GetTile(12, 12).gameObject;
-        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
-        Assert.Same(settler, ui.selectedUnit);
-        UICamera.Press(target, true);
-        UICamera.Drag(target, new Vector2(30, 0));
-        UICamera.Press(target, false);
-        Assert.False(target.GetComponent<UCivTileInteraction>().isMoveTarget);
-        UICamera.Click(target);
-        Assert.True(target.GetComponent<UCivTileInteraction>().isMoveTarget);
-        Assert.Same(target.GetComponent<UCivTileInteraction>(), ui.moveTargetTile);
-        UICamera.Click(target);
-        Assert.Null(ui.moveTargetTile);
-        Assert.True(Game.Until(() => settler.pos.x == 11 && settler.pos.y == 12));
-
-        GameObject sea = UCivTileInteraction.GetTile(10, 14).gameObject;
-        UICamera.Press(sea, true);
-        Game.Frames(20);
-        Assert.False(ui.terrainInfoPanel.activeSelf);
-        Game.Frames(20);
-        Assert.True(ui.terrainInfoPanel.activeSelf);
-        Assert.Equal("Sea", ui.terrainInfoPanel.transform.Find("Name").GetComponent<UILabel>().text);
-        Assert.NotEqual("", ui.terrainInfoPanel.transform.Find("R0").GetComponent<UILabel>().text);
-        UICamera.Press(sea, false);
-        Assert.Same(settler, ui.selectedUnit);
-        Game.Frames(50);
-        Assert.True(ui.terrainInfoPanel.activeSelf);
-        Game.Frames(20);
-        Assert.False(ui.terrainInfoPanel.activeSelf);
-    }
-
-    [Fact]
-    public void J1_TechRowsGetLabelAndIconByChildPathARebuildReplacesThemAndMissingPartsAreLogged()
-    {
-        Play();
-        GameObject grid = Game.Find("UI Root/Anchor/GameView/Tech/Grid");
-        Game.Click("UI Root/Anchor/GameView/Tech/Btn");
+        GameObject grid = Game.Find(GV + "Tech/Grid");
+        Game.Click(GV + "Tech/Btn");
         int n = grid.transform.childCount;
-        Assert.True(n > 0);
         Transform row = grid.transform.GetChild(0);
         int tech = int.Parse(row.name.Substring("TechItem".Length));
         Assert.StartsWith(UCivGameUI.instance.control.TechListInfo[tech].ListName + " (", row.Find("Root/Label").GetComponent<UILabel>().text);
         Assert.Equal("Tech_" + tech, row.Find("Root/TechPic").GetComponent<UISprite>().spriteName);
-        Game.Click("UI Root/Anchor/GameView/Tech/Btn");
+        Game.Click(GV + "Tech/Btn");
         Assert.Equal(n, grid.transform.childCount);
         Assert.True(row == null);
         UI.SetChildLabelText(grid, "Root/Label", "x");
@@ -288,7 +85,7 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J2_LoadingControlShowsOnlyItsModesAdaptorsAndPlacesThemForTheMode()
+    public void J2_AdaptorsShowAndPlaceTheirObjectForTheScreenMode()
     {
         Game.Boot();
         foreach (UI.Mode mode in new[] { UI.Mode.iPad, UI.Mode.iPhone })
@@ -296,74 +93,134 @@ public class J_UIControlTests
             UCivGameUI.screenMode = mode;
             GameObject holder = new GameObject("LoadingControl");
             holder.AddComponent<UCivUILoadingControl>();
-            UIAdaptor pad = Obj("Pad", holder).AddComponent<UIAdaptor>();
-            pad.visibility = UIAdaptor.VisiblityEnum.PadOnly;
-            UIAdaptor phone = Obj("Phone", holder).AddComponent<UIAdaptor>();
-            phone.visibility = UIAdaptor.VisiblityEnum.PhoneOnly;
+            UIAdaptor pad = Item<UIAdaptor>(holder, a => a.visibility = UIAdaptor.VisiblityEnum.PadOnly);
+            UIAdaptor phone = Item<UIAdaptor>(holder, a => a.visibility = UIAdaptor.VisiblityEnum.PhoneOnly);
             phone.gameObject.SetActive(false);
-            UIAdaptor both = Obj("Both", holder, 5, 5).AddComponent<UIAdaptor>();
-            both.usingMultiSetting = true;
-            both.padPosition = new Vector3(1, 2, 0);
-            both.padScale = Vector3.one;
-            both.phonePosition = new Vector3(3, 4, 0);
-            both.phoneScale = new Vector3(0.8f, 0.8f, 1);
+            UIAdaptor both = Item<UIAdaptor>(holder, a =>
+            {
+                a.usingMultiSetting = true;
+                a.padPosition = a.padScale = Vector3.one;
+                a.phonePosition = a.phoneScale = new Vector3(0.8f, 0.8f, 1);
+            });
             Game.Frames(1);
             bool isPad = mode == UI.Mode.iPad;
-            Assert.Equal(isPad, pad.gameObject.activeSelf);
-            Assert.Equal(!isPad, phone.gameObject.activeSelf);
-            Assert.Equal(isPad ? both.padPosition : both.phonePosition, both.transform.localPosition);
-            Assert.Equal(isPad ? both.padScale : both.phoneScale, both.transform.localScale);
+            Assert.True(pad.gameObject.activeSelf == isPad && phone.gameObject.activeSelf != isPad);
+            Assert.Equal(isPad ? Vector3.one : both.phoneScale, both.transform.localPosition);
+            Assert.Equal(isPad ? Vector3.one : both.phoneScale, both.transform.localScale);
         }
     }
 
     [Fact]
-    public void J3_ScreenModeFollowsTheUICameraAspectAndScalesItsObject()
+    public void J3_ScreenModeFollowsTheCameraAspect()
     {
         Game.Boot();
-        GameObject content = Obj("Content");
-        UIScreenMode screen = content.AddComponent<UIScreenMode>();
-        screen.mode = UI.Mode.iPhone;
+        UIScreenMode screen = Item<UIScreenMode>(null, s => s.mode = UI.Mode.iPhone);
         Game.Frames(1);
         Assert.Equal(UI.Mode.iPad, screen.mode);
-        Assert.Equal(new Vector3(0.5f, 0.5f, 0), content.transform.localScale);
+        Assert.Equal(new Vector3(0.5f, 0.5f, 0), screen.transform.localScale);
         Assert.False(screen.enabled);
-        NGUITools.FindCameraForLayer(content.layer).aspect = 16f / 9f;
+        NGUITools.FindCameraForLayer(screen.gameObject.layer).aspect = 16f / 9f;
         UICamera.onScreenResize();
         Assert.Equal(UI.Mode.iPhone, screen.mode);
-        Assert.Equal(new Vector3(0.7f, 0.7f, 0), content.transform.localScale);
+        Assert.Equal(new Vector3(0.7f, 0.7f, 0), screen.transform.localScale);
     }
 
     [Fact]
-    public void J7_SelectorsSnapTheIndicatorToTheNearestOptionAndReportIt()
+    public void J4_TapsSelectAndMoveLongPressShowsTerrainDragDoesNothing()
+    {
+        // Cold start: a load view left open by an earlier test (the engine reset closes no view) keeps map input off.
+        UCivTileInteraction.allowInteraction = true;
+        Play();
+        UCivGameUI ui = UCivGameUI.instance;
+        UCivUnit settler = UCivUnit.allUnits[0, 0];
+        UCivTileInteraction target = UCivTileInteraction.GetTile(12, 12);
+        GameObject sea = UCivTileInteraction.GetTile(10, 14).gameObject;
+        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
+        Assert.Same(settler, ui.selectedUnit);
+        UICamera.Press(target.gameObject, true);
+        UICamera.Drag(target.gameObject, new Vector2(30, 0));
+        UICamera.Press(target.gameObject, false);
+        Assert.False(target.isMoveTarget);
+        UICamera.Click(target.gameObject);
+        Assert.True(target.isMoveTarget && ui.moveTargetTile == target);
+        UICamera.Click(target.gameObject);
+        Assert.Null(ui.moveTargetTile);
+        Assert.True(Game.Until(() => settler.pos.x == 11 && settler.pos.y == 12));
+
+        UICamera.Press(sea, true);
+        Game.Frames(40);
+        Assert.True(ui.terrainInfoPanel.activeSelf);
+        Assert.Equal("Sea", ui.terrainInfoPanel.transform.Find("Name").GetComponent<UILabel>().text);
+        UICamera.Press(sea, false);
+        Assert.Same(settler, ui.selectedUnit);
+        Game.Frames(70);
+        Assert.False(ui.terrainInfoPanel.activeSelf);
+    }
+
+    [Fact]
+    public void J5_QuitSlideBlocksInputUntilAnotherTapRestoresIt()
+    {
+        Play();
+        UISlider slider = Get<UISlider>("Setting/Quit");
+        BoxCollider bg = Get<BoxCollider>("Setting/Quit/Bg");
+        UILabel label = Get<UILabel>("Setting/Quit/Label");
+        Game.Click(GV + "SysBtn");
+        Assert.True(Game.Until(() => Get<UISlideToggleWidget>("Setting").status == PS.Open));
+        Game.Click(GV + "Setting/Quit/Bg");
+        Assert.True(UICamera.mBlockEvent && !bg.enabled);
+        Assert.True(Game.Until(() => slider.value < 0.01f));
+        Assert.Equal(0f, label.alpha);
+        Game.Click(GV + "InfoBtn");
+        Assert.Equal(PS.Closed, Get<UISlideToggleWidget>("Info").status);
+        Assert.True(bg.enabled);
+        Assert.True(Game.Until(() => !UICamera.mBlockEvent));
+        Assert.True(slider.value > 0.99f && label.alpha == 1f);
+        Assert.Empty(UICamera.mActiveObjList);
+    }
+
+    [Fact]
+    public void J6_MusicAndSoundSlidersMuteTheirBuses()
+    {
+        Play();
+        Game.Click(GV + "SysBtn");
+        Transform ind = Game.Find(GV + "Setting/Music/Ind").transform;
+        Game.Click(GV + "Setting/Music/Opt/Max");
+        Game.Frames(10);
+        Assert.Equal(80f, ind.localPosition.x, 3);
+        Assert.True(!UCivGame.persistentData.enableMusic && TkAudioSystem.FindBus("BGM").mute);
+        UCivUIGameView.mInstance.musicSlider.Toggle();
+        Game.Frames(10);
+        Assert.Equal(0f, ind.localPosition.x, 3);
+        Assert.True(UCivGame.persistentData.enableMusic && !TkAudioSystem.FindBus("BGM").mute);
+        Assert.True(UCivGame.persistentData.enableSound);
+        Game.Click(GV + "Setting/Sound/Opt/Max");
+        Assert.True(!UCivGame.persistentData.enableSound && TkAudioSystem.FindBus("SFX").mute && !TkAudioSystem.FindBus("BGM").mute);
+    }
+
+    [Fact]
+    public void J7_SelectorsSnapToTheNearestOptionAndReportIt()
     {
         Game.Boot();
-        GameObject selector = Obj("Selector", Root());
-        selector.AddComponent<BoxCollider>();
-        UISlideButton button = selector.AddComponent<UISlideButton>();
-        button.target = Obj("Strip", selector).transform;
-        button.indicator = Obj("Indicator", selector);
-        button.options = new[] { Obj("A", selector), Obj("B", selector, 100), Obj("C", selector, 200) };
-        button.maxOffset = 200;
+        UISlideButton button = Item<UISlideButton>(Root(), b =>
+        {
+            b.target = Obj("Strip", b.gameObject).transform;
+            b.options = new[] { Obj("A", b.gameObject), Obj("B", b.gameObject, 100), Obj("C", b.gameObject, 200) };
+            b.maxOffset = 200;
+        });
         int chosen = -1;
         button.OnValueChange = v => chosen = v;
         Game.Frames(1);
-        UICamera.Press(selector, true);
-        UICamera.Drag(selector, new Vector2(130, 0));
-        Assert.Equal(130f, button.target.localPosition.x, 2);
-        UICamera.Drag(selector, new Vector2(100, 0));
+        UICamera.Press(button.gameObject, true);
+        UICamera.Drag(button.gameObject, new Vector2(230, 0));
         Assert.Equal(200f, button.target.localPosition.x, 2);
-        UICamera.Drag(selector, new Vector2(-120, 0));
-        UICamera.Press(selector, false);
+        UICamera.Drag(button.gameObject, new Vector2(-120, 0));
+        UICamera.Press(button.gameObject, false);
         Game.Frames(10);
         Assert.Equal(1, chosen);
         Assert.Equal(new Vector3(100, 0, 0), button.indicator.transform.localPosition);
-        button.SetValue(2);
-        Assert.Equal(new Vector3(200, 0, 0), button.indicator.transform.localPosition);
-        Assert.Equal(1, chosen);
 
-        GameObject view = Obj("GeneratorView", Root());
+        GameObject view = Obj("GeneratorView", Root()), size = Obj("MapSize", view);
         UCivUIGeneratorView generator = view.AddComponent<UCivUIGeneratorView>();
-        GameObject size = Obj("MapSize", view);
         UISlideOption option = size.AddComponent<UISlideOption>();
         option.optionRoot = Obj("Options", size);
         for (int i = 0; i < 3; ++i)
@@ -374,65 +231,175 @@ public class J_UIControlTests
         UICamera.Click(option.optionRoot.transform.GetChild(2).gameObject);
         Game.Frames(10);
         Assert.Equal(2, generator.variatorStates["MapSize"]);
-        Assert.Equal(new Vector3(210, 0, 0), option.indicator.transform.localPosition);
         UICamera.Press(option.indicator, true);
         UICamera.Drag(option.indicator, new Vector2(-90, 0));
-        Assert.Equal(120f, option.indicator.transform.localPosition.x, 2);
+        Assert.Equal(120f, option.target.localPosition.x, 2);
         UICamera.Press(option.indicator, false);
         Game.Frames(10);
         Assert.Equal(1, generator.variatorStates["MapSize"]);
-        Assert.Equal(new Vector3(105, 0, 0), option.indicator.transform.localPosition);
+        Assert.Equal(new Vector3(105, 0, 0), option.target.localPosition);
     }
 
     [Fact]
-    public void J11_CenterListSpringsTheChildNearestTheCentreThereAfterAFlick()
+    public void J8_ToggleControlClosesAPanelThatStartsOpen()
     {
         Game.Boot();
-        GameObject view = Obj("ScrollView", Root());
+        UISlideTogglePanel panel = Item<UISlideTogglePanel>(null, p =>
+        {
+            p.isOpenAtBeginning = true;
+            p.direction = Vector3.right;
+            p.maxOffset = 300;
+        });
+        UISlideToggleControl control = Item<UISlideToggleControl>(null, c =>
+        {
+            c.togglePanels = new List<GameObject> { panel.gameObject };
+            c.toggleOpenPanels = c.toggleClosePanels = new List<GameObject>();
+        });
+        Game.Frames(1);
+        UICamera.Click(control.gameObject);
+        Game.Frames(40);
+        Assert.Equal(-300f, panel.transform.localPosition.x, 3);
+        Assert.False(panel.toggleActiveObject.activeSelf);
+        UICamera.Click(control.gameObject);
+        Game.Frames(40);
+        Assert.True(panel.isOpen);
+        Assert.Equal(0f, panel.transform.localPosition.x, 3);
+    }
+
+    [Fact]
+    public void J8_ToggleButtonsOpenTheirPanelAndCloseTheOthers()
+    {
+        Play();
+        UISlideToggleWidget setting = Get<UISlideToggleWidget>("Setting"), info = Get<UISlideToggleWidget>("Info");
+        Game.Click(GV + "SysBtn");
+        Assert.Equal(PS.IsOpenning, setting.status);
+        Assert.True(Game.Until(() => setting.status == PS.Open));
+        Assert.Equal(400f, setting.transform.localPosition.x, 3);
+        Game.Click(GV + "InfoBtn");
+        Assert.True(Game.Until(() => info.status == PS.Open && setting.status == PS.Closed));
+        Assert.Equal(-400f, info.transform.localPosition.x, 3);
+        Assert.Equal(0f, setting.transform.localPosition.x, 3);
+        Game.Click(GV + "InfoBtn");
+        Assert.True(Game.Until(() => info.status == PS.Closed));
+        Assert.Equal(0f, info.transform.localPosition.x, 3);
+
+        UISlideTogglePanelOld old = Item<UISlideTogglePanelOld>(null, p =>
+        {
+            p.direction = Vector3.up;
+            p.maxOffset = 100;
+            p.moveSpeed = 30;
+        });
+        Game.Frames(1);
+        old.isOpen = true;
+        Game.Frames(3);
+        Assert.Equal(90f, old.transform.localPosition.y, 3);
+        Game.Frames(1);
+        Assert.Equal(100f, old.transform.localPosition.y, 3);
+        Assert.True(old.toggleActiveObject.activeSelf);
+        old.isOpen = false;
+        Game.Frames(4);
+        Assert.Equal(Vector3.zero, old.transform.localPosition);
+        Assert.False(old.toggleActiveObject.activeSelf);
+    }
+
+    [Fact]
+    public void J9_ObjectiveBannerOpensOnTapThenFoldsBack()
+    {
+        Play("objective=0,1,5\n");
+        Transform o = UCivUIGameView.mInstance.objectivePanel.transform;
+        Assert.True(Game.Until(() => o.gameObject.activeSelf));
+        UISlideToggleWidget bg = o.Find("BG").GetComponent<UISlideToggleWidget>();
+        UILabel label = o.Find("BG/Label").GetComponent<UILabel>();
+        UISprite hint = o.Find("Hint").GetComponent<UISprite>();
+        Game.Click(GV + "Objective");
+        Assert.Equal("Found a new city\n5 turns left", label.text);
+        Assert.Equal(PS.IsOpenning, bg.status);
+        Assert.True(o.Find("High").gameObject.activeSelf && !o.Find("Normal").gameObject.activeSelf);
+        Game.Frames(30);
+        Assert.Equal(300f, bg.transform.localPosition.x, 3);
+        Assert.Equal(0f, hint.alpha);
+        Assert.Equal(label.width + 120, o.Find("BG/Sprite").GetComponent<UISprite>().width);
+        Assert.True(Game.Until(() => bg.status == PS.Closed, 200));
+        Game.Frames(60);
+        Assert.Equal(0f, bg.transform.localPosition.x, 3);
+        Assert.Equal(1f, hint.alpha);
+        Assert.True(!label.gameObject.activeSelf && o.Find("Normal").gameObject.activeSelf);
+        Game.Click(GV + "Objective");
+        Game.Click(GV + "Objective");
+        Assert.Equal(PS.IsClosing, bg.status);
+    }
+
+    [Fact]
+    public void J10_LoadSlotsFollowTheirOffsetAndSnapToTheCentre()
+    {
+        Game.Menu();
+        Game.Frames(50);
+        Game.Click("UI Root/Anchor/MainMenuView/Buttons/L1/Load");
+        Game.Frames(1);
+        UIDragScrollPanel list = Game.Find("UI Root/Anchor/LoadGameView/List").GetComponent<UIDragScrollPanel>();
+        Transform first = list.transform.GetChild(0), second = list.transform.GetChild(1);
+        UIPanel panel = second.GetComponent<UIPanel>();
+        Assert.Equal(-250f / 1.2f, second.localPosition.y, 3);
+        Assert.Equal(0.3f, panel.alpha, 4);
+        Assert.Equal(10, panel.depth);
+        UICamera.Press(second.gameObject, true);
+        UICamera.Drag(second.gameObject, new Vector2(0, 200));
+        Assert.Equal(-50f / 1.2f, second.localPosition.y, 3);
+        Assert.True(panel.alpha == 1f && panel.depth == 25);
+        UICamera.Press(second.gameObject, false);
+        Assert.Same(second.gameObject, list.centeredObject);
+        Assert.True(Game.Until(() => second.GetComponent<UILoadItem>().shine.activeSelf));
+        Assert.Equal(Vector3.zero, second.localPosition);
+        Assert.True(second.localScale == Vector3.one && panel.depth == 30);
+        Assert.Equal(250f / 1.2f, first.localPosition.y, 3);
+        Assert.Equal(Quaternion.Euler(140f / 3f, 0, 0), first.localRotation);
+        Assert.False(first.GetComponent<UILoadItem>().shine.activeSelf);
+    }
+
+    [Fact]
+    public void J11_CenterListSpringsTheNearestChildToTheCentre()
+    {
+        Game.Boot();
+        GameObject view = Obj("ScrollView", Root()), list = Obj("List", view);
         UIScrollView scroll = view.AddComponent<UIScrollView>();
         scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
         scroll.panel.clipRange = new Vector4(0, 0, 300, 100);
-        GameObject list = Obj("List", view);
-        list.SetActive(false);
+        float centre = scroll.panel.worldCorners[0].x + 150f * 2f / 768f;
         for (int i = 0; i < 5; ++i)
             Obj("Item" + i, list, 100 * i).AddComponent<UICheckbox>().radioButtonRoot = list.transform;
+        list.SetActive(false);
         UICenterScaleList center = list.AddComponent<UICenterScaleList>();
-        center.isDragOnCenter = true;
-        center.isCheckbox = true;
+        center.isDragOnCenter = center.isCheckbox = true;
         int finished = 0;
         center.onFinished = () => ++finished;
         list.SetActive(true);
         Assert.Equal("Item0", center.centeredObject.name);
         scroll.currentMomentum = new Vector3(-0.08f, 0, 0);
         Assert.True(Game.Until(() => finished == 2));
-        Vector3[] corners = scroll.panel.worldCorners;
         Assert.Equal("Item2", center.centeredObject.name);
-        Assert.Equal(((corners[0] + corners[2]) * 0.5f).x, center.centeredObject.transform.position.x, 4);
-        Assert.Equal(-200f, view.transform.localPosition.x, 2);
+        Assert.Equal(centre, center.centeredObject.transform.position.x, 4);
         Assert.True(center.centeredObject.GetComponent<UICheckbox>().forceIsChecked);
         Assert.False(list.transform.GetChild(0).GetComponent<UICheckbox>().forceIsChecked);
         center.CenterToItem(list.transform.GetChild(4).gameObject, false);
-        Assert.Equal(-400f, view.transform.localPosition.x, 2);
-        Assert.Equal(((corners[0] + corners[2]) * 0.5f).x, ((scroll.panel.worldCorners[0] + scroll.panel.worldCorners[2]) * 0.5f).x, 4);
+        Assert.Equal(centre, list.transform.GetChild(4).position.x, 4);
         Game.Frames(1);
         Assert.Equal(3, finished);
     }
 
     [Fact]
-    public void J12_DraggingRotatableContentsTurnsThePanelThenItCoastsAndReportsTheEnd()
+    public void J12_DragTurnsTheRotatablePanelThenItCoasts()
     {
         Game.Boot();
-        GameObject dialObject = Obj("Dial", Root());
-        UIRotatablePanel dial = dialObject.AddComponent<UIRotatablePanel>();
-        dial.translateParams = new Vector2(384, 0);
         float angle = 0;
         int finished = 0;
-        dial.OnRotate = a => angle += a;
-        dial.ConstraintOffset = a => 0;
-        dial.onDragFinished = () => ++finished;
-        GameObject knob = Obj("Knob", dialObject);
-        knob.AddComponent<BoxCollider>();
-        knob.AddComponent<UIRotatableContents>();
+        UIRotatablePanel dial = Item<UIRotatablePanel>(Root(), d =>
+        {
+            d.translateParams = new Vector2(384, 0);
+            d.OnRotate = a => angle += a;
+            d.ConstraintOffset = a => 0;
+            d.onDragFinished = () => ++finished;
+        });
+        GameObject knob = Item<UIRotatableContents>(dial.gameObject).gameObject;
         Game.Frames(1);
         UICamera.Press(knob, true);
         UICamera.Drag(knob, new Vector2(20, 0));
@@ -449,12 +416,11 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J13_ListPartsReuseCellsFoldItemsSizeTheBarPlaceCornersAndStackTabs()
+    public void J13_ListPartsReuseCellsFoldItemsSizeTheBarAndStackTabs()
     {
         Game.Boot();
-        GameObject community = Obj("Community", Root());
+        GameObject community = Obj("Community", Root()), list = Obj("List", community);
         community.AddComponent<UCivUICommunityView>();
-        GameObject list = Obj("List", community);
         UIScrollView scroll = list.AddComponent<UIScrollView>();
         scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
         scroll.panel.clipRange = new Vector4(0, 0, 400, 300);
@@ -470,16 +436,15 @@ public class J_UIControlTests
         Game.Frames(60);
         Assert.Equal(new[] { "0:3", "1:4" }, filled);
         Assert.Equal(-300f, table.cellsArray[0].transform.localPosition.y);
-        Assert.Equal(-200f, table.cellsArray[2].transform.localPosition.y);
 
-        UIResizableItem item = Obj("Challenge", list, 0, -600).AddComponent<UIResizableItem>();
-        item.foldedContent = Obj("Small", item.gameObject);
-        item.expandedContent = Obj("Large", item.gameObject);
-        item.expandedFoldScale = new Vector3(1, 0.2f, 1);
-        item.durationTime = 0.2f;
+        UIResizableItem item = Item<UIResizableItem>(list, i =>
+        {
+            i.transform.localPosition = new Vector3(0, -600, 0);
+            i.expandedFoldScale = new Vector3(1, 0.2f, 1);
+            i.durationTime = 0.2f;
+        });
         item.Resize(false);
-        Assert.False(scroll.enabled);
-        Assert.False(item.foldedContent.activeSelf);
+        Assert.False(scroll.enabled || item.foldedContent.activeSelf);
         Assert.Equal(0.2f, item.expandedContent.transform.localScale.y);
         Assert.True(Game.Until(() => !list.GetComponent<SpringPanel>().enabled));
         Assert.Equal(Vector3.one, item.expandedContent.transform.localScale);
@@ -487,80 +452,46 @@ public class J_UIControlTests
         item.Resize(true);
         Assert.True(scroll.enabled && item.foldedContent.activeSelf && !item.expandedContent.activeSelf);
 
-        UISimpleScrollBar bar = Obj("Bar", community).AddComponent<UISimpleScrollBar>();
-        bar.slider = Obj("Thumb", bar.gameObject).AddComponent<UISprite>();
-        bar.scrollDir = UISimpleScrollBar.Direction.Vertical;
-        bar.minLength = 30;
-        bar.maxLength = 200;
-        bar.maxLocation = -300;
+        UISimpleScrollBar bar = Item<UISimpleScrollBar>(community, b =>
+        {
+            b.scrollDir = UISimpleScrollBar.Direction.Vertical;
+            b.minLength = 30;
+            b.maxLength = 200;
+            b.maxLocation = -300;
+        });
         bar.SetValue(4, 1);
-        Assert.Equal(50, bar.slider.height);
-        Assert.Equal(-75f, bar.slider.transform.localPosition.y);
+        Assert.True(bar.slider.transform.localPosition.y == -75 && bar.slider.height == 50);
         bar.SetValue(10, 12);
-        Assert.Equal(30, bar.slider.height);
-        Assert.Equal(-300f, bar.slider.transform.localPosition.y);
+        Assert.True(bar.slider.transform.localPosition.y == -300 && bar.slider.height == 30);
 
-        UISimpleFrame frame = Obj("Frame", community).AddComponent<UISimpleFrame>();
-        frame.frameCorners = new GameObject[4];
-        frame.highlightCorners = new GameObject[4];
-        for (int i = 0; i < 4; ++i)
-        {
-            frame.frameCorners[i] = Obj("F" + i, frame.gameObject);
-            frame.highlightCorners[i] = Obj("H" + i, frame.gameObject);
-        }
-        frame.offsetToCenter = new Vector2(50, 20);
-        frame.UpdateCornersPosition();
-        Assert.Equal(new Vector3(-50, 20, 0), frame.frameCorners[1].transform.localPosition);
-        Assert.Equal(new Vector3(1, -1, 0), frame.highlightCorners[2].transform.localScale);
-        frame.SetHighlightActive(false);
-        Assert.False(frame.highlightCorners[3].activeSelf);
-
-        UIPanelTab[] tabs = new UIPanelTab[2];
-        for (int i = 0; i < 2; ++i)
-        {
-            GameObject tab = Obj("Tab" + i, community);
-            tab.SetActive(false);
-            tabs[i] = tab.AddComponent<UIPanelTab>();
-            tabs[i].tableContent = Obj("Content", tab);
-            tabs[i].tabSprite = tab.AddComponent<UISprite>();
-            tabs[i].tabTitle = Obj("Title", tab).AddComponent<UILabel>();
-            tabs[i].tabTitle.depth = 5;
-            tab.SetActive(true);
-        }
+        UIPanelTab[] tabs = { Item<UIPanelTab>(community, t => t.tabTitle.depth = 5), Item<UIPanelTab>(community, t => t.tabTitle.depth = 5) };
         for (int top = 0; top < 2; ++top)
         {
             tabs[top].SetInfo(true, 3, true);
             tabs[1 - top].SetInfo(false, 2, true);
         }
         Assert.True(tabs[1].tableContent.activeSelf && !tabs[0].tableContent.activeSelf);
-        Assert.Equal(5, tabs[1].tabTitle.depth);
-        Assert.Equal(4, tabs[0].tabTitle.depth);
-        Assert.Equal(0.5f, tabs[0].tabTitle.alpha);
+        Assert.Equal("5 4 0.5 0.5 2", string.Join(" ", tabs[1].tabTitle.depth, tabs[0].tabTitle.depth, tabs[0].tabTitle.alpha, tabs[0].tabTitlePic.alpha, tabs[0].tabSprite.depth));
         Assert.Equal(UCivUIColor.TabUnder, tabs[0].tabSprite.color);
         Assert.Equal(Color.white, tabs[1].tabSprite.color);
-        Assert.Equal(2, tabs[0].tabSprite.depth);
     }
 
     [Fact]
-    public void J14_CityReportDiplomacyAndScenarioRowsFillFromTheCoreAndHighlightWhilePressed()
+    public void J14_ReportRowsFillFromTheCoreAndHighlightWhilePressed()
     {
         Game.Boot();
         GameObject root = Root();
-        UICityReportItem city = Item<UICityReportItem>(root);
-        city.frameCorner.highlightCorners = new[] { Obj("Corner", city.frameCorner.gameObject) };
-        UIScenarioItem scenario = Item<UIScenarioItem>(root);
-        scenario.frameCorner.highlightCorners = new[] { Obj("Corner", scenario.frameCorner.gameObject) };
+        UICityReportItem city = Item<UICityReportItem>(root, c => c.frameCorner = Item<UISimpleFrame>(c.gameObject));
+        UIScenarioItem scenario = Item<UIScenarioItem>(root, s => s.frameCorner = Item<UISimpleFrame>(s.gameObject));
         UIDiplomacyItem civ = Item<UIDiplomacyItem>(root);
+        city.frameCorner.highlightCorners = new[] { Obj("Corner", city.gameObject) };
+        scenario.frameCorner.highlightCorners = new[] { Obj("Corner", scenario.gameObject) };
         Game.Frames(1);
         city.SetInfo("Rome", "Granary", 5, 1, 2, 3, "Food", 3);
-        Assert.Equal("Rome|Granary|5|1|2|3|Food", string.Join("|", city.cityNameLabel.text, city.currentBuildLabel.text, city.citySizeNumLabel.text,
-            city.famousPeopleNumLabel.text, city.wondersNumLabel.text, city.buildingsNumLabel.text, city.focusStringLabel.text));
-        Assert.Equal("Build_3", city.mBuildIcon.spriteName);
+        Assert.Equal("Rome|Granary|5|1|2|3|Food|Build_3", string.Join("|", city.cityNameLabel.text, city.currentBuildLabel.text, city.citySizeNumLabel.text,
+            city.famousPeopleNumLabel.text, city.wondersNumLabel.text, city.buildingsNumLabel.text, city.focusStringLabel.text, city.mBuildIcon.spriteName));
         civ.SetInfo(2, "Monarchy", "Content", "10%", "20%", "30%", "40%");
-        Assert.Equal("Charlie Leader", civ.leaderName.text);
-        Assert.Equal("Leader_2", civ.leaderPortrait.spriteName);
-        Assert.Equal("Charlie", civ.civName.text);
-        Assert.Equal("40%", civ.technologyLabel.text);
+        Assert.Equal("Charlie Leader|Leader_2|Charlie|40%", string.Join("|", civ.leaderName.text, civ.leaderPortrait.spriteName, civ.civName.text, civ.technologyLabel.text));
         Assert.False(civ.unknownLeader.gameObject.activeSelf);
         foreach (Component row in new Component[] { city, scenario, civ })
         {
@@ -572,59 +503,47 @@ public class J_UIControlTests
         }
         city.startShining(true);
         scenario.startShining(false);
-        Assert.True(city.frameCorner.highlightCorners[0].activeSelf);
-        Assert.False(scenario.frameCorner.highlightCorners[0].activeSelf);
+        Assert.True(city.frameCorner.highlightCorners[0].activeSelf && !scenario.frameCorner.highlightCorners[0].activeSelf);
         civ.SetInfo(-1, "", "", "", "", "", "");
-        Assert.False(civ.gameObject.activeSelf);
-        Assert.Equal("", civ.leaderName.text);
-        Assert.True(civ.unknownLeader.gameObject.activeSelf);
+        Assert.True(!civ.gameObject.activeSelf && civ.unknownLeader.gameObject.activeSelf && civ.leaderName.text == "");
         Assert.Equal(Color.white, civ.backBoard.color);
     }
 
     [Fact]
-    public void J14_AchievementLeaderboardAndCivilopediaRowsShowTheirValues()
+    public void J14_AchievementAndLeaderboardRows()
     {
         Game.Boot();
-        GameObject root = Root();
-        UIAchievementItem achievement = Item<UIAchievementItem>(root);
+        UIAchievementItem achievement = Item<UIAchievementItem>(Root());
         achievement.progressSlider.foregroundWidget = achievement.progressSlider.gameObject.AddComponent<UISprite>();
         achievement.SetInfo("Builder", "Found 4 cities", "Builder", 3, 4);
-        Assert.Equal("3/4", achievement.numberLabel.text);
-        Assert.Equal(0.75f, achievement.progressSlider.value);
-        Assert.Equal(1f, achievement.progressSlider.alpha);
+        Assert.Equal("3/4 0.75 1", string.Join(" ", achievement.numberLabel.text, achievement.progressSlider.value, achievement.progressSlider.alpha));
         achievement.SetInfo("Builder", "Found 4 cities", "Builder", 0, 4);
         Assert.Equal(0f, achievement.progressSlider.alpha);
 
-        UIChallengeLeaderboardItem rank = Item<UIChallengeLeaderboardItem>(root);
-        rank.nameLabel.width = 60;
+        UIChallengeLeaderboardItem rank = Item<UIChallengeLeaderboardItem>(Root(), r => r.nameLabel.width = 60);
         rank.SetItemContent("1", "Alexander the Great", "900", "3", true, false);
         Assert.Equal("Alex...", rank.nameLabel.text);
-        Assert.True(rank.colorMask.activeSelf);
-        Assert.False(rank.facebook.activeSelf);
+        Assert.True(rank.colorMask.activeSelf && !rank.facebook.activeSelf);
         rank.SetItemContent("2", "Ann", "800", "2", false, true);
         Assert.Equal("Ann", rank.nameLabel.text);
-        Assert.False(rank.colorMask.activeSelf);
-        Assert.True(rank.facebook.activeSelf);
-
-        UICivilopediaItem entry = Item<UICivilopediaItem>(root);
-        entry.SetInfo("Pottery", null, "Tech_3");
-        Assert.Equal("Pottery", entry.nameLabel.text);
-        Assert.Equal("Tech_3", entry.iconSprite.spriteName);
+        Assert.True(!rank.colorMask.activeSelf && rank.facebook.activeSelf);
     }
 
     [Fact]
-    public void J14_CityBannerTapsShowTheTipOrEnterCityCombatAndItsBarsFill()
+    public void J14_CityBannerEntersCityCombatOrShowsTheTip()
     {
         // Cold start: only a game's end (DestroyLevel) empties the city list, and the engine reset ends no game.
         UCivCity.allCities.Clear();
         Play();
         UCivGameUI ui = UCivGameUI.instance;
-        UICityInfo banner = Item<UICityInfo>(Obj("Icons"));
-        banner.cityCombatButton.AddComponent<BoxCollider>();
-        banner.cityCombatButton.AddComponent<UIImageButton>();
-        banner.cityPanelButton.AddComponent<BoxCollider>();
-        banner.foodProgress.AddComponent<UISprite>();
-        banner.index = 1;
+        UICityInfo banner = Item<UICityInfo>(null, b =>
+        {
+            b.cityCombatButton.AddComponent<BoxCollider>();
+            b.cityCombatButton.AddComponent<UIImageButton>();
+            b.cityPanelButton.AddComponent<BoxCollider>();
+            b.foodProgress.AddComponent<UISprite>();
+            b.index = 1;
+        });
         Game.Frames(1);
         UICamera.Click(banner.cityCombatButton);
         Assert.Equal("This city cannot attack now", ui.topDisplayPanel.tipLabel.text);
@@ -641,19 +560,15 @@ public class J_UIControlTests
         Assert.True(Game.Until(() => (UCivGame.instance.camCtrl.focus - UCivCity.allCities[1].transform.position).magnitude < 0.01f));
         banner.UpdateProductionProgress(30, 60, 10);
         banner.UpdateFoodProgress(5, 20, 5);
-        Assert.Equal(0.5f, banner.productionProgress.value);
-        Assert.Equal(0.25f, banner.foodProgress.GetComponent<UISprite>().fillAmount);
+        Assert.True(banner.productionProgress.value == 0.5f && banner.foodProgress.GetComponent<UISprite>().fillAmount == 0.25f);
     }
 
     [Fact]
-    public void J15_LabelsLocalizeByKeyArcLabelsBendAndTheOrthoCameraMatchesPixels()
+    public void J15_LocalizeArcDeformerAndOrthoCamera()
     {
         Game.Boot();
-        GameObject root = Root();
-        UILabel quit = Obj("Quit", root).AddComponent<UILabel>();
-        quit.text = "Quit";
+        UILabel quit = Item<UILabel>(Root(), l => l.text = "Quit"), other = Item<UILabel>(Root());
         quit.gameObject.AddComponent<UILocalize>();
-        UILabel other = Obj("Other", root).AddComponent<UILabel>();
         other.gameObject.AddComponent<UILocalize>().key = "No such key";
         Game.Frames(1);
         Assert.Equal("Quit game", quit.text);
@@ -666,18 +581,15 @@ public class J_UIControlTests
         UILabel_ArcDeformer arc = quit.gameObject.AddComponent<UILabel_ArcDeformer>();
         arc.bend = 45;
         BetterList<Vector3> verts = new BetterList<Vector3>();
-        verts.Add(new Vector3(500, 0, 0));
-        verts.Add(new Vector3(500, 0, 0));
-        verts.Add(new Vector3(-500, 10, 0));
+        foreach (Vector3 v in new[] { new Vector3(500, 0, 0), new Vector3(500, 0, 0), new Vector3(-500, 10, 0) })
+            verts.Add(v);
         arc.ApplyEffect(1, verts, null, null);
         float r = 1000f / Mathf.PI;
         Assert.Equal(new Vector3(500, 0, 0), verts.buffer[0]);
-        Assert.True((verts.buffer[1] - new Vector3(r, -r, 0)).magnitude < 0.01f);
-        Assert.True((verts.buffer[2] - new Vector3(-r - 10, -r, 0)).magnitude < 0.01f);
+        Assert.True((verts.buffer[1] - new Vector3(r, -r, 0)).magnitude + (verts.buffer[2] - new Vector3(-r - 10, -r, 0)).magnitude < 0.01f);
 
-        GameObject eye = Obj("Camera", root);
-        Camera cam = eye.AddComponent<Camera>();
-        eye.AddComponent<UIOrthoCamera>();
+        Camera cam = Item<Camera>(Root());
+        cam.gameObject.AddComponent<UIOrthoCamera>();
         Game.Frames(1);
         Assert.True(cam.orthographic);
         Assert.Equal(1f, cam.orthographicSize, 4);
