@@ -364,26 +364,29 @@ public class J_UIControlTests
         UIScrollView scroll = view.AddComponent<UIScrollView>();
         scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
         scroll.panel.clipRange = new Vector4(0, 0, 300, 100);
+        scroll.horizontalScrollBar = Obj("Bar", view.transform.parent.gameObject).AddComponent<UIProgressBar>();
         float centre = scroll.panel.worldCorners[0].x + 150f * 2f / 768f;
         for (int i = 0; i < 5; ++i)
-            Obj("Item" + i, list, 100 * i).AddComponent<UICheckbox>().radioButtonRoot = list.transform;
+            Item<UISprite>(list, w => w.transform.localPosition = new Vector3(100 * i, 0, 0)).gameObject.AddComponent<UICheckbox>().radioButtonRoot = list.transform;
         list.SetActive(false);
         UICenterScaleList center = list.AddComponent<UICenterScaleList>();
         center.isDragOnCenter = center.isCheckbox = true;
         int finished = 0;
         center.onFinished = () => ++finished;
         list.SetActive(true);
-        Assert.Equal("Item0", center.centeredObject.name);
+        Assert.Equal(list.transform.GetChild(0).gameObject, center.centeredObject);
         scroll.currentMomentum = new Vector3(-0.08f, 0, 0);
         Assert.True(Game.Until(() => finished == 2));
-        Assert.Equal("Item2", center.centeredObject.name);
+        Assert.Equal(list.transform.GetChild(2).gameObject, center.centeredObject);
         Assert.Equal(centre, center.centeredObject.transform.position.x, 4);
+        Assert.Equal(0.5f, scroll.horizontalScrollBar.value, 3);
         Assert.True(center.centeredObject.GetComponent<UICheckbox>().forceIsChecked);
         Assert.False(list.transform.GetChild(0).GetComponent<UICheckbox>().forceIsChecked);
         center.CenterToItem(list.transform.GetChild(4).gameObject, false);
         Assert.Equal(centre, list.transform.GetChild(4).position.x, 4);
         Game.Frames(1);
         Assert.Equal(3, finished);
+        Assert.Equal(1f, scroll.horizontalScrollBar.value);
     }
 
     [Fact]
