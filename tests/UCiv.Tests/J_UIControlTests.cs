@@ -6,9 +6,16 @@ using UnityEngine;
 using Xunit;
 using PS = UISlideToggleWidget.PanelStatus;
 
-public class J_UIControlTests
+public class J_UIControlTests : IDisposable
 {
     const string GV = "UI Root/Anchor/GameView/";
+
+    /// <summary>Leaves what ending the game and closing its views would (the next Boot's engine reset does neither).</summary>
+    public void Dispose()
+    {
+        UCivCity.allCities.Clear();
+        UCivTileInteraction.allowInteraction = true;
+    }
 
     /// <summary>A new object on the UI layer under parent (else the UI root) at (x, y).</summary>
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
