@@ -37,7 +37,7 @@ namespace UnityEngine
             s_objects.Clear(); s_behaviours.Clear(); s_tickers.Clear(); s_cameras.Clear(); s_asyncOps.Clear();
             s_pendingDestroy.Clear(); Coroutine.s_all.Clear();
             s_time = s_realtime = s_dspTime = 0; s_frame = 0; Time.timeScale = 1f;
-            Input.Clear(); GUI.Clear(); Resources.Clear(); Random.Reseed(); PlayerPrefs.Load();
+            Input.Clear(); GUI.Clear(); Resources.Clear(); Random.Reseed(); PlayerPrefs.Load(); WWW.CancelAll();
         }
 
         public static void LoadScene0()

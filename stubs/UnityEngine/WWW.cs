@@ -11,6 +11,7 @@ namespace UnityEngine
     public sealed class WWW : IDisposable
     {
         static readonly HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static CancellationTokenSource s_reset = new CancellationTokenSource();
         readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
         readonly Task m_task;
         readonly int m_frame;
@@ -34,6 +35,7 @@ namespace UnityEngine
                 m_task = Task.CompletedTask;
                 return;
             }
+            req.Headers.ConnectionClose = true;
             if (postData != null)
             {
                 req.Content = new ByteArrayContent(postData);
@@ -56,7 +58,8 @@ namespace UnityEngine
         {
             try
             {
-                using (HttpResponseMessage r = await s_http.SendAsync(req, m_cancel.Token).ConfigureAwait(false))
+                using (CancellationTokenSource c = CancellationTokenSource.CreateLinkedTokenSource(m_cancel.Token, s_reset.Token))
+                using (HttpResponseMessage r = await s_http.SendAsync(req, c.Token).ConfigureAwait(false))
                 {
                     m_bytes = await r.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!r.IsSuccessStatusCode) m_error = (int)r.StatusCode + " " + r.ReasonPhrase;
@@ -83,5 +86,12 @@ namespace UnityEngine
         public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 
         public void Dispose() { m_cancel.Cancel(); }
+
+        // A reset player has no requests in flight.
+        internal static void CancelAll()
+        {
+            s_reset.Cancel();
+            s_reset = new CancellationTokenSource();
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,14 +21,7 @@ static class Game
     /// <summary>Boots scene 0 on an emptied data folder; prepare may write files into it first.</summary>
     public static void Boot(Action<string> prepare = null)
     {
-        // A game still running from the last test ends the way the program ends one (level and statics cleared).
-        if (UCivGame.inGame && UCivGame.instance)
-        {
-            UCivGame old = UCivGame.instance;
-            old.OnEndGame();
-            Until(() => UCivGame.instance != old);
-            EngineHost.Frame();
-        }
+        End();
         UCivTileInteraction.allowInteraction = true;
         if (Directory.Exists(dataPath))
         {
@@ -43,6 +37,18 @@ static class Game
         Console.SetOut(log);
         Scene0.Start();
         EngineHost.Frame();
+    }
+
+    /// <summary>A game still running from the last test ends the way the program ends one (level and statics cleared).</summary>
+    public static void End()
+    {
+        if (UCivGame.inGame && UCivGame.instance)
+        {
+            UCivGame.instance.OnEndGame();
+        }
+        // A scene reload still under way finishes first.
+        FieldInfo reload = typeof(UCivGame).GetField("loadLevelAsyncOp", BindingFlags.NonPublic | BindingFlags.Static);
+        Until(() => reload.GetValue(null) == null);
     }
 
     /// <summary>The test's own call past the enterprise password check, then frames until the first view is open.</summary>

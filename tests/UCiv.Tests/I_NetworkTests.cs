@@ -14,6 +14,9 @@ public class I_NetworkTests : IDisposable
 
     public I_NetworkTests()
     {
+        // The last test's game ends before this test's server is up, so nothing it kept reaches this one.
+        Game.End();
+        EngineHost.Reset();
         server.Start();
     }
 
