@@ -402,7 +402,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void B1_RelaunchWithTheChallengeOnDiskDoesNotWaitTheFullDelay()
+    public void SlipB1_RelaunchWithTheChallengeOnDiskDoesNotWaitTheFullDelay()
     {
         Boot();
         Boot(Signed, true);
@@ -410,7 +410,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void B2_OfflineHistoryIsReadFromTheOnlineDataFolder()
+    public void SlipB2_OfflineHistoryIsReadFromTheOnlineDataFolder()
     {
         Boot();
         Result(MapMode.Challenge, 300, 2);
@@ -423,7 +423,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void B3_EveryPendingChallengeResultIsResent()
+    public void SlipB3_EveryPendingChallengeResultIsResent()
     {
         Boot(null);
         Result(MapMode.Challenge, 300, 2);
@@ -435,7 +435,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void B4_ExtraInfoOfADownloadReadsBack()
+    public void SlipB4_ExtraInfoOfADownloadReadsBack()
     {
         string d = Path.Combine(Game.dataPath + "-srv", Chal);
         Directory.CreateDirectory(d);
