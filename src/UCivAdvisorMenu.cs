@@ -12,10 +12,8 @@ public class UCivAdvisorMenu : UCivCppMonoBehaviour
     [Serializable]
     public class Contents
     {
-        public int advisor;
         /// <summary>Not zero while the advisor asks for a research choice.</summary>
         public int chooseTech;
-        public string text;
     }
 
     public static UCivAdvisorMenu mInstance;
@@ -59,9 +57,7 @@ public class UCivAdvisorMenu : UCivCppMonoBehaviour
     [UCivCppExport]
     void ShowAdvice(int advisor, int chooseTech, string text)
     {
-        m_contents.advisor = advisor;
         m_contents.chooseTech = chooseTech;
-        m_contents.text = text;
         UI.SetLabelText(textLabel, text);
         UCivUIAdvisorView.ShowAdvisorModel((UCivAdvisor)advisor, true, "HappyIdle");
         UCivUIGameView gv = UCivUIGameView.mInstance;

@@ -37,11 +37,8 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	/// <summary>A downloaded tournament or challenge event as the poster and result panel show it.</summary>
 	public class PosterInfo
 	{
-		public string id;
-		public string path;
 		public string startTime;
 		public string endTime;
-		public bool isTournament;
 	}
 
 	public interface CppMethods
@@ -88,7 +85,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	[NonSerialized] public UCivGameReport cityReport = new UCivGameReport();
 	[NonSerialized] public List<int> cityControlListItem = new List<int>();
 	[NonSerialized] public int[] costArray = new int[0];
-	[NonSerialized] public PosterInfo currentPoster;
 
 	[NonSerialized] public string m_sCurrentView = string.Empty;
 	[NonSerialized] public EUnitSelectScheme unitSelectScheme = EUnitSelectScheme.kDefault;
@@ -384,8 +380,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		UCivNetwork.ExtraInfo extra;
 		network.GetExtraInfo(path + "/Extra", out extra);
 		PosterInfo info = new PosterInfo();
-		info.id = id;
-		info.path = path;
 		if (extra != null)
 		{
 			info.startTime = extra.StartTime;
@@ -394,14 +388,11 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		return info;
 	}
 
-	/// <summary>Shows an event's poster or result in the "ResultView" overlay, which reads currentPoster.</summary>
+	/// <summary>Shows an event's poster or result in the "ResultView" overlay.</summary>
 	public void OpenResultPanel(PosterInfo info, bool isTournament, bool showScore, bool newRecord, int rank)
 	{
-		if (info == null)
-			return;
-		info.isTournament = isTournament;
-		currentPoster = info;
-		ToggleView("ResultView", true);
+		if (info != null)
+			ToggleView("ResultView", true);
 	}
 
 	/// <summary>Shows the poster of a newly downloaded event once (PlayerPrefs Tournament/ChallengePosterID).</summary>

@@ -8,7 +8,6 @@ using UnityEngine;
 public class UCivSpaceShipScene : MonoBehaviour
 {
     public bool bLaunched;
-    public bool bInProgress;
     public int[] numPart = new int[0];
     public GameObject ship;
     public float launchTime = 4f;
@@ -51,7 +50,6 @@ public class UCivSpaceShipScene : MonoBehaviour
     public void UpdateSSData(int[] numPart, bool inProgress)
     {
         this.numPart = numPart;
-        bInProgress = inProgress;
         if (ship)
         {
             ShowParts();

@@ -18,7 +18,6 @@ public class UCivUIBaseView : MonoBehaviour
 
 	/// <summary>Name of the view that was current when this one opened.</summary>
 	public string lastView = string.Empty;
-	protected GameObject panel;
 
 	NavigationList mNavList;
 	bool mShowFocus;
@@ -26,7 +25,6 @@ public class UCivUIBaseView : MonoBehaviour
 
 	public virtual void Init(GameObject panel)
 	{
-		this.panel = panel;
 	}
 
 	public virtual void Open()
