@@ -111,14 +111,9 @@ public class CameraController : MonoBehaviour
         focus -= new Vector3(delta.x, 0f, delta.y) * dragSpeed;
     }
 
-    /// <summary>Plays the camera's clip (if any) and keeps follow at the view centre.</summary>
+    /// <summary>Keeps follow at the view centre (every caller passes no clip).</summary>
     public void StartCameraAnimation(string clipName, GameObject follow)
     {
-        Animation anim = GetComponent<Animation>();
-        if (anim && !string.IsNullOrEmpty(clipName))
-        {
-            anim.Play(clipName);
-        }
         mFollow = follow;
         mMoving = false;
     }

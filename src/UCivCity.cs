@@ -66,7 +66,6 @@ public class UCivCity : UCivCppMonoBehaviour
                     tile.SetUnit(u);
                 }
             }
-            tile.UpdateForestLevel();
         }
         else
         {
@@ -118,7 +117,6 @@ public class UCivCity : UCivCppMonoBehaviour
         if (tile && tile.city == this)
         {
             tile.city = null;
-            tile.UpdateForestLevel();
         }
         Destroy(gameObject);
     }

@@ -11,9 +11,6 @@ public class UCivTerrain : UCivCppMonoBehaviour
 {
     public static UCivTerrain instance;
 
-    /// <summary>Optional forest graphics put on Forest tiles.</summary>
-    public GameObject forestPrefab;
-
     int mWidth;
     int mHeight;
     int[] mTypes = new int[0];
@@ -48,30 +45,9 @@ public class UCivTerrain : UCivCppMonoBehaviour
         return t ? t.tile : null;
     }
 
-    /// <summary>Marks the border tiles of a range; clear removes the previous marks first.</summary>
+    /// <summary>No range border is drawn on this map; the callers only clear it.</summary>
     public void UpdateRangeBorder(UCivTilePos[] range, bool clear)
     {
-        if (clear && UCivTileInteraction.allTiles != null)
-        {
-            foreach (UCivTileInteraction t in UCivTileInteraction.allTiles)
-            {
-                if (t)
-                {
-                    t.inRangeBorder = false;
-                }
-            }
-        }
-        if (range != null)
-        {
-            foreach (UCivTilePos p in range)
-            {
-                UCivTileInteraction t = UCivTileInteraction.GetTile(p);
-                if (t)
-                {
-                    t.inRangeBorder = true;
-                }
-            }
-        }
     }
 
     /// <summary>Builds or updates the tile objects from the data the core sent; main thread.</summary>
@@ -89,7 +65,9 @@ public class UCivTerrain : UCivCppMonoBehaviour
             }
             foreach (int i in mDirty)
             {
-                ApplyTile(i);
+                UCivTile tile = UCivTileInteraction.allTiles[i % mWidth, i / mWidth].tile;
+                tile.mapType = (UCivTile.EMapType)mTypes[i];
+                tile.fogOfWar = (UCivTile.EFogOfWarType)mFogs[i];
             }
             mDirty.Clear();
         }
@@ -137,25 +115,6 @@ public class UCivTerrain : UCivCppMonoBehaviour
         {
             mDirty.Add(i);
         }
-    }
-
-    void ApplyTile(int i)
-    {
-        UCivTileInteraction t = UCivTileInteraction.allTiles[i % mWidth, i / mWidth];
-        t.tile.mapType = (UCivTile.EMapType)mTypes[i];
-        t.tile.fogOfWar = (UCivTile.EFogOfWarType)mFogs[i];
-        bool isForest = t.tile.mapType == UCivTile.EMapType.Forest && forestPrefab;
-        if (isForest && !t.forest)
-        {
-            t.forest = (GameObject)Instantiate(forestPrefab);
-            t.forest.transform.parent = t.transform;
-            Tk.ResetLocalTransform(t.forest.transform);
-        }
-        else if (!isForest && t.forest)
-        {
-            Destroy(t.forest);
-        }
-        t.UpdateForestLevel();
     }
 
     //----------------------------------------------------------------

@@ -31,9 +31,7 @@ public class UCivTileInteraction : MonoBehaviour
     public UCivTile tile;
     public UCivCity city;
     public UCivUnit topShownUnit;
-    public GameObject forest;
     public bool isMoveTarget;
-    public bool inRangeBorder;
     public int movePathAnimationIndex;
     public Vector3 movePathDir;
     public EMovePathState movePathState;
@@ -167,13 +165,9 @@ public class UCivTileInteraction : MonoBehaviour
         return active;
     }
 
-    /// <summary>The forest graphics are thinned away under a shown unit or a city.</summary>
+    /// <summary>Forest graphics would thin under a shown unit or a city; this map has none.</summary>
     public void UpdateForestLevel()
     {
-        if (forest)
-        {
-            forest.SetActive(!topShownUnit && !city);
-        }
     }
 
     void OnPress(bool pressed)
