@@ -4,6 +4,6 @@ public enum EThreadRequestType
     CsCreateUnit, CsCreateCity, CsCreateResource, CsUnitUpdateAttributes, CsSetPos, CsMoveUnit, CsPlaySpecialAnimation,
     CsChangeEra, CsOnBeginGame, CsOnBeginTurn, CsOnEndTurn, CsBreakEndTurn, CsMoveCamera, CsGameSleep,
     CsPlaySound, CsStopSound, CsSetLoadingProgress, CsSetRateGame, CsCallJavaMethod,
-    CsRunSpaceStation, CsUpdateSpaceStationData,
+    CsRunSpaceStation, CsUpdateSpaceStationData, CsUICallback,
     CppEndTurn, CppCityControl, CppMoveUnit, CppRequestCityCombat, CppSendUnitControlEvent, CppShowSpaceStation,
 }

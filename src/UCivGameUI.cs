@@ -109,7 +109,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	const float kStickDeadZone = 0.2f;
 
 	static UCivUILoadingControl sLoadingControl;
-	static readonly Queue<Action> sMainThreadCalls = new Queue<Action>();
 
 	readonly Dictionary<string, UCivUIBaseView> mViews = new Dictionary<string, UCivUIBaseView>();
 	readonly List<GameObject> mHiddenPanels = new List<GameObject>();
@@ -128,8 +127,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		instance = this;
 		screenMode = (float)Screen.width / Screen.height > 1.4f ? UI.Mode.iPhone : UI.Mode.iPad;
 		UCivUIBaseView.visibleViews.Clear();
-		lock (sMainThreadCalls)
-			sMainThreadCalls.Clear();
 		unitList = unitListPanel.GetComponent<UnitListGrid>();
 		control = new UCivCityControl();
 		AddClickListener(howToWinButton, OnHowToWinButton);
@@ -141,17 +138,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 
 	void Update()
 	{
-		while (true)
-		{
-			Action a;
-			lock (sMainThreadCalls)
-			{
-				if (sMainThreadCalls.Count == 0)
-					break;
-				a = sMainThreadCalls.Dequeue();
-			}
-			a();
-		}
 		if (showEventMask)
 		{
 			showEventMask = false;
@@ -696,17 +682,14 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	{
 	}
 
-	/// <summary>Runs a callback now, or on the main thread's next Update when it comes from the game thread.</summary>
+	/// <summary>Runs a callback now, or queues it to the main thread when it comes from the game thread.</summary>
 	static void Post(long objId, Action<UCivGameUI> call)
 	{
 		if (objId == 0)
 			return;
 		UCivGameUI ui = _cppObjDict[objId];
 		if (UCivThreadUtil.CanSubmitThreadRequestFromGameThread())
-		{
-			lock (sMainThreadCalls)
-				sMainThreadCalls.Enqueue(() => { if (ui) call(ui); });
-		}
+			UCivThreadUtil.mainThreadRequests.SubmitRequest(EThreadRequestType.CsUICallback, false, (Action)(() => { if (ui) call(ui); }));
 		else if (ui)
 			call(ui);
 	}
