@@ -26,7 +26,6 @@ public class RateController : MonoBehaviour
 
     void OnRate(GameObject go)
     {
-        // The store page cannot be opened here.
         Tk.Log("Rate this game: store page not available");
         Close(false);
     }

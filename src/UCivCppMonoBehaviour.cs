@@ -4,8 +4,6 @@ using UnityEngine;
 /// <summary>Base of the behaviours bound to a native core object.</summary>
 public class UCivCppMonoBehaviour : MonoBehaviour
 {
-    protected IntPtr _cppPtr;
-
     public virtual long CppObjId()
     {
         return 0;
@@ -13,7 +11,6 @@ public class UCivCppMonoBehaviour : MonoBehaviour
 
     public virtual void CppBinding(IntPtr cppPtr)
     {
-        _cppPtr = cppPtr;
     }
 
     public virtual void UCivGame_CppStaticInit()
