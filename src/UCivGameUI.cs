@@ -178,16 +178,9 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		if (mViews.TryGetValue(name, out view) && view)
 			return view;
 		GameObject go = LoadUIObject(name);
-		view = go ? go.GetComponent<UCivUIBaseView>() : null;
-		if (!view)
-		{
-			if (go)
-			{
-				Tk.LogWarning(name + " has no view component");
-				Destroy(go);
-			}
+		if (!go)
 			return null;
-		}
+		view = go.GetComponent<UCivUIBaseView>();
 		Tk.SetParent(go, anchor);
 		mViews[name] = view;
 		view.Init(go);
