@@ -88,11 +88,6 @@ public class UCivAdvisorMenu : UCivCppMonoBehaviour
     static void UCiv_Create(IntPtr cpp)
     {
         UCivGameUI.instance.ToggleView("AdvisorView", true);
-        if (!mInstance)
-        {
-            Tk.LogWarning("UCivAdvisorMenu is not in the AdvisorView");
-            return;
-        }
         mInstance.CppBinding(cpp);
     }
 

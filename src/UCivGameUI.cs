@@ -301,8 +301,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 
 	public void SetReturnButton(bool show, UIEventListener.VoidDelegate onReturn)
 	{
-		if (!returnButton)
-			return;
 		UIEventListener.Get(returnButton).onClick = show ? onReturn : null;
 		returnButton.SetActive(show);
 	}

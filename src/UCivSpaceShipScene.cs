@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// The space station on the map: shows the parts built so far (children "Part&lt;i&gt;" of the
-/// optional prefab SpaceShip/SpaceShip) and plays the launch.
+/// prefab SpaceShip/SpaceShip) and plays the launch.
 /// </summary>
 public class UCivSpaceShipScene : MonoBehaviour
 {
@@ -21,10 +21,6 @@ public class UCivSpaceShipScene : MonoBehaviour
         if (!ship)
         {
             ship = Tk.LoadGameObject("SpaceShip/SpaceShip");
-            if (!ship)
-            {
-                ship = new GameObject("SpaceShip");
-            }
         }
         UCivTileInteraction tile = UCivTileInteraction.GetTile(x, y);
         ship.transform.parent = tile ? tile.transform : null;

@@ -16,10 +16,6 @@ public struct UCiv_CppString
 
     public string ToCsStringAndDelete()
     {
-        if (str == IntPtr.Zero)
-        {
-            return null;
-        }
         string s = Marshal.PtrToStringUTF8(str);
         Marshal.FreeCoTaskMem(str);
         str = IntPtr.Zero;

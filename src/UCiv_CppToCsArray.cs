@@ -10,7 +10,7 @@ public struct UCiv_CppToCsArray<T> where T : struct
 
     public T[] ToCsArray()
     {
-        T[] r = new T[count > 0 ? count : 0];
+        T[] r = new T[count];
         int size = Marshal.SizeOf(typeof(T));
         for (int i = 0; i < r.Length; ++i)
         {

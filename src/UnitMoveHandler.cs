@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Map indicators: the selected unit's marker, the long-press selection meter and the point
-/// marker of the terrain info. Each is the optional prefab Map/&lt;Name&gt; (else an empty object),
-/// made on first use.
+/// marker of the terrain info, each an empty object made on first use.
 /// </summary>
 public class UnitMoveHandler : MonoBehaviour
 {
@@ -60,11 +59,7 @@ public class UnitMoveHandler : MonoBehaviour
             {
                 return;
             }
-            indicator = Tk.LoadGameObject("Map/" + name);
-            if (!indicator)
-            {
-                indicator = new GameObject(name);
-            }
+            indicator = new GameObject(name);
             indicator.layer = UCivGame.instance.indicatorLayerId;
         }
         if (show)
