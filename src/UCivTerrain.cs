@@ -124,13 +124,8 @@ public class UCivTerrain : UCivCppMonoBehaviour
     static void UCiv_Create(IntPtr cpp)
     {
         UCivGame game = UCivGame.instance;
-        UCivTerrain terrain = game.GetComponent<UCivTerrain>();
-        if (!terrain)
-        {
-            terrain = game.gameObject.AddComponent<UCivTerrain>();
-        }
-        game.terrain = terrain;
-        terrain.CppBinding(cpp);
+        game.terrain = Tk.GetOrAddComponent<UCivTerrain>(game.gameObject);
+        game.terrain.CppBinding(cpp);
     }
 
     [UCivCppExport]
