@@ -118,7 +118,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	UCivUnit mSelectMoveUnit;
 	UCivTileInteraction mMoveTargetTile;
 	readonly bool[] mKeyDown = new bool[20];
-	readonly bool[] mKeyHeld = new bool[20];
 	readonly float[] mKeyTime = new float[20];
 
 	void Awake()
@@ -458,23 +457,19 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		if (down && !mKeyDown[k])
 		{
 			mKeyDown[k] = true;
-			mKeyHeld[k] = false;
 			mKeyTime[k] = 0;
 			SendVirtualKey(key, true, false, 0);
 		}
-		else if (down && !mKeyHeld[k])
+		else if (down && mKeyTime[k] < kKeyHoldTime)
 		{
 			mKeyTime[k] += Time.deltaTime;
 			if (mKeyTime[k] >= kKeyHoldTime)
-			{
-				mKeyHeld[k] = true;
 				SendVirtualKey(key, true, true, 0);
-			}
 		}
 		else if (!down && mKeyDown[k])
 		{
 			mKeyDown[k] = false;
-			SendVirtualKey(key, false, mKeyHeld[k], 0);
+			SendVirtualKey(key, false, mKeyTime[k] >= kKeyHoldTime, 0);
 		}
 	}
 
