@@ -11,15 +11,10 @@ public class UIDragScrollPanel : MonoBehaviour
 	public OnDragFinished onDragFinished;
 	public float springStrength = 8f;
 
-	GameObject mCenteredObject;
 	float mRemaining;
 	bool mSnapping;
 
-	public GameObject centeredObject
-	{
-		get { return mCenteredObject; }
-		set { mCenteredObject = value; }
-	}
+	public GameObject centeredObject { get; set; }
 
 	public void Press(bool pressed)
 	{
@@ -38,7 +33,7 @@ public class UIDragScrollPanel : MonoBehaviour
 	public void RecenterOn(int index)
 	{
 		Transform t = transform.GetChild(index);
-		mCenteredObject = t.gameObject;
+		centeredObject = t.gameObject;
 		mRemaining = -t.GetComponent<UIDragScrollObject>().mOffset;
 		mSnapping = true;
 	}
