@@ -1,23 +1,10 @@
 // Stand-in for UnityEngine's Android bridge (Unity engine, not available here): there is no Java VM, so handles are zero and calls return default values.
 using System;
-using System.Runtime.InteropServices;
 
 #pragma warning disable CS8981
 namespace UnityEngine
 {
-    [StructLayout(LayoutKind.Explicit)]
-    public struct jvalue
-    {
-        [FieldOffset(0)] public bool z;
-        [FieldOffset(0)] public sbyte b;
-        [FieldOffset(0)] public char c;
-        [FieldOffset(0)] public short s;
-        [FieldOffset(0)] public int i;
-        [FieldOffset(0)] public long j;
-        [FieldOffset(0)] public float f;
-        [FieldOffset(0)] public double d;
-        [FieldOffset(0)] public IntPtr l;
-    }
+    public struct jvalue { }
 
     public static class AndroidJNI
     {
@@ -34,7 +21,6 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { }
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return default(T); }
-        public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
         public T GetStatic<T>(string fieldName) { return default(T); }
         public void Dispose() { }

@@ -6,17 +6,15 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
     [Serializable]
     public sealed class AnimationEvent
     {
         public float time;
-        public string functionName = "", stringParameter = "";
+        public string functionName = "";
         public int intParameter;
-        public float floatParameter;
-        public Object objectReferenceParameter;
     }
 
     public sealed class AnimationClip : Object
@@ -27,10 +25,8 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public AnimationEvent[] events
         {
-            get { return (AnimationEvent[])m_events.Clone(); }
             set { m_events = (AnimationEvent[])(value ?? new AnimationEvent[0]).Clone(); Array.Sort(m_events, (a, b) => a.time.CompareTo(b.time)); }
         }
-        public void AddEvent(AnimationEvent e) { var l = new List<AnimationEvent>(m_events) { e }; events = l.ToArray(); }
         internal AnimationEvent[] Events { get { return m_events; } }
     }
 
@@ -39,8 +35,6 @@ namespace UnityEngine
         public static implicit operator bool(TrackedReference r) { return r is AnimationState s ? !s.m_removed && s.m_anim : r != null; }
         public static bool operator ==(TrackedReference a, TrackedReference b) { return ReferenceEquals(a, b); }
         public static bool operator !=(TrackedReference a, TrackedReference b) { return !ReferenceEquals(a, b); }
-        public override bool Equals(object o) { return ReferenceEquals(this, o); }
-        public override int GetHashCode() { return base.GetHashCode(); }
     }
 
     [Serializable]
@@ -54,13 +48,10 @@ namespace UnityEngine
         public string name { get; set; }
         public AnimationClip clip { get; internal set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
         public int layer { get; set; }
         public float length { get { return clip != null ? clip.length : 0f; } }
-        public float time { get { return m_time; } set { m_time = value; m_fresh = true; } }
-        public float normalizedTime { get { return length > 0 ? m_time / length : 0f; } set { time = value * length; } }
-        public WrapMode wrapMode { get { return m_wrap; } set { m_wrap = value; } }
-        public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
+        public float time { set { m_time = value; m_fresh = true; } }
+        public WrapMode wrapMode { set { m_wrap = value; } }
 
         internal WrapMode Mode
         {
@@ -75,16 +66,8 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public AnimationClip[] clips
-        {
-            get { return m_states.ConvertAll(s => s.clip).ToArray(); }
-            private set { foreach (AnimationClip c in value) if (c != null) AddClip(c, c.name); }
-        }
-        public WrapMode wrapMode
-        {
-            get { return m_wrap; }
-            set { m_wrap = value; foreach (AnimationState s in m_states) s.m_wrap = value; }
-        }
+        public AnimationClip[] clips { set { foreach (AnimationClip c in value) if (c != null) AddClip(c, c.name); } }
+        public WrapMode wrapMode { set { m_wrap = value; foreach (AnimationState s in m_states) s.m_wrap = value; } }
         public AnimationState this[string name] { get { return m_states.Find(s => s.name == name); } }
         public bool isPlaying { get { return m_states.Exists(s => s.m_enabled); } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.m_enabled; }
@@ -119,9 +102,7 @@ namespace UnityEngine
             if (!st.m_enabled) Rewind(st, true);
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
         public void Stop() { foreach (AnimationState s in m_states) Rewind(s, false); }
-        public void Stop(string name) { AnimationState s = this[name]; if (s != null) Rewind(s, false); }
         static void Rewind(AnimationState s, bool play) { s.m_enabled = play; s.m_time = 0f; s.m_fresh = true; }
 
         internal override void EngineEnable() { if (playAutomatically && clip != null) Play(); }
@@ -134,7 +115,7 @@ namespace UnityEngine
                 if (!s.m_enabled || m_destroyed || !m_on) continue;
                 float len = s.length, from = s.m_time, to = from + dt * s.speed;
                 WrapMode mode = s.Mode;
-                bool incl = s.m_fresh, loop = (mode == WrapMode.Loop || mode == WrapMode.PingPong) && len > 0f;
+                bool incl = s.m_fresh, loop = mode == WrapMode.Loop && len > 0f;
                 s.m_fresh = false;
                 for (int guard = 0; guard < 1000; guard++)
                 {
@@ -154,19 +135,15 @@ namespace UnityEngine
                 if ((incl ? e.time >= from : e.time > from) && e.time <= to && s.m_enabled && m_on) Send(e);
         }
 
-        // Unity passes the parameter that the receiving method's signature asks for.
+        // The receiver takes no parameter or the event's int parameter.
         void Send(AnimationEvent e)
         {
             foreach (Component c in m_go.m_components.ToArray())
                 foreach (MethodInfo m in Messages.Find(c.GetType(), e.functionName))
                 {
                     ParameterInfo[] p = m.GetParameters();
-                    if (p.Length > 1) continue;
-                    Type t = p.Length == 1 ? p[0].ParameterType : null;
-                    object a = t == null ? null : t == typeof(AnimationEvent) ? e : t == typeof(int) ? e.intParameter : t.IsEnum ? Enum.ToObject(t, e.intParameter)
-                        : t == typeof(float) ? e.floatParameter : t == typeof(string) ? e.stringParameter : typeof(Object).IsAssignableFrom(t) ? (object)e.objectReferenceParameter : null;
-                    if (t != null && a == null && t.IsValueType) continue;
-                    Messages.Invoke(m, c, t == null ? null : new[] { a });
+                    if (p.Length > 1 || p.Length == 1 && p[0].ParameterType != typeof(int)) continue;
+                    Messages.Invoke(m, c, p.Length == 0 ? null : new object[] { e.intParameter });
                     return;
                 }
             Debug.LogWarning("'" + m_go.name + "' AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");

@@ -10,10 +10,6 @@ namespace UnityEngine
         public float time, value, inTangent, outTangent;
 
         public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     [Serializable]
@@ -26,7 +22,6 @@ namespace UnityEngine
 
         public Keyframe[] keys
         {
-            get { return m_keys.ToArray(); }
             set { m_keys = new List<Keyframe>(value ?? new Keyframe[0]); m_keys.Sort((a, b) => a.time.CompareTo(b.time)); }
         }
 

@@ -9,9 +9,7 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float time { get { return (float)EngineHost.s_time; } }
         public static float deltaTime { get { return EngineHost.frameStep * timeScale; } }
-        public static float unscaledDeltaTime { get { return EngineHost.frameStep; } }
         public static float realtimeSinceStartup { get { return (float)EngineHost.s_realtime; } }
-        public static int frameCount { get { return EngineHost.s_frame; } }
     }
 
     public static class Application
@@ -21,7 +19,6 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static SystemLanguage systemLanguage { get { return EngineHost.systemLanguage; } }
         public static NetworkReachability internetReachability { get { return EngineHost.internetReachability; } }
-        public static int loadedLevel { get { return 0; } }
         public static string persistentDataPath
         {
             get { Directory.CreateDirectory(EngineHost.persistentDataPath); return EngineHost.persistentDataPath; }
@@ -67,13 +64,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5,
-        WindowsEditor = 7, IPhonePlayer = 8, XBOX360 = 10, Android = 11, LinuxPlayer = 13
-    }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public enum SystemLanguage
     {

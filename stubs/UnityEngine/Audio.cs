@@ -7,13 +7,11 @@ namespace UnityEngine
     {
         AudioClip() { }
         public float length { get; private set; }
-        public int frequency { get { return AudioSettings.outputSampleRate; } }
-        public int samples { get { return (int)(length * frequency); } }
     }
 
     public sealed class AudioSource : Behaviour
     {
-        [NonSerialized] bool m_playing, m_paused;
+        [NonSerialized] bool m_playing;
         [NonSerialized] float m_time, m_delay;
 
         public AudioClip clip { get; set; }
@@ -21,24 +19,18 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public float pan { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public float time { get { return m_time; } set { m_time = value; } }
-        public bool isPlaying { get { return m_playing && !m_paused; } }
+        public float time { get { return m_time; } }
+        public bool isPlaying { get { return m_playing; } }
 
         public void Play() { PlayDelayed(0f); }
-        public void Play(ulong delay) { PlayDelayed(delay / (float)AudioSettings.outputSampleRate); }
         public void PlayDelayed(float delay)
         {
             m_playing = clip != null;
-            m_paused = false;
             m_time = 0f;
             m_delay = delay;
         }
-        public void PlayScheduled(double time) { PlayDelayed((float)Math.Max(0.0, time - AudioSettings.dspTime)); }
-        public void Stop() { m_playing = m_paused = false; m_time = 0f; }
-        public void Pause() { m_paused = m_playing; }
-        public void UnPause() { m_paused = false; }
+        public void Stop() { m_playing = false; m_time = 0f; }
 
         internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
         internal override void EngineDisable() { Stop(); }
@@ -46,7 +38,7 @@ namespace UnityEngine
 
         internal override void Tick(float dt, float unscaledDt)
         {
-            if (!m_playing || m_paused) return;
+            if (!m_playing) return;
             float d = unscaledDt;
             if (m_delay > 0f)
             {

@@ -9,7 +9,7 @@ namespace UnityEngine
 
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
@@ -17,10 +17,8 @@ namespace UnityEngine
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public Rect pixelRect { get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } }
         public float aspect { get { Rect r = pixelRect; return m_aspect > 0f ? m_aspect : r.width / r.height; } set { m_aspect = value; } }
-        public void ResetAspect() { m_aspect = -1f; }
 
         public static Camera main { get { return EngineHost.s_cameras.Find(c => c.m_go.CompareTag("MainCamera")); } }
-        public static Camera[] allCameras { get { return EngineHost.s_cameras.ToArray(); } }
 
         internal override void EngineEnable() { EngineHost.s_cameras.Add(this); }
         internal override void EngineDisable() { EngineHost.s_cameras.Remove(this); }
@@ -43,7 +41,6 @@ namespace UnityEngine
         public Vector3 ViewportToScreenPoint(Vector3 v) { Rect r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
         public Vector3 ScreenToViewportPoint(Vector3 p) { Rect r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
         public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) { return ViewportToWorldPoint(ScreenToViewportPoint(p)); }
 
         public Ray ScreenPointToRay(Vector3 p)
         {

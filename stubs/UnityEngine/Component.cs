@@ -12,32 +12,19 @@ namespace UnityEngine
         public Transform transform { get { return m_go != null ? m_go.m_transform : null; } }
         public override string name { get { return m_go != null ? m_go.name : base.name; } set { if (m_go != null) m_go.name = value; else base.name = value; } }
         public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
-        public bool CompareTag(string t) { return m_go.CompareTag(t); }
 
         public Component GetComponent(Type type) { return m_go.GetComponent(type); }
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public Component[] GetComponents(Type type) { return m_go.GetComponents(type); }
         public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-        public Component GetComponentInChildren(Type type) { return m_go.GetComponentInChildren(type); }
         public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_go.GetComponentsInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(false); }
-        public Component GetComponentInParent(Type type) { return m_go.GetComponentInParent(type); }
         public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
 
-        public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
-        public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_go.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { m_go.BroadcastMessage(methodName, options); }
         public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_go.BroadcastMessage(methodName, value, options); }
 
         public Animation animation { get { return m_go.animation; } }
-        public AudioSource audio { get { return m_go.audio; } }
         public Camera camera { get { return m_go.camera; } }
-        public Collider collider { get { return m_go.collider; } }
-        public Renderer renderer { get { return m_go.renderer; } }
-        public ParticleSystem particleSystem { get { return m_go.particleSystem; } }
 
         // Engine side of the life cycle (MonoBehaviour sends the script messages; engine parts react here).
         internal virtual bool EnabledFlag { get { return true; } }
@@ -54,7 +41,6 @@ namespace UnityEngine
         [NonSerialized] internal bool m_enabled = true;
 
         internal override bool EnabledFlag { get { return m_enabled; } }
-        public bool isActiveAndEnabled { get { return m_on; } }
         public bool enabled
         {
             get { return m_enabled; }

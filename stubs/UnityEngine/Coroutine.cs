@@ -22,7 +22,6 @@ namespace UnityEngine
 
         internal MonoBehaviour m_owner;
         internal IEnumerator m_routine;
-        internal string m_method;
         internal bool m_done;
         Wait m_wait;
         int m_frame;
@@ -32,9 +31,9 @@ namespace UnityEngine
 
         Coroutine() { }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { m_owner = owner, m_routine = routine, m_method = method };
+            var c = new Coroutine { m_owner = owner, m_routine = routine };
             owner.m_coroutines.Add(c);
             s_all.Add(c);
             c.Step();
@@ -59,7 +58,7 @@ namespace UnityEngine
                 object y = m_routine.Current;
                 m_frame = EngineHost.s_frame;
                 m_on = null;
-                if (y is IEnumerator e2) y = Start(m_owner, e2, null);
+                if (y is IEnumerator e2) y = Start(m_owner, e2);
                 if (y is Coroutine child)
                 {
                     if (child.m_done) continue;

@@ -72,7 +72,6 @@ namespace UnityEngine
                 s_pendingDestroy.RemoveAt(i--);
                 DestroyNow(o);
             }
-            Input.EndFrame();
             s_objects.RemoveAll(o => o.m_destroyed);
             s_behaviours.RemoveAll(o => o.m_destroyed);
             s_tickers.RemoveAll(o => o.m_destroyed);
@@ -95,7 +94,7 @@ namespace UnityEngine
             return done();
         }
 
-        public static void SetKey(KeyCode key, bool down) { Input.Set(key, down); }
+        public static void SetKey(KeyCode key, bool down) { if (down) Input.s_held.Add(key); else Input.s_held.Remove(key); }
         public static void SetAxis(string axis, float v) { Input.s_axes[axis] = v; }
         public static void TypeText(string text) { GUI.s_typed = text; }
         public static void PressButton(string label) { GUI.s_pressed = label; }
@@ -151,8 +150,7 @@ namespace UnityEngine
         internal static void AddRequired(GameObject go, Type type, bool lifecycle)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t, lifecycle, true);
+                if (!r.m_Type0.IsAbstract && go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0, lifecycle, true);
         }
 
         internal static void Attach(GameObject go, Component c)

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int v) { return Math.Abs(v); }
         public static float Min(float a, float b) { return a < b ? a : b; }
-        public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Max(int a, int b) { return a > b ? a : b; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
@@ -22,10 +21,7 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
-        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Round(float f) { return (float)Math.Round(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
@@ -43,7 +39,6 @@ namespace UnityEngine
         static System.Random s_rng = new System.Random(DefaultSeed);
 
         internal static void Reseed() { s_rng = new System.Random(DefaultSeed); }
-        public static int seed { set { s_rng = new System.Random(value); } }
 
         public static float value { get { return s_rng.Next(0, 16777217) / 16777216f; } }
         public static int Range(int min, int max) { return max > min ? s_rng.Next(min, max) : min; }
@@ -68,10 +63,6 @@ namespace UnityEngine
                 s_names.Add(name);
                 return s_names.Count - 1;
             }
-        }
-        public static string LayerToName(int layer)
-        {
-            lock (s_names) return layer >= 0 && layer < s_names.Count ? s_names[layer] : "";
         }
     }
 }

@@ -57,7 +57,6 @@ namespace UnityEngine
             Object[] all = Find(type, true);
             return all.Length > 0 ? all[0] : null;
         }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object[] FindObjectsOfType(Type type) { return Find(type, false); }
 
         static Object[] Find(Type type, bool first)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs (Unity engine, not available here): settings in <persistentDataPath>/PlayerPrefs.json ({"key": 1, "f": 0.5, "s": "text"}; floats always carry a '.').
+// Stand-in for UnityEngine.PlayerPrefs (Unity engine, not available here): settings in <persistentDataPath>/PlayerPrefs.json ({"key": 1, "s": "text"}).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,11 +22,7 @@ namespace UnityEngine
                 if (File.Exists(FilePath))
                     using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(FilePath)))
                         foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-                        {
-                            if (p.Value.ValueKind == JsonValueKind.String) d[p.Name] = p.Value.GetString();
-                            else if (p.Value.GetRawText().IndexOfAny(new[] { '.', 'e', 'E' }) >= 0) d[p.Name] = (float)p.Value.GetDouble();
-                            else d[p.Name] = p.Value.GetInt32();
-                        }
+                            d[p.Name] = p.Value.ValueKind == JsonValueKind.String ? p.Value.GetString() : p.Value.GetInt32();
             }
             catch (Exception e) { Debug.LogError("PlayerPrefs: cannot read " + FilePath + ": " + e.Message); }
             lock (s_lock) s_prefs = d;
@@ -37,14 +33,11 @@ namespace UnityEngine
         static void Set(string key, object v) { lock (s_lock) Prefs[key] = v; }
 
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static bool HasKey(string key) { lock (s_lock) return Prefs.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (s_lock) Prefs.Remove(key); }
-        public static void DeleteAll() { lock (s_lock) Prefs.Clear(); }
 
         public static void Save()
         {
@@ -58,13 +51,7 @@ namespace UnityEngine
                     {
                         w.WritePropertyName(kv.Key);
                         if (kv.Value is string s) w.WriteStringValue(s);
-                        else if (kv.Value is int i) w.WriteNumberValue(i);
-                        else
-                        {
-                            float f = (float)kv.Value;
-                            string txt = float.IsFinite(f) ? f.ToString("R", Mathf.Inv) : "0";
-                            w.WriteRawValue(txt.IndexOfAny(new[] { '.', 'E' }) >= 0 ? txt : txt + ".0");
-                        }
+                        else w.WriteNumberValue((int)kv.Value);
                     }
                     w.WriteEndObject();
                 }

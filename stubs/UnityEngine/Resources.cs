@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static void Clear() { s_cache.Clear(); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
             string file = Find(path + ".json");

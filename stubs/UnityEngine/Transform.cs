@@ -17,7 +17,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return m_pos; } set { m_pos = value; } }
         public Quaternion localRotation { get { return m_rot; } set { m_rot = value; } }
         public Vector3 localScale { get { return m_scale; } set { m_scale = value; } }
-        public Vector3 localEulerAngles { get { return m_rot.eulerAngles; } set { m_rot = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -29,11 +28,8 @@ namespace UnityEngine
             get { return m_parent == null ? m_rot : m_parent.rotation * m_rot; }
             set { m_rot = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return m_parent == null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale); } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
+        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -41,16 +37,6 @@ namespace UnityEngine
             {
                 Matrix4x4 m = Matrix4x4.TRS(m_pos, m_rot, m_scale);
                 return m_parent == null ? m : m_parent.localToWorldMatrix * m;
-            }
-        }
-        public Matrix4x4 worldToLocalMatrix
-        {
-            get
-            {
-                Vector3 s = new Vector3(Inv(m_scale.x), Inv(m_scale.y), Inv(m_scale.z));
-                Matrix4x4 m = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, s) * Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(m_rot), Vector3.one)
-                    * Matrix4x4.TRS(-m_pos, Quaternion.identity, Vector3.one);
-                return m_parent == null ? m : m * m_parent.worldToLocalMatrix;
             }
         }
         static float Inv(float f) { return f != 0f ? 1f / f : 0f; }
@@ -67,7 +53,6 @@ namespace UnityEngine
 
 
         public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (ReferenceEquals(p, m_parent)) return;
@@ -94,7 +79,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {

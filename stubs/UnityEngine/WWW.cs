@@ -19,10 +19,8 @@ namespace UnityEngine
         string m_error;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             m_frame = EngineHost.s_frame;
             HttpRequestMessage req;
             try
@@ -36,21 +34,10 @@ namespace UnityEngine
                 return;
             }
             req.Headers.ConnectionClose = true;
-            if (postData != null)
-            {
-                req.Content = new ByteArrayContent(postData);
-                req.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
-            }
+            if (postData != null) req.Content = new ByteArrayContent(postData);
             if (headers != null)
                 foreach (var h in headers)
-                {
-                    if (req.Content != null && h.Key.StartsWith("Content-", StringComparison.OrdinalIgnoreCase))
-                    {
-                        req.Content.Headers.Remove(h.Key);
-                        req.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    }
-                    else req.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                }
+                    if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value)) req.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
             m_task = Send(req);
         }
 
@@ -71,7 +58,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public bool isDone
         {
             get
@@ -80,7 +66,6 @@ namespace UnityEngine
                 return m_task.IsCompleted;
             }
         }
-        public float progress { get { return isDone ? 1f : 0f; } }
         public string error { get { return isDone ? m_error : null; } }
         public byte[] bytes { get { return isDone ? m_bytes : new byte[0]; } }
         public string text { get { return isDone ? Encoding.UTF8.GetString(m_bytes) : ""; } }
