@@ -120,7 +120,6 @@ public static class NGUIDebug
 /// <summary>Unscaled time, following the engine's loop.</summary>
 public class RealTime : MonoBehaviour
 {
-    public static float time { get { return Time.realtimeSinceStartup; } }
     public static float deltaTime { get { return Time.deltaTime; } }
 }
 

@@ -30,22 +30,12 @@ public class UICamera : MonoBehaviour
     internal static readonly List<UICamera> list = new List<UICamera>();
     const float clickThreshold = 40f;
     static bool mDown;
-    static int mScreenW, mScreenH;
 
     /// <summary>Touches down; the one being released still counts during its release.</summary>
     public static int touchCount { get { return mDown ? 1 : 0; } }
 
-    void Awake() { mScreenW = Screen.width; mScreenH = Screen.height; }
     void OnEnable() { list.Add(this); }
     void OnDisable() { list.Remove(this); }
-
-    void Update()
-    {
-        if (Screen.width == mScreenW && Screen.height == mScreenH) return;
-        mScreenW = Screen.width;
-        mScreenH = Screen.height;
-        if (onScreenResize != null) onScreenResize();
-    }
 
     /// <summary>Host input: OnPress(pressed) to go; a release after a press on go without a drag also sends OnClick.</summary>
     public static void Press(GameObject go, bool pressed)

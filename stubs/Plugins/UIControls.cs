@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIGrid, UIInput, UIImageButton and UICheckbox (NGUI, not available here).
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
@@ -7,11 +6,8 @@ public class UIGrid : MonoBehaviour
     public enum Arrangement { Horizontal, Vertical }
 
     public Arrangement arrangement = Arrangement.Horizontal;
-    public int maxPerLine = 0;
     public float cellWidth = 200f;
     public float cellHeight = 200f;
-    public bool sorted = false;
-    public bool hideInactive = true;
     bool mReposition;
 
     /// <summary>Lays the children out again on the next Update.</summary>
@@ -25,23 +21,18 @@ public class UIGrid : MonoBehaviour
         enabled = false;
     }
 
-    /// <summary>Places the (active) children in cells, maxPerLine to a row (or column), sorted by name if asked.</summary>
+    /// <summary>Places the active children in one row (or column) of cells.</summary>
     public void Reposition()
     {
         mReposition = false;
-        List<Transform> list = new List<Transform>();
+        int x = 0;
         for (int i = 0; i < transform.childCount; ++i)
         {
             Transform t = transform.GetChild(i);
-            if (!hideInactive || t.gameObject.activeSelf) list.Add(t);
-        }
-        if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
-        int x = 0, y = 0;
-        foreach (Transform t in list)
-        {
+            if (!t.gameObject.activeSelf) continue;
             float z = t.localPosition.z;
-            t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, -cellHeight * y, z) : new Vector3(cellWidth * y, -cellHeight * x, z);
-            if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
+            t.localPosition = arrangement == Arrangement.Horizontal ? new Vector3(cellWidth * x, 0f, z) : new Vector3(0f, -cellHeight * x, z);
+            ++x;
         }
     }
 }
@@ -49,14 +40,8 @@ public class UIGrid : MonoBehaviour
 public class UIInput : MonoBehaviour
 {
     public UILabel label;
-    string mDefaultText = "";
-
-    /// <summary>Text shown by the label while nothing has been typed.</summary>
-    public string defaultText
-    {
-        get { return mDefaultText; }
-        set { mDefaultText = value; if (label != null) label.text = value; }
-    }
+    /// <summary>Text shown while nothing has been typed.</summary>
+    public string defaultText { get; set; } = "";
 }
 
 public class UIImageButton : MonoBehaviour
@@ -68,7 +53,6 @@ public class UIImageButton : MonoBehaviour
     /// <summary>Enables the collider and shows the normal or the disabled sprite.</summary>
     public bool isEnabled
     {
-        get { Collider col = GetComponent<Collider>(); return col != null && col.enabled; }
         set
         {
             Collider col = GetComponent<Collider>();
@@ -81,7 +65,6 @@ public class UIImageButton : MonoBehaviour
 
 public class UICheckbox : MonoBehaviour
 {
-    public UISprite checkSprite;
     public Transform radioButtonRoot;
     [SerializeField] bool mChecked;
 
@@ -92,7 +75,6 @@ public class UICheckbox : MonoBehaviour
         set
         {
             mChecked = value;
-            if (checkSprite != null) checkSprite.alpha = value ? 1f : 0f;
             if (!value || radioButtonRoot == null) return;
             foreach (UICheckbox cb in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
                 if (cb != this && cb.mChecked) cb.forceIsChecked = false;

@@ -5,13 +5,10 @@ using UnityEngine;
 
 public class UILabel : UIWidget
 {
-    public enum Overflow { ShrinkContent, ClampContent, ResizeFreely, ResizeHeight }
-
     static readonly Regex mCode = new Regex(@"\G\[([0-9a-fA-F]{6}|-)\]");
 
     [SerializeField] string mText = "";
     [SerializeField] int mFontSize = 16;
-    [SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
     [SerializeField] Font mTrueTypeFont;
     string mProcessedText;
     bool mShouldBeProcessed = true;
@@ -34,7 +31,7 @@ public class UILabel : UIWidget
 
     public Font trueTypeFont { get { return mTrueTypeFont; } set { mTrueTypeFont = value; MarkAsChanged(); } }
 
-    /// <summary>The text as printed: wrapped to the widget and cut or shrunk to fit, by the overflow setting.</summary>
+    /// <summary>The text as printed: wrapped to the widget and shrunk to fit.</summary>
     public string processedText { get { if (mShouldBeProcessed) ProcessText(); return mProcessedText; } }
 
     public override int width { get { if (mShouldBeProcessed) ProcessText(); return mWidth; } set { base.width = value; } }
@@ -44,13 +41,12 @@ public class UILabel : UIWidget
 
     static float Advance(char c, int size) { return c < 0x2E80 ? size * 0.5f : size; }
 
-    string Wrap(string s, int size, out int lines, out float maxW)
+    string Wrap(string s, int size, out int lines)
     {
         StringBuilder sb = new StringBuilder();
-        lines = 1; maxW = 0f;
+        lines = 1;
         float x = 0f;
         int lineStart = 0, lastSpace = -1;
-        bool wrap = mOverflow != Overflow.ResizeFreely;
         for (int i = 0; i < s.Length; ++i)
         {
             Match m = mCode.Match(s, i);
@@ -58,7 +54,7 @@ public class UILabel : UIWidget
             char c = s[i];
             if (c == '\n') { sb.Append(c); ++lines; x = 0f; lineStart = sb.Length; lastSpace = -1; continue; }
             float w = Advance(c, size);
-            if (wrap && x + w > mWidth && sb.Length > lineStart)
+            if (x + w > mWidth && sb.Length > lineStart)
             {
                 if (lastSpace > lineStart && c != ' ') sb[lastSpace] = '\n';
                 else sb.Append('\n');
@@ -71,7 +67,6 @@ public class UILabel : UIWidget
             if (c == ' ') lastSpace = sb.Length;
             sb.Append(c);
             x += w;
-            if (x > maxW) maxW = x;
         }
         return sb.ToString();
     }
@@ -92,23 +87,10 @@ public class UILabel : UIWidget
     {
         mShouldBeProcessed = false;
         int lines;
-        float w;
         mPrintSize = mFontSize;
-        mProcessedText = Wrap(mText ?? "", mPrintSize, out lines, out w);
-        while (mOverflow == Overflow.ShrinkContent && mPrintSize > 1 && lines * mPrintSize > mHeight)
-            mProcessedText = Wrap(mText ?? "", --mPrintSize, out lines, out w);
-        if (mOverflow == Overflow.ClampContent)
-        {
-            int keep = Mathf.Max(1, mHeight / Mathf.Max(1, mPrintSize));
-            string[] all = mProcessedText.Split('\n');
-            if (all.Length > keep) mProcessedText = string.Join("\n", all, 0, keep);
-        }
-        else if (mOverflow == Overflow.ResizeFreely)
-        {
-            mWidth = Mathf.Max(2, Mathf.CeilToInt(w));
-            mHeight = Mathf.Max(2, lines * mPrintSize);
-        }
-        else if (mOverflow == Overflow.ResizeHeight) mHeight = Mathf.Max(2, lines * mPrintSize);
+        mProcessedText = Wrap(mText ?? "", mPrintSize, out lines);
+        while (mPrintSize > 1 && lines * mPrintSize > mHeight)
+            mProcessedText = Wrap(mText ?? "", --mPrintSize, out lines);
     }
 
     void LateUpdate()

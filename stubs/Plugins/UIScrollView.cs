@@ -4,7 +4,7 @@ using UnityEngine;
 [RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
-    public enum Movement { Horizontal, Vertical, Unrestricted }
+    public enum Movement { Horizontal, Vertical }
     public delegate void OnDragFinished();
 
     public Movement movement = Movement.Horizontal;
@@ -60,7 +60,6 @@ public class UIProgressBar : MonoBehaviour
     public delegate void OnDragFinished();
 
     public UIWidget foregroundWidget;
-    public UIWidget backgroundWidget;
     public OnDragFinished onDragFinished;
     [SerializeField] float mValue = 1f;
 
@@ -78,12 +77,8 @@ public class UIProgressBar : MonoBehaviour
 
     public float alpha
     {
-        get { return foregroundWidget != null ? foregroundWidget.alpha : backgroundWidget != null ? backgroundWidget.alpha : 1f; }
-        set
-        {
-            if (foregroundWidget != null) foregroundWidget.alpha = value;
-            if (backgroundWidget != null) backgroundWidget.alpha = value;
-        }
+        get { return foregroundWidget != null ? foregroundWidget.alpha : 1f; }
+        set { if (foregroundWidget != null) foregroundWidget.alpha = value; }
     }
 }
 

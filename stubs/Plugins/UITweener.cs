@@ -47,35 +47,20 @@ public class EventDelegate
     }
 }
 
-/// <summary>Base of the tweens: advances a factor 0..1 over duration (after delay) on Update and samples it.</summary>
+/// <summary>Base of the tweens: advances a factor 0..1 over duration on Update and samples it.</summary>
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method { Linear, EaseIn, EaseOut, EaseInOut }
-    public enum Style { Once, Loop, PingPong }
+    public enum Method { Linear, EaseIn, EaseOut }
 
     public Method method = Method.Linear;
-    public Style style = Style.Once;
-    public float delay = 0f;
     public float duration = 1f;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
-    bool mStarted;
-    float mStartTime;
     float mFactor;
-    float mDir = 1f;
 
     protected void Update()
     {
-        float time = RealTime.time;
-        if (!mStarted) { mStarted = true; mStartTime = time + delay; }
-        if (time < mStartTime) return;
-        mFactor += (duration > 0f ? 1f / duration : 1000f) * RealTime.deltaTime * mDir;
-        if (style == Style.Loop) { if (mFactor > 1f) mFactor -= Mathf.Floor(mFactor); }
-        else if (style == Style.PingPong)
-        {
-            if (mFactor > 1f) { mFactor = 2f - mFactor; mDir = -1f; }
-            else if (mFactor < 0f) { mFactor = -mFactor; mDir = 1f; }
-        }
-        if (style == Style.Once && mFactor >= 1f)
+        mFactor += (duration > 0f ? 1f / duration : 1000f) * RealTime.deltaTime;
+        if (mFactor >= 1f)
         {
             mFactor = 1f;
             Sample(1f);
@@ -91,7 +76,6 @@ public abstract class UITweener : MonoBehaviour
         float v = Mathf.Clamp01(factor);
         if (method == Method.EaseIn) v = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - v));
         else if (method == Method.EaseOut) v = Mathf.Sin(0.5f * Mathf.PI * v);
-        else if (method == Method.EaseInOut) v = v - Mathf.Sin(v * 2f * Mathf.PI) / (2f * Mathf.PI);
         OnUpdate(v);
     }
 
@@ -101,11 +85,8 @@ public abstract class UITweener : MonoBehaviour
     {
         T comp = go.GetComponent<T>();
         if (comp == null) comp = go.AddComponent<T>();
-        comp.mStarted = false;
         comp.mFactor = 0f;
-        comp.mDir = 1f;
         comp.duration = duration;
-        comp.style = Style.Once;
         comp.enabled = true;
         return comp;
     }

@@ -1,5 +1,4 @@
 // Stand-in for NGUI's UIWidget, UISprite, UITexture and UIAtlas (NGUI, not available here): widgets keep their values.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIWidget : MonoBehaviour
@@ -37,41 +36,14 @@ public class UISprite : UIWidget
     public UIAtlas atlas { get { return mAtlas; } set { mAtlas = value; MarkAsChanged(); } }
     public string spriteName { get { return mSpriteName; } set { mSpriteName = value; MarkAsChanged(); } }
     public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); MarkAsChanged(); } }
-
-    public override void MakePixelPerfect()
-    {
-        base.MakePixelPerfect();
-        UISpriteData sd = mAtlas != null ? mAtlas.GetSprite(mSpriteName) : null;
-        if (sd == null) return;
-        mWidth = Mathf.Max(2, sd.width);
-        mHeight = Mathf.Max(2, sd.height);
-        MarkAsChanged();
-    }
 }
 
 public class UITexture : UIWidget
 {
     [SerializeField] Texture mTexture;
 
-    public Texture mainTexture { get { return mTexture; } set { mTexture = value; MarkAsChanged(); } }
+    public Texture mainTexture { set { mTexture = value; MarkAsChanged(); } }
 }
 
-[System.Serializable]
-public class UISpriteData
-{
-    public string name;
-    public int width;
-    public int height;
-}
-
-/// <summary>Sprite atlas asset: a name and the sprites it lists.</summary>
-public class UIAtlas : ScriptableObject
-{
-    public List<UISpriteData> spriteList = new List<UISpriteData>();
-
-    public UISpriteData GetSprite(string spriteName)
-    {
-        foreach (UISpriteData sd in spriteList) if (sd != null && sd.name == spriteName) return sd;
-        return null;
-    }
-}
+/// <summary>Sprite atlas asset (a name only).</summary>
+public class UIAtlas : ScriptableObject { }

@@ -108,7 +108,7 @@ namespace UnityEngine
         internal override void EngineEnable() { if (playAutomatically && clip != null) Play(); }
         internal override bool Ticks { get { return true; } }
 
-        internal override void Tick(float dt, float unscaledDt)
+        internal override void Tick(float dt)
         {
             foreach (AnimationState s in m_states.ToArray())
             {

@@ -6,10 +6,9 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float timeScale = 1f;
         public static float time { get { return (float)EngineHost.s_time; } }
-        public static float deltaTime { get { return EngineHost.frameStep * timeScale; } }
-        public static float realtimeSinceStartup { get { return (float)EngineHost.s_realtime; } }
+        public static float deltaTime { get { return EngineHost.frameStep; } }
+        public static float realtimeSinceStartup { get { return (float)EngineHost.s_time; } }
     }
 
     public static class Application

@@ -36,10 +36,9 @@ namespace UnityEngine
         internal override void EngineDisable() { Stop(); }
         internal override bool Ticks { get { return true; } }
 
-        internal override void Tick(float dt, float unscaledDt)
+        internal override void Tick(float d)
         {
             if (!m_playing) return;
-            float d = unscaledDt;
             if (m_delay > 0f)
             {
                 m_delay -= d;
@@ -57,7 +56,7 @@ namespace UnityEngine
 
     public static class AudioSettings
     {
-        public static double dspTime { get { return EngineHost.s_dspTime; } }
+        public static double dspTime { get { return EngineHost.s_time; } }
         public static int outputSampleRate { get { return 44100; } }
         public static void GetDSPBufferSize(out int bufferLength, out int numBuffers) { bufferLength = 1024; numBuffers = 4; }
     }

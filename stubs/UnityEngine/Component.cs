@@ -33,7 +33,7 @@ namespace UnityEngine
         internal virtual void EngineDisable() { }
         internal virtual void EngineDestroy() { }
         internal virtual bool Ticks { get { return false; } }
-        internal virtual void Tick(float dt, float unscaledDt) { }
+        internal virtual void Tick(float dt) { }
     }
 
     public class Behaviour : Component

@@ -22,7 +22,7 @@ namespace UnityEngine
         internal static readonly List<Camera> s_cameras = new List<Camera>();
         internal static readonly List<AsyncOperation> s_asyncOps = new List<AsyncOperation>();
         static readonly List<KeyValuePair<Object, double>> s_pendingDestroy = new List<KeyValuePair<Object, double>>();
-        internal static double s_time, s_realtime, s_dspTime;
+        internal static double s_time;
         internal static int s_frame;
 
         public static void Reset()
@@ -36,7 +36,7 @@ namespace UnityEngine
             foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
             s_objects.Clear(); s_behaviours.Clear(); s_tickers.Clear(); s_cameras.Clear(); s_asyncOps.Clear();
             s_pendingDestroy.Clear(); Coroutine.s_all.Clear();
-            s_time = s_realtime = s_dspTime = 0; s_frame = 0; Time.timeScale = 1f;
+            s_time = 0; s_frame = 0;
             Input.Clear(); GUI.Clear(); Resources.Clear(); Random.Reseed(); PlayerPrefs.Load(); WWW.CancelAll();
         }
 
@@ -58,8 +58,7 @@ namespace UnityEngine
             }
             Run("Update", n);
             Coroutine.RunPhase(false);
-            float dt = Time.deltaTime;
-            foreach (Component c in s_tickers.ToArray()) if (c.m_on && !c.m_destroyed) c.Tick(dt, frameStep);
+            foreach (Component c in s_tickers.ToArray()) if (c.m_on && !c.m_destroyed) c.Tick(frameStep);
             Run("LateUpdate", s_behaviours.Count);
             GUI.BeginFrame();
             Run("OnGUI", s_behaviours.Count);
@@ -77,9 +76,7 @@ namespace UnityEngine
             s_tickers.RemoveAll(o => o.m_destroyed);
             Coroutine.s_all.RemoveAll(c => c.m_done);
             s_frame++;
-            s_time += frameStep * Time.timeScale;
-            s_realtime += frameStep;
-            s_dspTime += frameStep;
+            s_time += frameStep;
         }
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }

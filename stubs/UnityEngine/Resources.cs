@@ -201,7 +201,6 @@ namespace UnityEngine
                     if (t == typeof(Vector4)) return new Vector4(F(0, 0), F(1, 0), F(2, 0), F(3, 0));
                     if (t == typeof(Quaternion)) return new Quaternion(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
                     if (t == typeof(Color)) return new Color(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
-                    if (t == typeof(Color32)) return new Color32((byte)F(0, 0), (byte)F(1, 0), (byte)F(2, 0), (byte)F(3, 255));
                     if (t == typeof(Rect)) return new Rect(F(0, 0), F(1, 0), F(2, 0), F(3, 0));
                     throw new Exception("cannot read an array as " + t.Name);
                 }
