@@ -34,8 +34,8 @@ public class GameServer
     // event id -> player id -> best result (b = turns for tournaments, stars for challenges)
     readonly Dictionary<string, Dictionary<string, R>> mTourRes = new Dictionary<string, Dictionary<string, R>>();
     readonly Dictionary<string, Dictionary<string, R>> mChalRes = new Dictionary<string, Dictionary<string, R>>();
+    const string Prefix = "http://127.0.0.1:8080/";
     long mSeq;
-    string mPrefix;
     HttpListener mListener;
 
     public GameServer(string dataDir)
@@ -82,11 +82,10 @@ public class GameServer
         return DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
     }
 
-    public void Start(string prefix = "http://127.0.0.1:8080/")
+    public void Start()
     {
-        mPrefix = prefix;
         mListener = new HttpListener();
-        mListener.Prefixes.Add(prefix);
+        mListener.Prefixes.Add(Prefix);
         mListener.Start();
         new Thread(Loop) { IsBackground = true }.Start();
     }
@@ -144,19 +143,7 @@ public class GameServer
             return;
         }
         string body = new StreamReader(c.Request.InputStream, Encoding.UTF8).ReadToEnd();
-        JsonData q = null;
-        if (body.Trim().Length > 0)
-        {
-            try
-            {
-                q = JsonMapper.ToObject(body);
-            }
-            catch (JsonException)
-            {
-                Send(c, 200, Err("bad json"), "application/json");
-                return;
-            }
-        }
+        JsonData q = body.Trim().Length > 0 ? JsonMapper.ToObject(body) : null;
         string reply;
         lock (this)
         {
@@ -216,7 +203,7 @@ public class GameServer
 
     object Res(Ev e)
     {
-        return new { id = e.id, url = mPrefix + "packages/" + e.id + ".zip", checksum = e.checksum, open = e.open, end = e.end };
+        return new { id = e.id, url = Prefix + "packages/" + e.id + ".zip", checksum = e.checksum, open = e.open, end = e.end };
     }
 
     static bool IsOpen(Ev e)
@@ -301,7 +288,7 @@ public class GameServer
                 {
                     return Err("unknown challenge");
                 }
-                return J(new { url = mPrefix + "packages/" + e.id + ".zip", checksum = e.checksum, open = e.open, end = e.end, description = e.description, delta = delta });
+                return J(new { url = Prefix + "packages/" + e.id + ".zip", checksum = e.checksum, open = e.open, end = e.end, description = e.description, delta = delta });
             }
             case "multi_challenge_info":
             {

@@ -146,18 +146,17 @@ static const signed char TILEYIELD[9][6] = { {1,0,0,1,0,2},{2,0,0,1,0,2},{2,1,0,
 
 static struct {
     int gen, running, tutorial, turn, gold, players, team[NCIV], era[NCIV], hw[NCIV], W, H, seed;
-    unsigned char type[MAXW * MAXW], fog[MAXW * MAXW], trow[MAXW], frow[MAXW];
+    unsigned char type[MAXW * MAXW], fog[MAXW * MAXW], trow[MAXW];
     Unit u[NCIV][MAXU]; int nu[NCIV];
     City c[MAXC]; int nc; Res r[MAXR]; int nr;
     unsigned char done[NTECH + 1]; int tech, progress, justDone, space[3];
     int objOn, objI, objStart, objInt;
-    int active, city, lastView, lastSetting, rated, advice, last[NTECH], nlast, ccSent;
+    int active, rated, advice, last[NTECH], nlast, ccSent;
     unsigned char tutSeen[64];
     char difficulty[64], leader[64];
-    float gameTime;
 } G;
 /* session settings (reset by Start) and process environment (kept) */
-static struct { int mapMode, isEvent, showTut, fbIcon, lastMenu; char mapID[128], url[256]; int nach; char ach[32][64]; int achSteps[32]; int ntag; char tag[32][64]; int tagN[32]; } S;
+static struct { int mapMode, isEvent, showTut; char mapID[128]; int nach; char ach[32][64]; int achSteps[32]; int ntag; char tag[32][64]; int tagN[32]; } S;
 static char gPath[512] = ".";
 static int gLang = 0, gLangPending = 0;
 static pthread_t gMain;
@@ -403,7 +402,6 @@ static void resetGame(void)
     memset(&G, 0, sizeof G);
     G.gen = gen + 1;
     G.active = -1;
-    G.city = -1;
 }
 static int parseSlot(FILE *f)
 {
@@ -445,7 +443,7 @@ static int parseSlot(FILE *f)
                 if (k[0] == 't') G.type[T(x, i)] = v[x] - '0' > 8 ? 8 : v[x] - '0';
                 else G.fog[T(x, i)] = v[x] - '0' > 2 ? 2 : v[x] - '0';
             }
-            if (k[0] == 't') G.trow[i] = 1; else G.frow[i] = 1;
+            if (k[0] == 't') G.trow[i] = 1;
         }
         else if (!strcmp(k, "city") && G.nc < MAXC && sscanf(v, "%d,%d,%d,%d,%d", &a[0], &a[1], &a[2], &a[3], &a[4]) == 5
                  && a[0] >= 0 && a[0] < NCIV)
@@ -959,14 +957,14 @@ EX void CsToCpp_UCivGame_ShowSpaceStation(void *p)
 EX void CsToCpp_UCivGame_SendGameTime(void *p, float time)
 {
     (void)p;
-    G.gameTime = time;
     logf_(0, "Game time: %.1f s", time);
     if (signedIn() && dNet.SyncronizePlayerData) dNet.SyncronizePlayerData();
 }
 EX void CsToCpp_UCivNetwork_UpdateURLAddress(void *p)
 {
     (void)p;
-    if (cfg("server", S.url, sizeof S.url) && dNet.SetURLAddress) dNet.SetURLAddress(S.url);
+    char b[256];
+    if (cfg("server", b, sizeof b) && dNet.SetURLAddress) dNet.SetURLAddress(b);
 }
 EX void CsToCpp_UCivNetwork_UpdatePlayerConnection(void *p)
 {
@@ -982,8 +980,7 @@ EX void CsToCpp_UCivGame_UpdatePlayerConnection(void *p) { CsToCpp_UCivNetwork_U
 EX void CsToCpp_UCivGame_TestURLAddress(void *p, const char *url)
 {
     (void)p;
-    copyStr(S.url, sizeof S.url, url);
-    logf_(0, "Test URL address: %s", S.url);
+    logf_(0, "Test URL address: %s", url ? url : "");
 }
 EX void CsToCpp_UCivGame_TestLineUpUnits(void *p)
 {
@@ -1043,7 +1040,7 @@ EX void CsToCpp_UCivGameUI_NeedShowTechPanel(void *p, int *r)
     flushMain();
     if (r) *r = G.running && canResearch();
 }
-EX void CsToCpp_UCivGameUI_ShowFaceBookLoginIcon(void *p, int b) { (void)p; S.fbIcon = b; }
+EX void CsToCpp_UCivGameUI_ShowFaceBookLoginIcon(void *p, int b) { (void)p; (void)b; }
 EX void CsToCpp_UCivGameUI_CanDisplayContinueGameButton(void *p, int *r)
 {
     (void)p;
@@ -1067,7 +1064,6 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
     if (e == 7) { endTurn(); return; }
     flushMain();
     if (!G.running) return;
-    G.lastView = e;
     if (e == 0)
     {
         int n = G.nu[0], from = G.active >= 0 && G.active < n ? G.active : (param ? -1 : n), dir = param ? 1 : -1;
@@ -1083,7 +1079,6 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
         }
         hudUnits();
     }
-    else if (e == 1) G.city = param;
     else if (e == 6)
     {
         static int st[5];
@@ -1105,13 +1100,11 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
 EX void CsToCpp_UCivGameUI_SendMainMenuEvent(void *p, int e, int p1, int p2, int p3, int p4)
 {
     (void)p; (void)p2; (void)p3; (void)p4;
-    S.lastMenu = e;
     if (e == 0) loadGame(p1);
 }
 EX void CsToCpp_UCivGameUI_SendSettingEvent(void *p, int e, int param)
 {
     (void)p;
-    G.lastSetting = e;
     if (e == 0 && G.running && (isEvent() || param < 0)) saveSlot(isEvent() ? (param < 0 ? 0 : param) : 11);
 }
 EX void CsToCpp_UCivGameUI_SendCityCombatEvent(void *p, int cityIndex)
