@@ -128,13 +128,13 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Collider collider { get { return GetComponent<Collider>(); } }
 
-        // A name without '/' matches any active object; "A/B" finds B under an active A; "/A/B" starts at a root.
+        // A name without '/' matches any active object; "A/B" finds B under an active A.
         public static GameObject Find(string name)
         {
-            string[] parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+            string[] parts = name.Split(new[] { '/' }, 2);
             foreach (GameObject go in EngineHost.s_objects)
             {
-                if (go.m_destroyed || go.name != parts[0] || (name.StartsWith("/") && go.m_transform.m_parent != null) || !go.activeInHierarchy) continue;
+                if (go.m_destroyed || go.name != parts[0] || !go.activeInHierarchy) continue;
                 if (parts.Length == 1) return go;
                 Transform t = go.m_transform.Find(parts[1]);
                 if (t != null && t.m_go.activeInHierarchy) return t.m_go;
