@@ -169,7 +169,6 @@ namespace UnityEngine
 
         object Conv(JsonElement v, Type t)
         {
-            if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (typeof(Object).IsAssignableFrom(t))
             {
                 Expect(v, JsonValueKind.Object, t);
@@ -186,8 +185,8 @@ namespace UnityEngine
                 if (o is ScriptableObject so) so.Created();
                 return o;
             }
-            if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-            if (t == typeof(bool)) return v.ValueKind == JsonValueKind.Number ? v.GetDouble() != 0 : v.GetBoolean();
+            if (t == typeof(string)) return v.GetString();
+            if (t == typeof(bool)) return v.GetBoolean();
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
             if (t.IsPrimitive) return v.TryGetInt64(out long i) ? Convert.ChangeType(i, t) : Convert.ChangeType(v.GetDouble(), t);
             if (v.ValueKind == JsonValueKind.Array && (t.IsValueType || t.IsArray || typeof(IList).IsAssignableFrom(t)))
