@@ -23,12 +23,8 @@ namespace UnityEngine
             get { Directory.CreateDirectory(EngineHost.persistentDataPath); return EngineHost.persistentDataPath; }
         }
 
-        public static AsyncOperation LoadLevelAsync(int index)
-        {
-            if (index == 0) return new AsyncOperation(EngineHost.LoadScene0);
-            Debug.LogError("Level " + index + " is not in this build (only scene 0)");
-            return new AsyncOperation(null);
-        }
+        // The build holds scene 0 only.
+        public static AsyncOperation LoadLevelAsync(int index) { return new AsyncOperation(EngineHost.LoadScene0); }
     }
 
     public static class Screen

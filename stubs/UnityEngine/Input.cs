@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
         public static float GetAxis(string axisName) { return s_axes.TryGetValue(axisName, out float v) ? v : 0f; }
-        public static string[] GetJoystickNames() { return (string[])(EngineHost.joystickNames ?? new string[0]).Clone(); }
+        public static string[] GetJoystickNames() { return EngineHost.joystickNames; }
     }
 
     public enum KeyCode

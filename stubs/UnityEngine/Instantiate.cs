@@ -106,7 +106,7 @@ namespace UnityEngine
 
         static GameObject Tree(GameObject s, Transform parent, Dictionary<object, object> map, List<Component> comps)
         {
-            var g = new GameObject(s.name) { m_activeSelf = s.m_activeSelf, tag = s.tag, layer = s.layer, hideFlags = s.hideFlags };
+            var g = new GameObject(s.name) { m_activeSelf = s.m_activeSelf, tag = s.tag, layer = s.layer };
             Transform t = g.m_transform, st = s.m_transform;
             map[s] = g;
             map[st] = t;
