@@ -22,7 +22,7 @@ namespace UnityEngine
         internal static readonly List<Camera> s_cameras = new List<Camera>();
         internal static readonly List<AsyncOperation> s_asyncOps = new List<AsyncOperation>();
         static readonly List<KeyValuePair<Object, double>> s_pendingDestroy = new List<KeyValuePair<Object, double>>();
-        internal static double s_time, s_realtime, s_dspTime;
+        internal static double s_time;
         internal static int s_frame;
 
         public static void Reset()
@@ -36,7 +36,7 @@ namespace UnityEngine
             foreach (GameObject go in s_objects) { go.m_destroyed = true; foreach (Component c in go.m_components) c.m_destroyed = true; }
             s_objects.Clear(); s_behaviours.Clear(); s_tickers.Clear(); s_cameras.Clear(); s_asyncOps.Clear();
             s_pendingDestroy.Clear(); Coroutine.s_all.Clear();
-            s_time = s_realtime = s_dspTime = 0; s_frame = 0; Time.timeScale = 1f;
+            s_time = 0; s_frame = 0;
             Input.Clear(); GUI.Clear(); Resources.Clear(); Random.Reseed(); PlayerPrefs.Load(); WWW.CancelAll();
         }
 
@@ -58,8 +58,7 @@ namespace UnityEngine
             }
             Run("Update", n);
             Coroutine.RunPhase(false);
-            float dt = Time.deltaTime;
-            foreach (Component c in s_tickers.ToArray()) if (c.m_on && !c.m_destroyed) c.Tick(dt, frameStep);
+            foreach (Component c in s_tickers.ToArray()) if (c.m_on && !c.m_destroyed) c.Tick(frameStep);
             Run("LateUpdate", s_behaviours.Count);
             GUI.BeginFrame();
             Run("OnGUI", s_behaviours.Count);
@@ -72,15 +71,12 @@ namespace UnityEngine
                 s_pendingDestroy.RemoveAt(i--);
                 DestroyNow(o);
             }
-            Input.EndFrame();
             s_objects.RemoveAll(o => o.m_destroyed);
             s_behaviours.RemoveAll(o => o.m_destroyed);
             s_tickers.RemoveAll(o => o.m_destroyed);
             Coroutine.s_all.RemoveAll(c => c.m_done);
             s_frame++;
-            s_time += frameStep * Time.timeScale;
-            s_realtime += frameStep;
-            s_dspTime += frameStep;
+            s_time += frameStep;
         }
 
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
@@ -95,7 +91,7 @@ namespace UnityEngine
             return done();
         }
 
-        public static void SetKey(KeyCode key, bool down) { Input.Set(key, down); }
+        public static void SetKey(KeyCode key, bool down) { if (down) Input.s_held.Add(key); else Input.s_held.Remove(key); }
         public static void SetAxis(string axis, float v) { Input.s_axes[axis] = v; }
         public static void TypeText(string text) { GUI.s_typed = text; }
         public static void PressButton(string label) { GUI.s_pressed = label; }
@@ -151,8 +147,7 @@ namespace UnityEngine
         internal static void AddRequired(GameObject go, Type type, bool lifecycle)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && !t.IsAbstract && go.GetComponent(t) == null) AddComponent(go, t, lifecycle, true);
+                if (!r.m_Type0.IsAbstract && go.GetComponent(r.m_Type0) == null) AddComponent(go, r.m_Type0, lifecycle, true);
         }
 
         internal static void Attach(GameObject go, Component c)

@@ -17,7 +17,6 @@ namespace UnityEngine
         internal static void Clear() { s_cache.Clear(); }
 
         public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path, Type type)
         {
             string file = Find(path + ".json");
@@ -170,7 +169,6 @@ namespace UnityEngine
 
         object Conv(JsonElement v, Type t)
         {
-            if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (typeof(Object).IsAssignableFrom(t))
             {
                 Expect(v, JsonValueKind.Object, t);
@@ -187,8 +185,8 @@ namespace UnityEngine
                 if (o is ScriptableObject so) so.Created();
                 return o;
             }
-            if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
-            if (t == typeof(bool)) return v.ValueKind == JsonValueKind.Number ? v.GetDouble() != 0 : v.GetBoolean();
+            if (t == typeof(string)) return v.GetString();
+            if (t == typeof(bool)) return v.GetBoolean();
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString(), true) : Enum.ToObject(t, v.GetInt64());
             if (t.IsPrimitive) return v.TryGetInt64(out long i) ? Convert.ChangeType(i, t) : Convert.ChangeType(v.GetDouble(), t);
             if (v.ValueKind == JsonValueKind.Array && (t.IsValueType || t.IsArray || typeof(IList).IsAssignableFrom(t)))
@@ -202,7 +200,6 @@ namespace UnityEngine
                     if (t == typeof(Vector4)) return new Vector4(F(0, 0), F(1, 0), F(2, 0), F(3, 0));
                     if (t == typeof(Quaternion)) return new Quaternion(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
                     if (t == typeof(Color)) return new Color(F(0, 0), F(1, 0), F(2, 0), F(3, 1));
-                    if (t == typeof(Color32)) return new Color32((byte)F(0, 0), (byte)F(1, 0), (byte)F(2, 0), (byte)F(3, 255));
                     if (t == typeof(Rect)) return new Rect(F(0, 0), F(1, 0), F(2, 0), F(3, 0));
                     throw new Exception("cannot read an array as " + t.Name);
                 }
