@@ -17,11 +17,24 @@ public static class Program
             switch (w[0])
             {
                 case "frames": EngineHost.Frames(int.Parse(w[1])); continue;
-                case "click": UICamera.Click(Find(rest)); break;
-                case "press": UICamera.Press(Find(rest), true); break;
-                case "release": UICamera.Press(Find(rest), false); break;
-                case "drag": UICamera.Drag(Find(w[1]), new Vector2(float.Parse(w[2]), float.Parse(w[3]))); break;
-                case "key": EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), w[2] == "down"); break;
+                case "click":
+                case "press":
+                case "release":
+                case "drag":
+                    if (!Touch(w[0], rest))
+                    {
+                        continue;
+                    }
+                    break;
+                case "key":
+                    KeyCode key;
+                    if (!Enum.TryParse(w[1], out key))
+                    {
+                        Console.WriteLine("unknown key: " + w[1]);
+                        continue;
+                    }
+                    EngineHost.SetKey(key, w[2] == "down");
+                    break;
                 case "type": EngineHost.TypeText(rest); break;
                 case "button": EngineHost.PressButton(rest); break;
                 case "tree": Tree(rest); continue;
@@ -32,6 +45,32 @@ public static class Program
             EngineHost.Frame();
         }
         EngineHost.Quit();
+    }
+
+    /// <summary>click/press/release PATH, or drag PATH DX DY; false when PATH is not found.</summary>
+    static bool Touch(string command, string rest)
+    {
+        string path = rest;
+        Vector2 delta = Vector2.zero;
+        if (command == "drag")
+        {
+            string[] d = rest.Split(' ');
+            delta = new Vector2(float.Parse(d[d.Length - 2]), float.Parse(d[d.Length - 1]));
+            path = string.Join(" ", d, 0, d.Length - 2);
+        }
+        GameObject go = Find(path);
+        if (go == null)
+        {
+            return false;
+        }
+        switch (command)
+        {
+            case "click": UICamera.Click(go); break;
+            case "press": UICamera.Press(go, true); break;
+            case "release": UICamera.Press(go, false); break;
+            default: UICamera.Drag(go, delta); break;
+        }
+        return true;
     }
 
     static GameObject Find(string path)

@@ -78,6 +78,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	/// <summary>Blocks the map from the end of a turn until the next one begins.</summary>
 	public GameObject eventMask;
 	public GameObject selectMoveButton;
+	public GameObject combatPanel;
 
 	[NonSerialized] public UnitListGrid unitList;
 	[NonSerialized] public UCivCityControl control;
@@ -580,9 +581,10 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		CityCombatMode(false);
 	}
 
-	/// <summary>The callers only hide the combat preview, and none is ever shown.</summary>
+	/// <summary>Shows or hides the combat preview of the tile.</summary>
 	public void ShowCombatUI(bool show, bool animate, UCivTileInteraction tile)
 	{
+		NGUITools.SetActive(combatPanel, show);
 	}
 
 	/// <summary>With a unit, offers to select it (selectMoveButton) instead of moving onto its tile; null hides it.</summary>
