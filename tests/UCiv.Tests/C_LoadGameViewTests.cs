@@ -2,26 +2,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class C_LoadGameViewTests : System.IDisposable
+public class C_LoadGameViewTests
 {
     const string View = "UI Root/Anchor/LoadGameView";
 
-    public void Dispose()
-    {
-        EndLevel();
-    }
-
-    /// <summary>Ends a game an earlier test left running as OnEndGame does, so the menu starts cold.</summary>
-    static void EndLevel()
-    {
-        if (UCivGame.instance)
-            UCivGame.instance.DestroyLevel();
-        UCivGame.inGame = false;
-    }
-
     static void OpenFromMenu()
     {
-        EndLevel();
         Game.Menu();
         Game.Frames(60);
         Game.Click("UI Root/Anchor/MainMenuView/Buttons/L1/Load");

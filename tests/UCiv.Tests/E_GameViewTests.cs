@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class E_GameViewTests : System.IDisposable
+public class E_GameViewTests
 {
     const string GV = "UI Root/Anchor/GameView/";
     const KeyCode A = KeyCode.JoystickButton0, B = KeyCode.JoystickButton1, X = KeyCode.JoystickButton2, Y = KeyCode.JoystickButton3,
@@ -16,34 +16,20 @@ public class E_GameViewTests : System.IDisposable
     }
 
     /// <summary>
-    /// Plays the example slot changed by edit (pairs of old, new text). The last test's game never ended and
-    /// the engine clock restarts, so the level is cleared as OnEndGame does and the cursor repeat time reset.
+    /// Plays the example slot changed by edit (pairs of old, new text). The engine clock restarts, so the
+    /// cursor repeat time is reset.
     /// </summary>
     static void Play(params string[] edit)
     {
         string slot = Game.Slot;
         for (int i = 0; i + 1 < edit.Length; i += 2)
             slot = slot.Replace(edit[i], edit[i + 1]);
-        EndLevel();
         typeof(UCivTileInteraction).GetField("sNextCursorMove", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0f);
         Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), slot));
         Game.PassCheck();
         UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
         Assert.True(Game.Until(() => UCivGame.inGame && View && View.gameObject.activeSelf));
         Game.Frames(2);
-    }
-
-    /// <summary>Ends the level as OnEndGame does, so the next test does not see this game's cities.</summary>
-    public void Dispose()
-    {
-        EndLevel();
-    }
-
-    static void EndLevel()
-    {
-        if (UCivGame.instance)
-            UCivGame.instance.DestroyLevel();
-        UCivGame.inGame = false;
     }
 
     /// <summary>Holds a gamepad key for frames (60 = the 1 s hold), then lets it go.</summary>

@@ -207,7 +207,6 @@ public class H_AudioTests
     [Fact]
     public void A9_CoreMusicFollowsTheEraAdvisorVoiceTheLeaderAndStopSoundSparesAmbient()
     {
-        UCivGame.inGame = false; // cold start: a game left by an earlier test would make the load view ask to confirm
         Game.Menu();
         Assert.Equal("TitleMusic", Clip(Last("BGM")));
         Seconds(1f);

@@ -6,16 +6,9 @@ using UnityEngine;
 using Xunit;
 using PS = UISlideToggleWidget.PanelStatus;
 
-public class J_UIControlTests : IDisposable
+public class J_UIControlTests
 {
     const string GV = "UI Root/Anchor/GameView/";
-
-    /// <summary>Leaves what ending the game and closing its views would (the next Boot's engine reset does neither).</summary>
-    public void Dispose()
-    {
-        UCivCity.allCities.Clear();
-        UCivTileInteraction.allowInteraction = true;
-    }
 
     /// <summary>A new object on the UI layer under parent (else the UI root) at (x, y).</summary>
     static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0)
@@ -135,8 +128,6 @@ public class J_UIControlTests : IDisposable
     [Fact]
     public void J4_TapsSelectAndMoveLongPressShowsTerrainDragDoesNothing()
     {
-        // Cold start: a load view left open by an earlier test (the engine reset closes no view) keeps map input off.
-        UCivTileInteraction.allowInteraction = true;
         Play();
         UCivGameUI ui = UCivGameUI.instance;
         UCivUnit settler = UCivUnit.allUnits[0, 0];
@@ -542,8 +533,6 @@ public class J_UIControlTests : IDisposable
     [Fact]
     public void J14_CityBannerEntersCityCombatOrShowsTheTip()
     {
-        // Cold start: only a game's end (DestroyLevel) empties the city list, and the engine reset ends no game.
-        UCivCity.allCities.Clear();
         Play();
         UCivGameUI ui = UCivGameUI.instance;
         UICityInfo banner = Item<UICityInfo>(null, b =>
