@@ -66,6 +66,7 @@ public class UCivCity : UCivCppMonoBehaviour
                     tile.SetUnit(u);
                 }
             }
+            tile.UpdateForestLevel();
         }
         else
         {
@@ -117,6 +118,7 @@ public class UCivCity : UCivCppMonoBehaviour
         if (tile && tile.city == this)
         {
             tile.city = null;
+            tile.UpdateForestLevel();
         }
         Destroy(gameObject);
     }

@@ -65,9 +65,19 @@ public class UCivTerrain : UCivCppMonoBehaviour
             }
             foreach (int i in mDirty)
             {
-                UCivTile tile = UCivTileInteraction.allTiles[i % mWidth, i / mWidth].tile;
-                tile.mapType = (UCivTile.EMapType)mTypes[i];
-                tile.fogOfWar = (UCivTile.EFogOfWarType)mFogs[i];
+                UCivTileInteraction t = UCivTileInteraction.allTiles[i % mWidth, i / mWidth];
+                t.tile.mapType = (UCivTile.EMapType)mTypes[i];
+                t.tile.fogOfWar = (UCivTile.EFogOfWarType)mFogs[i];
+                if (t.tile.mapType == UCivTile.EMapType.Forest && !t.forest)
+                {
+                    t.forest = Tk.LoadGameObject("Map/Forest");
+                    Tk.SetParent(t.forest, t.gameObject);
+                }
+                else if (t.tile.mapType != UCivTile.EMapType.Forest && t.forest)
+                {
+                    Destroy(t.forest);
+                }
+                t.UpdateForestLevel();
             }
             mDirty.Clear();
         }

@@ -31,6 +31,7 @@ public class UCivTileInteraction : MonoBehaviour
     public UCivTile tile;
     public UCivCity city;
     public UCivUnit topShownUnit;
+    public GameObject forest;
     public bool isMoveTarget;
     public int movePathAnimationIndex;
     public Vector3 movePathDir;
@@ -165,9 +166,13 @@ public class UCivTileInteraction : MonoBehaviour
         return active;
     }
 
-    /// <summary>Forest graphics would thin under a shown unit or a city; this map has none.</summary>
+    /// <summary>The forest graphics are thinned away under a shown unit or a city.</summary>
     public void UpdateForestLevel()
     {
+        if (forest)
+        {
+            forest.SetActive(!topShownUnit && !city);
+        }
     }
 
     void OnPress(bool pressed)

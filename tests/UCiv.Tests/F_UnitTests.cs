@@ -8,9 +8,9 @@ using Xunit;
 
 public class F_UnitTests
 {
-    // Civ 0: 0 Swordsman and 1 Settler(F) stacked at 12,12; 2 Galley; 3 Icbm in its city 9,12; 4 Great_Scientist;
+    // Row 12 is plains but a forest at 13. Civ 0: 0 Swordsman and 1 Settler(F) stacked at 12,12; 2 Galley; 3 Icbm in its city 9,12; 4 Great_Scientist;
     // 5 Worker (no prefab); 6 Swordsman next to civ 1's city 20,14. Civ 1: 0 Swordsman in fog at 15,12; 1 Swordsman in sight.
-    const string Slot = "civ=2\nturn=1\nplayers=2\nplayer0=2,0,0\nplayer1=5,0,0\nmap=40,24,7\ncity=0,9,12,3,0\ncity=1,20,14,2,1\n" +
+    const string Slot = "civ=2\nturn=1\nplayers=2\nplayer0=2,0,0\nplayer1=5,0,0\nmap=40,24,7\nt12=3333333333333633333333333333333333333333\ncity=0,9,12,3,0\ncity=1,20,14,2,1\n" +
         "unit=0,9,12,12,0,0\nunit=0,0,12,12,0,1\nunit=0,26,14,16,0,0\nunit=0,39,9,12,0,0\nunit=0,40,12,8,0,0\nunit=0,3,6,12,0,0\n" +
         "unit=0,9,19,14,0,0\nunit=1,9,15,12,0,0\nunit=1,9,16,16,0,0\ntech=1,2\nresearch=3,0\n";
     internal static readonly HashSet<string> heard = new HashSet<string>();
@@ -114,11 +114,13 @@ public class F_UnitTests
         Assert.False(sw.model.activeSelf);
         Assert.Same(st, Tile(12, 12).topShownUnit);
 
+        Assert.True(Tile(13, 12).forest.activeSelf);
         Tap(12, 12);
         Tap(13, 12);
         Tap(13, 12);
         Assert.True(Until(() => foe.model && foe.model.activeSelf));
         Assert.True(Until(() => Moved(st, 13, 12)));
+        Assert.False(Tile(13, 12).forest.activeSelf);
         Assert.True(sw.model.activeSelf);
         Assert.Same(sw, Tile(12, 12).topShownUnit);
 
