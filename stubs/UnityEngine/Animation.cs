@@ -6,8 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum WrapMode { Default, Once, Loop, ClampForever }
 
     [Serializable]
     public sealed class AnimationEvent
@@ -82,15 +81,14 @@ namespace UnityEngine
         public void RemoveClip(AnimationClip clip) { m_states.RemoveAll(s => s.clip == clip && (s.m_removed = true)); }
         public void RemoveClip(string clipName) { m_states.RemoveAll(s => s.name == clipName && (s.m_removed = true)); }
 
-        public bool Play() { return Play(PlayMode.StopSameLayer); }
-        public bool Play(PlayMode mode)
+        public bool Play()
         {
             if (clip == null) return false;
             if (this[clip.name] == null) AddClip(clip, clip.name);
-            return Play(clip.name, mode);
+            return Play(clip.name);
         }
         // As in Unity, playing a state that already plays does not rewind it.
-        public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
+        public bool Play(string animation)
         {
             AnimationState st = this[animation];
             if (st == null)
@@ -98,7 +96,7 @@ namespace UnityEngine
                 Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!");
                 return false;
             }
-            foreach (AnimationState s in m_states) if (s != st && (mode == PlayMode.StopAll || s.layer == st.layer)) Rewind(s, false);
+            foreach (AnimationState s in m_states) if (s != st && s.layer == st.layer) Rewind(s, false);
             if (!st.m_enabled) Rewind(st, true);
             return true;
         }

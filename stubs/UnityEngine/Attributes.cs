@@ -23,8 +23,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute { }
 
-    public enum HideFlags { DontSaveInEditor = 4 }
-    public enum PrimitiveType { Cube = 3 }
+    public enum HideFlags { DontSaveInEditor }
+    public enum PrimitiveType { Cube }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }
 
