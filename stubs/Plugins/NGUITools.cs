@@ -73,29 +73,23 @@ public static class NGUIMath
         return new Bounds((min + max) * 0.5f, max - min);
     }
 
-    static int Millis(float dt) { return Mathf.RoundToInt(Mathf.Min(dt, 1f) * 1000f); }
-
-    /// <summary>Moves from toward to by strength, as a per-millisecond lerp over deltaTime.</summary>
+    /// <summary>Moves from toward to by the share strength * deltaTime of the distance left.</summary>
     public static float SpringLerp(float from, float to, float strength, float deltaTime)
     {
-        int ms = Millis(deltaTime);
-        for (int i = 0; i < ms; ++i) from = Mathf.Lerp(from, to, 0.001f * strength);
-        return from;
+        return Mathf.Lerp(from, to, Mathf.Clamp01(strength * deltaTime));
     }
 
     internal static Vector3 SpringLerp(Vector3 from, Vector3 to, float strength, float deltaTime)
     {
-        return Vector3.Lerp(from, to, 1f - SpringLerp(1f, 0f, strength, deltaTime));
+        return Vector3.Lerp(from, to, Mathf.Clamp01(strength * deltaTime));
     }
 
-    /// <summary>Damps velocity over deltaTime and returns the distance travelled meanwhile.</summary>
+    /// <summary>Returns velocity as this step's distance, then damps it by the share strength * deltaTime.</summary>
     public static Vector3 SpringDampen(ref Vector3 velocity, float strength, float deltaTime)
     {
-        float f = 1f - strength * 0.001f;
-        float total = (float)Math.Pow(f, Millis(deltaTime));
-        Vector3 travelled = velocity * ((total - 1f) / (float)Math.Log(f));
-        velocity = velocity * total;
-        return travelled * 0.06f;
+        Vector3 travelled = velocity;
+        velocity = velocity * (1f - Mathf.Clamp01(strength * deltaTime));
+        return travelled;
     }
 
     internal static Vector2 ConstrainRect(Vector2 minRect, Vector2 maxRect, Vector2 minArea, Vector2 maxArea)

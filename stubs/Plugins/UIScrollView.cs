@@ -12,6 +12,7 @@ public class UIScrollView : MonoBehaviour
     public UIProgressBar horizontalScrollBar;
     public UIProgressBar verticalScrollBar;
     public OnDragFinished onDragFinished;
+    const float kCoastDamping = 8f;
     Vector3 mMomentum = Vector3.zero;
     UIPanel mPanel;
 
@@ -24,7 +25,7 @@ public class UIScrollView : MonoBehaviour
     void LateUpdate()
     {
         if (mMomentum.magnitude <= 0.0001f) return;
-        Vector3 step = NGUIMath.SpringDampen(ref mMomentum, 9f, RealTime.deltaTime);
+        Vector3 step = NGUIMath.SpringDampen(ref mMomentum, kCoastDamping, RealTime.deltaTime);
         Vector3 d = transform.InverseTransformPoint(step) - transform.InverseTransformPoint(Vector3.zero);
         if (!canMoveHorizontally) d.x = 0f;
         if (!canMoveVertically) d.y = 0f;
@@ -92,16 +93,17 @@ public class SpringPanel : MonoBehaviour
     public delegate void OnFinished();
 
     public Vector3 target = Vector3.zero;
-    public float strength = 10f;
+    public float strength;
     public OnFinished onFinished;
 
     void Update()
     {
         Transform t = transform;
         Vector3 before = t.localPosition;
-        Vector3 after = NGUIMath.SpringLerp(before, target, strength, RealTime.deltaTime);
-        bool done = (after - target).sqrMagnitude < 0.01f;
-        if (done) { after = target; enabled = false; }
+        // Within one unit of the target, the spring lands on it.
+        bool done = (target - before).magnitude < 1f;
+        Vector3 after = done ? target : NGUIMath.SpringLerp(before, target, strength, RealTime.deltaTime);
+        if (done) enabled = false;
         t.localPosition = after;
         UIPanel panel = GetComponent<UIPanel>();
         if (panel != null) panel.clipOffset -= new Vector2(after.x - before.x, after.y - before.y);
