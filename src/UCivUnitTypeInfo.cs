@@ -5,8 +5,5 @@ using System.Runtime.InteropServices;
 public struct UCivUnitTypeInfo
 {
     public int type;
-    public int attack;
-    public int defense;
     public int moves;
-    public int cost;
 }

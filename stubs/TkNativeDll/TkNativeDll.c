@@ -132,14 +132,11 @@ static const char *TERR[9] = { "Ocean", "Sea", "Grassland", "Plains", "Desert", 
 static const char *ERA[4] = { "Ancient", "Medieval", "Industrial", "Modern" };
 static const char *MODE[5] = { "Normal", "Tournament", "Challenge", "Local", "Version" };
 static const char *OBJTEXT[4] = { "Found a new city", "Research a technology", "Explore the map", "Build up your army" };
-/* attack, defense, moves, cost, era of each UCivUnitType */
-static const unsigned char UT[NTYPE][5] = {
-    {0,1,1,30,0},{0,1,1,30,0},{0,1,1,30,0},{0,1,1,20,0},{0,1,1,30,0},{0,0,2,40,2},{2,1,1,0,0},{2,1,1,0,0},{2,1,1,0,0},
-    {3,1,1,20,0},{4,2,1,25,0},{1,2,1,20,0},{2,1,1,20,0},{3,2,1,25,0},{2,1,2,20,0},{4,2,2,40,1},{5,2,2,45,1},{6,1,1,40,0},
-    {8,1,1,40,1},{8,2,1,40,1},{10,1,1,50,2},{5,5,1,40,2},{8,8,1,50,3},{10,6,2,60,3},{10,5,3,80,3},{10,6,3,80,3},
-    {1,1,3,40,0},{0,2,4,40,1},{6,6,5,80,2},{12,12,5,120,3},{8,2,5,60,3},{0,4,5,80,3},{1,9,5,120,3},{4,3,10,60,2},
-    {8,6,10,80,3},{12,1,8,120,2},{14,5,12,160,3},{16,4,10,160,3},{0,1,8,60,3},{99,0,16,160,3},
-    {0,0,1,0,0},{0,0,1,0,0},{0,0,1,0,0},{0,0,1,0,0},{0,0,1,0,0},{0,0,1,0,0},{0,0,1,0,0} };
+/* moves per turn and era of each UCivUnitType */
+static const unsigned char UT[NTYPE][2] = {
+    {1,0},{1,0},{1,0},{1,0},{1,0},{2,2},{1,0},{1,0},{1,0},{1,0},{1,0},{1,0},{1,0},{1,0},{2,0},{2,1},{2,1},{1,0},{1,1},
+    {1,1},{1,2},{1,2},{1,3},{2,3},{3,3},{3,3},{3,0},{4,1},{5,2},{5,3},{5,3},{5,3},{5,3},{10,2},{10,3},{8,2},{12,3},
+    {10,3},{8,3},{16,3},{1,0},{1,0},{1,0},{1,0},{1,0},{1,0},{1,0} };
 static const int SPACE_NEED[3] = { 4, 2, 2 };
 static const signed char TILEYIELD[9][6] = { {1,0,0,1,0,2},{2,0,0,1,0,2},{2,1,0,0,0,1},{1,2,0,0,0,1},{0,1,0,1,0,0},
     {1,0,0,0,0,0},{1,2,0,0,0,0},{0,3,0,0,0,0},{0,1,1,1,0,0} };
@@ -161,8 +158,8 @@ static char gPath[512] = ".";
 static int gLang = 0, gLangPending = 0;
 static pthread_t gMain;
 
-static int rtInfo[NTYPE][3];
-static int typeArr[53 * 37];
+static int rtInfo[NTYPE];
+static int typeArr[53 * 34];
 
 /* ---------------- helpers ---------------- */
 static void logf_(int lvl, const char *fmt, ...) __attribute__((format(printf, 2, 3)));
@@ -318,13 +315,10 @@ static void sendTechInfo(void)
 }
 static void unitTypesRealTime(void)
 {
-    int prod = humanPop(NULL);
     for (int t = 0; t < NTYPE; ++t)
     {
-        rtInfo[t][0] = UT[t][3];
-        rtInfo[t][1] = prod > 0 && UT[t][3] ? (UT[t][3] + prod - 1) / prod : -1;
-        rtInfo[t][2] = UT[t][3] > 0 && UT[t][4] <= G.era[0];
-        if (dG.UpdateUnitTypeArrayRealTime && oGame.id) dG.UpdateUnitTypeArrayRealTime(oGame.id, t, rtInfo[t]);
+        rtInfo[t] = UT[t][1] <= G.era[0];
+        if (dG.UpdateUnitTypeArrayRealTime && oGame.id) dG.UpdateUnitTypeArrayRealTime(oGame.id, t, &rtInfo[t]);
     }
 }
 static void turnsText(char *b, size_t n, int turns)
@@ -468,7 +462,7 @@ static int parseSlot(FILE *f)
             u->a.type = a[1]; u->a.who = a[0]; u->a.index = G.nu[a[0]]++; u->a.x = a[2]; u->a.y = a[3];
             u->a.bits = a[4] & 3; u->a.carry = -1;
             u->gender = a[5] == 1;
-            u->moves = a[6] >= 0 && a[6] <= UT[a[1]][2] ? a[6] : UT[a[1]][2];
+            u->moves = a[6] >= 0 && a[6] <= UT[a[1]][0] ? a[6] : UT[a[1]][0];
         }
         else if (!strcmp(k, "tech"))
             for (char *p = v; *p; )
@@ -609,10 +603,10 @@ static void loadGame(int slot)
     }
     for (int i = 0; i < 53; ++i)
     {
-        int *r = &typeArr[i * 37];
-        memset(r, 0, 37 * sizeof(int));
+        int *r = &typeArr[i * 34];
+        memset(r, 0, 34 * sizeof(int));
         r[0] = i;
-        if (i < NTYPE) { r[1] = UT[i][0]; r[2] = UT[i][1]; r[3] = UT[i][2]; r[4] = UT[i][3]; r[5] = UT[i][4]; }
+        if (i < NTYPE) r[1] = UT[i][0];
     }
     if (dG.InitializeUnitTypeArray) dG.InitializeUnitTypeArray(gid, typeArr);
     unitTypesRealTime();
@@ -701,7 +695,7 @@ static void endTurn(void)
     G.turn++;
     for (int c = 0; c < NCIV; ++c)
         for (int i = 0; i < G.nu[c]; ++i)
-            if (G.u[c][i].alive && G.u[c][i].a.type != ICBM) G.u[c][i].moves = UT[G.u[c][i].a.type][2];
+            if (G.u[c][i].alive && G.u[c][i].a.type != ICBM) G.u[c][i].moves = UT[G.u[c][i].a.type][0];
     if (G.turn == 20 && !G.rated && dG.SetRateCame) { G.rated = 1; dG.SetRateCame(gid, 1); }
     if (dG.OnBeginTurn) dG.OnBeginTurn(gid);
     hudProduction(0);
