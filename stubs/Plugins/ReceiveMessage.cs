@@ -1,6 +1,7 @@
-// Stand-in behaviour: the Google Play / Facebook sign-in services are not here, so no one is ever
-// signed in, the friend lists stay empty and every call reports "not signed in" through Tk.Log.
+// Stand-in for the Google Play / Facebook sign-in services (not available here): no one is ever
+// signed in, the friend lists stay empty and every call reports "not signed in" through Debug.Log.
 using System.Collections.Generic;
+using UnityEngine;
 
 /// <summary>
 /// Receiver of the platform social services: friends, achievements, Facebook and Google sign-in.
@@ -19,7 +20,7 @@ public class ReceiveMessage
 
     void NotSignedIn(string what)
     {
-        Tk.Log(what + ": not signed in");
+        Debug.Log(what + ": not signed in");
     }
 
     public void UnlockAchievement(string achivID)
