@@ -738,7 +738,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			return;
 		}
 
-		if( x == pos.x && y == pos.y )
+		if( x == pos.x && y == pos.y && transform.parent )
 			return;
 
 		// remove from old tile- show another unit

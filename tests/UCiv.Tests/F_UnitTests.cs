@@ -184,6 +184,15 @@ public class F_UnitTests
     }
 
     [Fact]
+    public void F5_AUnitMadeAtTheOriginJoinsItsTile()
+    {
+        Play();
+        UCivGame.OnCreateUnit(IntPtr.Zero, Attr(new UCivUnitAttributes { type = (int)UCivUnitType.Worker, index = 7, carry = -1 }), 0);
+        Until(() => false, 2);
+        Assert.Equal("Tile_0_0", U(0, 7).transform.parent.name);
+    }
+
+    [Fact]
     public void F6_OrderedMoveWalksStepByStepBehindTheCameraWithSoundsThenResumes()
     {
         Play();
