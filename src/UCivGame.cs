@@ -875,6 +875,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
     void InitializeUnitTypeArray(IntPtr cppData)
     {
         IntPtr ptr = cppData;
+        unitTypes.Clear();
 
         int unitTypeSize = Marshal.SizeOf(typeof(UCivUnitTypeInfo));
         

@@ -136,6 +136,14 @@ public class A_GameLifecycleTests
     }
 
     [Fact]
+    public void A4_UnitTypeArrayHoldsOneEntryPerTypeAfterAReload()
+    {
+        Game.Play();
+        Game.Play();
+        Assert.Equal(53, UCivGame.unitTypes.Count);
+    }
+
+    [Fact]
     public void A5_CreateCallbacksBuildTheLevelAndAreQueuedFromTheGameThread()
     {
         Game.Play();
