@@ -574,6 +574,8 @@ public class UCivUIGameView : UCivUIBaseView
 		// cityControlListItem.
 		UCivGameUI.instance.control.GetCityControlList(0, 6);
 		updateTechListPanel( UCivGameUI.instance.cityControlListItem, false );
+		if( techPanel.GetComponent<UISlideToggleWidget>().status == UISlideToggleWidget.PanelStatus.IsClosing )
+			ClearNavigationList();
 	}
 
 	protected void OnCityControl(GameObject go)

@@ -223,6 +223,21 @@ public class E_GameViewTests
     }
 
     [Fact]
+    public void E7_LBClosingTheResearchListTakesItsItemsOffThePad()
+    {
+        Play();
+        string tech = View.techLabel.text;
+        Key(LB);
+        Game.Frames(30);
+        Key(LB);
+        Game.Frames(30);
+        Key(DDown);
+        Key(DDown);
+        Key(A);
+        Assert.Equal(tech, View.techLabel.text);
+    }
+
+    [Fact]
     public void E8_HudFollowsTheCoreThroughAnEndTurn()
     {
         Play("unit=0,0,10,12,0,0\nunit=0,9,11,13,0,1", "unit=0,0,10,12,1,0\nunit=0,9,11,13,1,1", "research=3,4", "research=3,16");
