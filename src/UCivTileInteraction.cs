@@ -177,7 +177,7 @@ public class UCivTileInteraction : MonoBehaviour
 
     void OnPress(bool pressed)
     {
-        if (!allowInteraction || !UCivGame.instance.camCtrl.enableTilePickUp)
+        if (!allowInteraction)
         {
             return;
         }

@@ -362,4 +362,20 @@ public class E_GameViewTests
         Assert.True(Active("UI Root/Anchor/Top/Tutorial/Pointer"));
         Assert.True(Active(GV + "EndTurn/EndTurnScale"));
     }
+
+    [Fact]
+    public void E12_MapTapsWorkInATutorialAndInTheGamesAfterIt()
+    {
+        Play("research=3,4\n", "research=3,4\ntutorial=1\n");
+        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
+        Assert.True(Selected(0));
+        UCivGame old = UCivGame.instance;
+        old.OnEndGame();
+        Assert.True(Game.Until(() => UCivGame.instance != old && UCivUIBaseView.visibleViews.Count > 0));
+        File.WriteAllText(Path.Combine(Game.dataPath, "CivGame3.txt"), Game.Slot);
+        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
+        Assert.True(Game.Until(() => UCivGame.inGame && View && View.gameObject.activeSelf));
+        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
+        Assert.True(Selected(0));
+    }
 }
