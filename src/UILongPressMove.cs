@@ -267,7 +267,8 @@ public class UILongPressMove : MonoBehaviour
 
     void OnLongPressed(UCivTileInteraction tile)
     {
-        if (UCivGame.dbgControlSolution == UCivGame.EControlScheme.SelectByHold)
+        UCivUnit unit = UCivGameUI.instance.selectedUnit;
+        if (UCivGame.dbgControlSolution == UCivGame.EControlScheme.SelectByHold || (unit && unit.pos.x == tile.tile.x && unit.pos.y == tile.tile.y))
         {
             UCivGameUI.instance.MoveUnit(tile);
         }

@@ -316,6 +316,19 @@ public class F_UnitTests
     }
 
     [Fact]
+    public void F10_HoldingASettlersOwnTileFoundsACity()
+    {
+        Play();
+        UCivUnit st = U(0, 1);
+        Tap(12, 12);
+        GameObject tile = Tile(12, 12).gameObject;
+        UICamera.Press(tile, true);
+        Until(() => false, 40);
+        UICamera.Press(tile, false);
+        Assert.True(Until(() => !st && UCivCity.allCities.Count == 3));
+    }
+
+    [Fact]
     public void F11_CommandButtonsReachTheCore()
     {
         Play();
