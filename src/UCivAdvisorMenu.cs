@@ -68,6 +68,7 @@ public class UCivAdvisorMenu : UCivCppMonoBehaviour
             gv.SetTechPanelVisibility(true);
             gv.OpenCloseSlidingPanel(gv.techPanel, true, true);
         }
+        UCivGameUI.instance.viewGroup.AdvisorView.GetView().RegisterPadList(okButton, chooseTech != 0 && gv ? gv.techPanel.transform.Find("Grid") : null);
     }
 
     public override long CppObjId()

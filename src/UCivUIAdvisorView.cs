@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -54,6 +55,34 @@ public class UCivUIAdvisorView : UCivUIBaseView
         {
             UCivGameUI.instance.StartCoroutine(PlayAnims(anim, anims, mAnimSeq));
         }
+    }
+
+    /// <summary>
+    /// The gamepad moves over the OK button and the items under grid (the research items while a
+    /// choice is pending); A taps the one in focus.
+    /// </summary>
+    public void RegisterPadList(GameObject okButton, Transform grid)
+    {
+        List<GameObject> objects = new List<GameObject> { okButton };
+        if (grid)
+        {
+            foreach (Transform item in grid)
+            {
+                objects.Add(item.gameObject);
+            }
+        }
+        NavigationList list = new NavigationList();
+        list.navVertJoyKey = defaultNavVertJoyKeys;
+        list.navHoriJoyKey = defaultNavHoriJoyKeys;
+        list.actionKeys = defaultActionKeys;
+        list.objects = objects.ToArray();
+        list.onActionKeyPressed = (key, go) =>
+        {
+            go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        };
+        RegisterNavigationList(list, true);
     }
 
     static IEnumerator PlayAnims(Animation anim, string[] anims, int seq)

@@ -203,7 +203,9 @@ public class E_GameViewTests
         Assert.Equal("No Tech Available", View.techLabel.text);
         Key(B, 65);
         Assert.False(Active("UI Root/Anchor/Top/Confirm"));
-        UICamera.Click(Game.Find(GV + "Tech/Grid/TechItem4"));
+        Key(DDown);
+        Key(DDown);
+        Key(A);
         Assert.False(Active("UI Root/Anchor/AdvisorView"));
         Assert.Equal("Horseback Riding (6)", View.techLabel.text);
         Game.Frames(30);
