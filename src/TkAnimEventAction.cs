@@ -12,9 +12,15 @@ public class TkAnimEventAction : MonoBehaviour
     [System.NonSerialized] public bool triggerFromAnim;
     [System.NonSerialized] public TkAnimEventHelper eventHelper;
     [System.NonSerialized] public TkAnimEvent animEvent;
+    /// <summary>Seconds the effect of a plain action (such as an explosion) lasts before it goes; 0 keeps it.</summary>
+    public float lifetime;
 
     public virtual bool OnAnimEvent()
     {
+        if (lifetime > 0)
+        {
+            Destroy(gameObject, lifetime);
+        }
         return true;
     }
 

@@ -80,6 +80,7 @@ public class G_AnimEventTests
         Assert.Equal(1, Count(silo, "Explosion(Clone)"));
         Vector3 boom = silo.transform.Find("Explosion(Clone)").position, target = icbm.attackTargetPosition;
         Assert.True(new Vector2(boom.x - target.x, boom.z - target.z).magnitude < 0.5f && Mathf.Abs(boom.y) < 1.5f);
+        Assert.True(Until(() => Count(silo, "Explosion(Clone)") == 0, 240));
         Assert.True(Until(() => !UCivUnit.isFiringICBM));
     }
 
