@@ -203,7 +203,9 @@ public class E_GameViewTests
         Assert.Equal("No Tech Available", View.techLabel.text);
         Key(B, 65);
         Assert.False(Active("UI Root/Anchor/Top/Confirm"));
-        UICamera.Click(Game.Find(GV + "Tech/Grid/TechItem4"));
+        Key(DDown);
+        Key(DDown);
+        Key(A);
         Assert.False(Active("UI Root/Anchor/AdvisorView"));
         Assert.Equal("Horseback Riding (6)", View.techLabel.text);
         Game.Frames(30);
@@ -220,6 +222,21 @@ public class E_GameViewTests
         Assert.Equal("Ceremonial Burial (7)", View.techLabel.text);
         Game.Click(GV + "Tech/Tree");
         Assert.Contains("UI object TechTreeView is not in the project", Game.Log);
+    }
+
+    [Fact]
+    public void E7_LBClosingTheResearchListTakesItsItemsOffThePad()
+    {
+        Play();
+        string tech = View.techLabel.text;
+        Key(LB);
+        Game.Frames(30);
+        Key(LB);
+        Game.Frames(30);
+        Key(DDown);
+        Key(DDown);
+        Key(A);
+        Assert.Equal(tech, View.techLabel.text);
     }
 
     [Fact]
@@ -346,5 +363,21 @@ public class E_GameViewTests
         UICamera.Click(View.activeUnitButton);
         Assert.True(Active("UI Root/Anchor/Top/Tutorial/Pointer"));
         Assert.True(Active(GV + "EndTurn/EndTurnScale"));
+    }
+
+    [Fact]
+    public void E12_MapTapsWorkInATutorialAndInTheGamesAfterIt()
+    {
+        Play("research=3,4\n", "research=3,4\ntutorial=1\n");
+        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
+        Assert.True(Selected(0));
+        UCivGame old = UCivGame.instance;
+        old.OnEndGame();
+        Assert.True(Game.Until(() => UCivGame.instance != old && UCivUIBaseView.visibleViews.Count > 0));
+        File.WriteAllText(Path.Combine(Game.dataPath, "CivGame3.txt"), Game.Slot);
+        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
+        Assert.True(Game.Until(() => UCivGame.inGame && View && View.gameObject.activeSelf));
+        UICamera.Click(UCivTileInteraction.GetTile(10, 12).gameObject);
+        Assert.True(Selected(0));
     }
 }

@@ -184,6 +184,15 @@ public class F_UnitTests
     }
 
     [Fact]
+    public void F5_AUnitMadeAtTheOriginJoinsItsTile()
+    {
+        Play();
+        UCivGame.OnCreateUnit(IntPtr.Zero, Attr(new UCivUnitAttributes { type = (int)UCivUnitType.Worker, index = 7, carry = -1 }), 0);
+        Until(() => false, 2);
+        Assert.Equal("Tile_0_0", U(0, 7).transform.parent.name);
+    }
+
+    [Fact]
     public void F6_OrderedMoveWalksStepByStepBehindTheCameraWithSoundsThenResumes()
     {
         Play();
@@ -304,6 +313,19 @@ public class F_UnitTests
         Until(() => false, 2);
         Assert.True(foe.animController.animation.IsPlaying("Surrender"));
         Assert.True(UCivGameUI.instance.AllowUserTouch());
+    }
+
+    [Fact]
+    public void F10_HoldingASettlersOwnTileFoundsACity()
+    {
+        Play();
+        UCivUnit st = U(0, 1);
+        Tap(12, 12);
+        GameObject tile = Tile(12, 12).gameObject;
+        UICamera.Press(tile, true);
+        Until(() => false, 40);
+        UICamera.Press(tile, false);
+        Assert.True(Until(() => !st && UCivCity.allCities.Count == 3));
     }
 
     [Fact]
