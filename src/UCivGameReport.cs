@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 /// <summary>
 /// Report data from the native core: names and icons of leaders, civilizations and techs, build
-/// icons, and the information-panel state (UCivGameUI.cityReport).
+/// icons, the information-panel state (UCivGameUI.cityReport), and the rows of the city report and
+/// diplomacy views.
 /// </summary>
 public class UCivGameReport
 {
@@ -16,6 +19,10 @@ public class UCivGameReport
 
 	/// <summary>Diplomacy, city report, how to win, government, space project: above 0 = available.</summary>
 	public int[] informationItemState = new int[5];
+	/// <summary>The core's answer to the CityReport event, one per own city; CityReportView takes them.</summary>
+	public List<Action<UICityReportItem>> cityReportRows = new List<Action<UICityReportItem>>();
+	/// <summary>The core's answer to GoDiplomacy, one per other civ slot; DiplomacyView takes them.</summary>
+	public List<Action<UIDiplomacyItem>> diplomacyRows = new List<Action<UIDiplomacyItem>>();
 
 	[DllImport("TkNativeDll")] static extern void CsToCpp_UCivGameReport_GetItemInfo(int type, int index, ref UCiv_CppString title, ref UCiv_CppString icon);
 	[DllImport("TkNativeDll")] static extern void CsToCpp_UCivGameReport_GetBuildSpriteName(short buildIndex, ref UCiv_CppString name);
@@ -45,14 +52,59 @@ public class UCivGameReport
 		UCivGameUI.instance.cityReport.informationItemState = state;
 	}
 
+	[UCivCppExport]
+	static void AddCityReportItem(string cityName, string currentBuild, int citySize, int famousPeople, int wondersNum, int buildingsNum, string focusString, short buildIdx)
+	{
+		UCivGameUI.instance.cityReport.cityReportRows.Add(row => row.SetInfo(cityName, currentBuild, citySize, famousPeople, wondersNum, buildingsNum, focusString, buildIdx));
+	}
+
+	[UCivCppExport]
+	static void AddDiplomacyItem(int civIndex, string governmentText, string happinessText, string dominationText, string culturalText, string economicText, string technologyText)
+	{
+		UCivGameUI.instance.cityReport.diplomacyRows.Add(row => row.SetInfo(civIndex, governmentText, happinessText, dominationText, culturalText, economicText, technologyText));
+	}
+
+	[UCivCppExport]
+	static void ShowDiplomacy()
+	{
+		UCivGameUI.instance.ToggleView("DiplomacyView", true);
+	}
+
 	struct _CppDelegates
 	{
 		public delegate void CppToCsDelegate_SetInformationItemState(UCiv_CppToCsArray<int> state);
+		public delegate void CppToCsDelegate_AddCityReportItem(string cityName, string currentBuild, int citySize, int famousPeople, int wondersNum, int buildingsNum, string focusString, short buildIdx);
+		public delegate void CppToCsDelegate_AddDiplomacyItem(int civIndex, string governmentText, string happinessText, string dominationText, string culturalText, string economicText, string technologyText);
+		public delegate void CppToCsDelegate_ShowDiplomacy();
 		public CppToCsDelegate_SetInformationItemState SetInformationItemState;
+		public CppToCsDelegate_AddCityReportItem AddCityReportItem;
+		public CppToCsDelegate_AddDiplomacyItem AddDiplomacyItem;
+		public CppToCsDelegate_ShowDiplomacy ShowDiplomacy;
 
 		public void _Init_()
 		{
 			SetInformationItemState = CppToCs_SetInformationItemState;
+			AddCityReportItem = CppToCs_AddCityReportItem;
+			AddDiplomacyItem = CppToCs_AddDiplomacyItem;
+			ShowDiplomacy = CppToCs_ShowDiplomacy;
+		}
+
+		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_AddCityReportItem))]
+		static void CppToCs_AddCityReportItem(string cityName, string currentBuild, int citySize, int famousPeople, int wondersNum, int buildingsNum, string focusString, short buildIdx)
+		{
+			UCivGameReport.AddCityReportItem(cityName, currentBuild, citySize, famousPeople, wondersNum, buildingsNum, focusString, buildIdx);
+		}
+
+		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_AddDiplomacyItem))]
+		static void CppToCs_AddDiplomacyItem(int civIndex, string governmentText, string happinessText, string dominationText, string culturalText, string economicText, string technologyText)
+		{
+			UCivGameReport.AddDiplomacyItem(civIndex, governmentText, happinessText, dominationText, culturalText, economicText, technologyText);
+		}
+
+		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_ShowDiplomacy))]
+		static void CppToCs_ShowDiplomacy()
+		{
+			UCivGameReport.ShowDiplomacy();
 		}
 
 		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_SetInformationItemState))]

@@ -13,7 +13,7 @@ public class UCivUIEvent
 
     public enum SettingEvent
     {
-        BackToMainMenu, EnterSaveView, EnterLoadView,
+        BackToMainMenu, EnterSaveView, EnterLoadView, SaveGame,
     }
 
     public enum UnitControlEvent

@@ -16,6 +16,7 @@
  *   tech=a,b,...  (researched)   research=tech,progress   space=s,c,m (parts built)   objective=i,start,interval
  * Units get indices 0.. per civ in line order; moves per turn come from the unit type table below (UT).
  * Saving: BackToMainMenu -1 writes slot 11 (normal games); an event game (suspend, 0) writes its folder's slot 0.
+ * The SaveGame setting event writes the slot it names.
  * Settings file <persistentDataPath>/TkNativeDll.cfg, key=value: server, player_id, session_id, alias,
  * friends=id:alias,id:alias. Start resets all game and session state but the delegate tables and the environment
  * (data path from InitAndroidEnv, language).
@@ -98,7 +99,12 @@ typedef struct { void (*OnCppDestroy)(oid); } DDestroy;
 typedef struct { void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); } DCreate;
 typedef struct { void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); void (*ShowAdvice)(oid, int, int, const char *); } DAdv;
 typedef struct { void (*SetPendingCombat)(int); } DCombat;
-typedef struct { void (*SetInformationItemState)(IntArr); } DReport;
+typedef struct {
+    void (*SetInformationItemState)(IntArr);
+    void (*AddCityReportItem)(const char *, const char *, int, int, int, int, const char *, short);
+    void (*AddDiplomacyItem)(int, const char *, const char *, const char *, const char *, const char *, const char *);
+    void (*ShowDiplomacy)(void);
+} DReport;
 typedef struct {
     void (*OnCppDestroy)(oid); void (*UpdateAttributes)(oid, void *); void (*SetRotation)(oid, float, float, float);
     void (*SetPos)(oid, int, int); void (*MoveTo)(oid, int, int);
@@ -1026,6 +1032,84 @@ EX void CsToCpp_UCivGame_GetMemoryUsage(void *p, int *r)
 EX void CsToCpp_UCivGame_GetCurrentTurn(void *p, int *r) { (void)p; if (r) *r = G.turn; }
 EX void CsToCpp_UCivGame_GetAppVersion(void *p, CppStr *r) { (void)p; setStr(r, "2.4.0"); }
 
+/* ---------------- the views' rows: city report and diplomacy (UCivGameReport), achievements, civilopedia ----------------
+ * CityReport event: one AddCityReportItem per own city (named after its civ and its number among the civ's cities, its
+ * size the population; the core keeps no builds, famous people, wonders, buildings or focus).
+ * GoDiplomacy: one AddDiplomacyItem per other civ slot (civ -1 until one of its units or cities is on a seen tile;
+ * no government changes and no unhappiness here), then ShowDiplomacy.
+ * Achievements: progress from the game state. Civilopedia: the techs, the civilizations, the terrains. */
+static const char *ACH[4][2] = { { "Founder", "Own 4 cities" }, { "Scholar", "Research 12 technologies" },
+    { "Ruler", "Play 50 turns" }, { "Astronaut", "Build every space station part" } };
+static const int ACHTOTAL[4] = { 4, 12, 50, 8 };
+EX void CsToCpp_UCivGameReport_GetItemInfo(int type, int index, CppStr *title, CppStr *icon);
+static int seenCiv(int c)
+{
+    for (int i = 0; i < G.nu[c]; ++i)
+        if (G.u[c][i].alive && G.fog[T(G.u[c][i].a.x, G.u[c][i].a.y)]) return 1;
+    for (int i = 0; i < G.nc; ++i)
+        if (G.c[i].alive && G.c[i].civ == c && G.fog[T(G.c[i].x, G.c[i].y)]) return 1;
+    return 0;
+}
+static void reportEvent(int e)
+{
+    char t[3][48];
+    if (e == 2)
+    {
+        for (int i = 0, n = 0; i < G.nc; ++i)
+            if (G.c[i].alive && G.c[i].civ == 0 && dReport.AddCityReportItem)
+            {
+                snprintf(t[0], sizeof t[0], "%s %d", G.team[0] < 22 ? CIVN[G.team[0]] : "City", ++n);
+                dReport.AddCityReportItem(t[0], "", G.c[i].pop, 0, 0, 0, "", -1);
+            }
+        return;
+    }
+    for (int c = 1; c < NCIV; ++c)
+    {
+        int units = 0, cities = 0, pop = 0;
+        for (int i = 0; i < G.nu[c]; ++i) units += G.u[c][i].alive;
+        for (int i = 0; i < G.nc; ++i)
+            if (G.c[i].alive && G.c[i].civ == c) { cities++; pop += G.c[i].pop; }
+        snprintf(t[0], sizeof t[0], "Units: %d", units);
+        snprintf(t[1], sizeof t[1], "Cities: %d", cities);
+        snprintf(t[2], sizeof t[2], "Citizens: %d", pop);
+        if (dReport.AddDiplomacyItem)
+            dReport.AddDiplomacyItem(c < G.players && seenCiv(c) ? G.team[c] : -1, "Despotism", "Content", t[0], t[1], t[2], ERA[G.era[c]]);
+    }
+    if (dReport.ShowDiplomacy) dReport.ShowDiplomacy();
+}
+static int achievementValue(int i)
+{
+    int n = 0;
+    if (i == 0) humanPop(&n);
+    else if (i == 1) n = researchedCount();
+    else if (i == 2) n = G.running ? G.turn - 1 : 0;
+    else for (int k = 0; k < 3; ++k) n += G.space[k] < SPACE_NEED[k] ? G.space[k] : SPACE_NEED[k];
+    return n < ACHTOTAL[i] ? n : ACHTOTAL[i];
+}
+EX void CsToCpp_UCivAchievement_GetCount(int *r) { if (r) *r = 4; }
+EX void CsToCpp_UCivAchievement_GetInfo(int i, CppStr *name, CppStr *description, CppStr *icon, int *current, int *total)
+{
+    if (i < 0 || i >= 4) return;
+    setStr(name, ACH[i][0]);
+    setStr(icon, ACH[i][0]);
+    setStr(description, ACH[i][1]);
+    if (current) *current = achievementValue(i);
+    if (total) *total = ACHTOTAL[i];
+}
+EX void CsToCpp_UCivCivilopedia_GetCount(int *r) { if (r) *r = NTECH + 22 + 9; }
+EX void CsToCpp_UCivCivilopedia_GetEntry(int i, CppStr *name, CppStr *sprite)
+{
+    char b[32];
+    if (i < NTECH) CsToCpp_UCivGameReport_GetItemInfo(2, i + 1, name, sprite);
+    else if (i < NTECH + 22) CsToCpp_UCivGameReport_GetItemInfo(1, i - NTECH, name, sprite);
+    else if (i < NTECH + 22 + 9)
+    {
+        snprintf(b, sizeof b, "Terrain_%d", i - NTECH - 22);
+        setStr(name, TERR[i - NTECH - 22]);
+        setStr(sprite, b);
+    }
+}
+
 /* ---------------- exports: UCivGameUI ---------------- */
 EX void CsToCpp_UCivGameUI_SetGameMapInfo(void *p, int mapMode, const char *mapID, int isEvent_)
 {
@@ -1064,6 +1148,7 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
     if (e == 7) { endTurn(); return; }
     flushMain();
     if (!G.running) return;
+    if (e == 2 || e == 4) { reportEvent(e); return; }
     if (e == 0)
     {
         int n = G.nu[0], from = G.active >= 0 && G.active < n ? G.active : (param ? -1 : n), dir = param ? 1 : -1;
@@ -1083,13 +1168,7 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
     {
         static int st[5];
         int others = 0, ncity;
-        for (int c = 1; c < NCIV; ++c)
-        {
-            int met = 0;
-            for (int i = 0; i < G.nu[c] && !met; ++i) met = G.u[c][i].alive && G.fog[T(G.u[c][i].a.x, G.u[c][i].a.y)];
-            for (int i = 0; i < G.nc && !met; ++i) met = G.c[i].alive && G.c[i].civ == c && G.fog[T(G.c[i].x, G.c[i].y)];
-            others += met;
-        }
+        for (int c = 1; c < NCIV; ++c) others += seenCiv(c);
         humanPop(&ncity);
         st[0] = others; st[1] = ncity; st[2] = G.running;
         st[3] = G.done[7] + G.done[13] + G.done[18] + G.done[22];
@@ -1106,6 +1185,7 @@ EX void CsToCpp_UCivGameUI_SendSettingEvent(void *p, int e, int param)
 {
     (void)p;
     if (e == 0 && G.running && (isEvent() || param < 0)) saveSlot(isEvent() ? (param < 0 ? 0 : param) : 11);
+    if (e == 3 && G.running) saveSlot(param);
 }
 EX void CsToCpp_UCivGameUI_SendCityCombatEvent(void *p, int cityIndex)
 {
