@@ -219,7 +219,7 @@ public class E_GameViewTests
         UICamera.Click(item);
         Assert.Equal("Ceremonial Burial (7)", View.techLabel.text);
         Game.Click(GV + "Tech/Tree");
-        Assert.Contains("UI object TechTreeView is not in the project", Game.Log);
+        Assert.True(Active("UI Root/Anchor/TechTreeView"));
     }
 
     [Fact]

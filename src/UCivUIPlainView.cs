@@ -1,0 +1,27 @@
+using UnityEngine;
+
+/// <summary>
+/// A view opened by name that holds no more than its rows (or nothing, as TechTreeView and HowToWinView):
+/// the return button closes it and goes back to the view it came from, which an overlay never left.
+/// </summary>
+public class UCivUIPlainView : UCivUIBaseView
+{
+	public override void Open()
+	{
+		base.Open();
+		UCivGameUI.instance.SetReturnButton(true, OnReturn);
+	}
+
+	public override void Close()
+	{
+		base.Close();
+		UCivGameUI.instance.SetReturnButton(false, OnReturn);
+	}
+
+	void OnReturn(GameObject go)
+	{
+		Close();
+		if (lastView != UCivGameUI.instance.m_sCurrentView)
+			UCivGameUI.instance.SwitchPanel(lastView);
+	}
+}
