@@ -274,7 +274,8 @@ public class E_GameViewTests
         Key(A);
         Assert.False(UCivGame.persistentData.enableMusic);
         Game.Click(GV + "Setting/Save");
-        Assert.Contains("UI object SaveGameView is not in the project", Game.Log);
+        Assert.False(View.gameObject.activeSelf);
+        Game.Click("UI Root/Anchor/Return");
         Game.Click(GV + "Setting/Ach");
         Assert.Contains("UI object AchievementsView is not in the project", Game.Log);
         Assert.True(Active("UI Root/Anchor/InGameMask"));

@@ -40,6 +40,27 @@ public class K_GameMenuViewTests
     }
 
     [Fact]
+    public void K7_SaveViewSavesTheRunningGameIntoTheTappedSlotWhichLoadsAsSaved()
+    {
+        Play();
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() == 2));
+        Game.Frames(30);
+        Game.Click(GV + "Setting/Save");
+        Assert.Equal("Slot 5", Game.Find(A + "SaveGameView/List/List 5/DifficultyLabel").GetComponent<UILabel>().text);
+        Game.Click(A + "SaveGameView/List/List 5");
+        Assert.True(Game.Until(() => !Active(A + "SaveGameView"), 2) && Active(A + "GameView"));
+        Assert.Contains("turn=2\ngold=13\n", File.ReadAllText(Path.Combine(Game.dataPath, "CivGame5.txt")));
+        Game.Click(GV + "Setting/Load");
+        Assert.Equal("Charlie Leader", Game.Find(A + "LoadGameView/List/List 5/LeaderNameLabel").GetComponent<UILabel>().text);
+        Game.Click(A + "LoadGameView/List/List 5");
+        Game.Click(A + "LoadGameView/List/List 5");
+        Assert.True(Game.Until(() => UCivGame.inGame && Game.Log.Contains("LoadGame: slot 5, turn 2")));
+        Assert.True(Game.Until(() => Active(A + "GameView")));
+        Assert.Equal(2, UCivGame.instance.GetCurrentTurn());
+    }
+
+    [Fact]
     public void K12_TechTreeAndHowToWinOpenAndReturn()
     {
         Play();
