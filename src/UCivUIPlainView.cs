@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -23,5 +24,19 @@ public class UCivUIPlainView : UCivUIBaseView
 		Close();
 		if (lastView != UCivGameUI.instance.m_sCurrentView)
 			UCivGameUI.instance.SwitchPanel(lastView);
+	}
+
+	/// <summary>Replaces grid's children by count rows of the named prefab (named prefab + index), each filled by fill.</summary>
+	protected void FillRows<T>(GameObject grid, string prefab, int count, Action<T, int> fill) where T : Component
+	{
+		UI.DestroyChildren(grid);
+		for (int i = 0; i < count; ++i)
+		{
+			GameObject go = UCivGameUI.LoadUIObject(prefab);
+			go.name = prefab + i;
+			Tk.SetParent(go, grid);
+			fill(go.GetComponent<T>(), i);
+		}
+		grid.GetComponent<UIGrid>().Reposition();
 	}
 }

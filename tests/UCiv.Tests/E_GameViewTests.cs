@@ -298,7 +298,7 @@ public class E_GameViewTests
         Assert.False(Active(GV + "Info/Grid/Government"));
         Assert.Equal(5 * 90 + 135, Game.Find(GV + "Info/Bg").GetComponent<UISprite>().height);
         Game.Click(GV + "Info/Grid/CityReport");
-        Assert.Contains("UI object CityReportView is not in the project", Game.Log);
+        Assert.True(Active("UI Root/Anchor/CityReportView"));
         Assert.Equal(UISlideToggleWidget.PanelStatus.IsClosing, Status(View.informationPanel));
         Game.Click(GV + "Info/Grid/Space");
         Assert.True(Game.Until(() => Active("UI Root/Anchor/SpaceShipView")));

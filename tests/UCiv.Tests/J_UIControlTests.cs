@@ -478,36 +478,18 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J14_ReportRowsFillFromTheCoreAndHighlightWhilePressed()
+    public void J14_ScenarioRowHighlightsWhilePressed()
     {
         Game.Boot();
-        GameObject root = Root();
-        UICityReportItem city = Item<UICityReportItem>(root, c => c.frameCorner = Item<UISimpleFrame>(c.gameObject));
-        UIScenarioItem scenario = Item<UIScenarioItem>(root, s => s.frameCorner = Item<UISimpleFrame>(s.gameObject));
-        UIDiplomacyItem civ = Item<UIDiplomacyItem>(root);
-        city.frameCorner.highlightCorners = new[] { Obj("Corner", city.gameObject) };
+        UIScenarioItem scenario = Item<UIScenarioItem>(Root(), s => s.frameCorner = Item<UISimpleFrame>(s.gameObject));
         scenario.frameCorner.highlightCorners = new[] { Obj("Corner", scenario.gameObject) };
         Game.Frames(1);
-        city.SetInfo("Rome", "Granary", 5, 1, 2, 3, "Food", 3);
-        Assert.Equal("Rome|Granary|5|1|2|3|Food|Build_3", string.Join("|", city.cityNameLabel.text, city.currentBuildLabel.text, city.citySizeNumLabel.text,
-            city.famousPeopleNumLabel.text, city.wondersNumLabel.text, city.buildingsNumLabel.text, city.focusStringLabel.text, city.mBuildIcon.spriteName));
-        civ.SetInfo(2, "Monarchy", "Content", "10%", "20%", "30%", "40%");
-        Assert.Equal("Charlie Leader|Leader_2|Charlie|40%", string.Join("|", civ.leaderName.text, civ.leaderPortrait.spriteName, civ.civName.text, civ.technologyLabel.text));
-        Assert.False(civ.unknownLeader.gameObject.activeSelf);
-        foreach (Component row in new Component[] { city, scenario, civ })
-        {
-            UISprite board = (UISprite)row.GetType().GetField("backBoard").GetValue(row);
-            UICamera.Press(row.gameObject, true);
-            Assert.Equal(UCivUIColor.ButtonBoardHighlight, board.color);
-            UICamera.Press(row.gameObject, false);
-            Assert.Equal(UCivUIColor.ButtonBoardNormal, board.color);
-        }
-        city.startShining(true);
+        UICamera.Press(scenario.gameObject, true);
+        Assert.Equal(UCivUIColor.ButtonBoardHighlight, scenario.backBoard.color);
+        UICamera.Press(scenario.gameObject, false);
+        Assert.Equal(UCivUIColor.ButtonBoardNormal, scenario.backBoard.color);
         scenario.startShining(false);
-        Assert.True(city.frameCorner.highlightCorners[0].activeSelf && !scenario.frameCorner.highlightCorners[0].activeSelf);
-        civ.SetInfo(-1, "", "", "", "", "", "");
-        Assert.True(!civ.gameObject.activeSelf && civ.unknownLeader.gameObject.activeSelf && civ.leaderName.text == "");
-        Assert.Equal(Color.white, civ.backBoard.color);
+        Assert.False(scenario.frameCorner.highlightCorners[0].activeSelf);
     }
 
     [Fact]

@@ -61,6 +61,49 @@ public class K_GameMenuViewTests
     }
 
     [Fact]
+    public void K8_CityReportHasARowPerOwnCityFromTheCoreAndAPressHighlightsIt()
+    {
+        Play("city=0,13,10,5,0\n");
+        Game.Click(GV + "InfoBtn");
+        Game.Click(GV + "Info/Grid/CityReport");
+        Game.Frames(1);
+        UICityReportItem[] rows = Rows<UICityReportItem>("CityReportView");
+        Assert.Equal(2, rows.Length);
+        UICityReportItem city = rows[1];
+        Assert.Equal("Charlie 1|Charlie 2||5|0|0|0|", Texts(rows[0].cityNameLabel, city.cityNameLabel, city.currentBuildLabel, city.citySizeNumLabel,
+            city.famousPeopleNumLabel, city.wondersNumLabel, city.buildingsNumLabel, city.focusStringLabel));
+        Assert.Equal("", city.mBuildIcon.spriteName);
+        UICamera.Press(city.gameObject, true);
+        Assert.Equal(UCivUIColor.ButtonBoardHighlight, city.backBoard.color);
+        UICamera.Press(city.gameObject, false);
+        Assert.Equal(UCivUIColor.ButtonBoardNormal, city.backBoard.color);
+        city.startShining(true);
+        Assert.True(city.frameCorner.highlightCorners.All(c => c.activeSelf));
+        Return("CityReportView");
+    }
+
+    [Fact]
+    public void K9_DiplomacyIsTheCoresAnswerWithARowPerCivSlotAndMinusOneForACivNotMet()
+    {
+        Play("unit=1,9,12,12,0,0\n");
+        Game.Click(GV + "InfoBtn");
+        Game.Click(GV + "Info/Grid/Diplomacy");
+        UIDiplomacyItem[] rows = Rows<UIDiplomacyItem>("DiplomacyView");
+        Assert.Equal(new[] { 5, -1, -1, -1, -1 }, rows.Select(r => r.itemCivIndex));
+        UIDiplomacyItem civ = rows[0];
+        Assert.Equal("Foxtrot Leader|Foxtrot|Despotism|Units: 2|Cities: 1|Citizens: 2|Ancient", Texts(civ.leaderName, civ.civName, civ.governmentLabel,
+            civ.dominationLabel, civ.cultrualLabel, civ.economicLabel, civ.technologyLabel));
+        Assert.Equal("Leader_5", civ.leaderPortrait.spriteName);
+        UICamera.Press(civ.gameObject, true);
+        Assert.Equal(UCivUIColor.ButtonBoardHighlight, civ.backBoard.color);
+        UICamera.Press(civ.gameObject, false);
+        Assert.Equal(UCivUIColor.ButtonBoardNormal, civ.backBoard.color);
+        Assert.True(!rows[1].gameObject.activeSelf && rows[1].unknownLeader.gameObject.activeSelf && rows[1].leaderName.text == "");
+        Assert.Equal(Color.white, rows[1].backBoard.color);
+        Return("DiplomacyView");
+    }
+
+    [Fact]
     public void K12_TechTreeAndHowToWinOpenAndReturn()
     {
         Play();
