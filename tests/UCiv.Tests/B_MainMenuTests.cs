@@ -46,7 +46,7 @@ public class B_MainMenuTests
         Game.Click("UI Root/Anchor/Return");
         Assert.Equal("MainMenuView", View);
         foreach (string[] b in new[] { new[] { "L1/Start", "StartGameView" }, new[] { "Trophy", "MedalsView" },
-            new[] { "Civilopedia", "CivilopediaView" }, new[] { "Credits", "CreditsView" } })
+            new[] { "Credits", "CreditsView" } })
         {
             Game.Click(MM + "Buttons/" + b[0]);
             Assert.Contains("UI object " + b[1] + " is not in the project", Game.Log);

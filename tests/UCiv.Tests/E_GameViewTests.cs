@@ -273,12 +273,12 @@ public class E_GameViewTests
         Key(DUp);
         Key(A);
         Assert.False(UCivGame.persistentData.enableMusic);
-        Game.Click(GV + "Setting/Save");
-        Assert.False(View.gameObject.activeSelf);
-        Game.Click("UI Root/Anchor/Return");
-        Game.Click(GV + "Setting/Ach");
-        Assert.Contains("UI object AchievementsView is not in the project", Game.Log);
-        Assert.True(Active("UI Root/Anchor/InGameMask"));
+        foreach (string b in new[] { "Save", "Ach" })
+        {
+            Game.Click(GV + "Setting/" + b);
+            Assert.False(View.gameObject.activeSelf);
+            Game.Click("UI Root/Anchor/Return");
+        }
         Game.Click(GV + "SysBtn");
         Game.Frames(30);
         Game.Click(GV + "Setting/Quit/Bg");

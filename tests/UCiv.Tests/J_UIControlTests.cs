@@ -493,16 +493,9 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J14_AchievementAndLeaderboardRows()
+    public void J14_LeaderboardRows()
     {
         Game.Boot();
-        UIAchievementItem achievement = Item<UIAchievementItem>(Root());
-        achievement.progressSlider.foregroundWidget = achievement.progressSlider.gameObject.AddComponent<UISprite>();
-        achievement.SetInfo("Builder", "Found 4 cities", "Builder", 3, 4);
-        Assert.Equal("3/4 0.75 1", string.Join(" ", achievement.numberLabel.text, achievement.progressSlider.value, achievement.progressSlider.alpha));
-        achievement.SetInfo("Builder", "Found 4 cities", "Builder", 0, 4);
-        Assert.Equal(0f, achievement.progressSlider.alpha);
-
         UIChallengeLeaderboardItem rank = Item<UIChallengeLeaderboardItem>(Root(), r => r.nameLabel.width = 60);
         rank.SetItemContent("1", "Alexander the Great", "900", "3", true, false);
         Assert.Equal("Alex...", rank.nameLabel.text);

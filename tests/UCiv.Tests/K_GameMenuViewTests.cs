@@ -104,6 +104,39 @@ public class K_GameMenuViewTests
     }
 
     [Fact]
+    public void K10_AchievementsShowTheCoresProgressAndTheMaskGoesOnReturn()
+    {
+        Play();
+        Game.Click(GV + "Setting/Ach");
+        Assert.True(Active(A + "InGameMask") && !Active(A + "GameView"));
+        UIAchievementItem[] rows = Rows<UIAchievementItem>("AchievementsView");
+        Assert.Equal("Founder 1/4|Scholar 2/12|Ruler 0/50|Astronaut 0/8", string.Join("|", rows.Select(r => r.nameLabel.text + " " + r.numberLabel.text)));
+        Assert.Equal("Research 12 technologies", rows[1].descriptionLabel.text);
+        Assert.Equal(2f / 12, rows[1].progressSlider.value, 4);
+        Assert.True(rows[1].progressSlider.alpha == 1f && rows[2].progressSlider.alpha == 0f);
+        Return("AchievementsView");
+    }
+
+    [Fact]
+    public void K11_CivilopediaListsTheCoresEntriesFromTheMenuAndFromTheGame()
+    {
+        Game.Menu();
+        Game.Frames(45);
+        Game.Click(A + "MainMenuView/Buttons/Civilopedia");
+        UICivilopediaItem[] rows = Rows<UICivilopediaItem>("CivilopediaView");
+        Assert.Equal(55, rows.Length);
+        Assert.Equal("Alphabet Tech_1|Alpha Civ_0|Mountains Terrain_8", string.Join("|", new[] { rows[0], rows[24], rows[54] }.Select(r => r.nameLabel.text + " " + r.iconSprite.spriteName)));
+        Assert.Equal("Civilopedia", rows[0].iconSprite.atlas.name);
+        Game.Click(A + "Return");
+        Assert.True(Active(A + "MainMenuView") && !Active(A + "CivilopediaView"));
+        Play();
+        Game.Click(GV + "InfoBtn");
+        Game.Click(GV + "Info/Grid/Civilopedia");
+        Assert.True(Active(A + "CivilopediaView") && Active(A + "InGameMask"));
+        Return("CivilopediaView");
+    }
+
+    [Fact]
     public void K12_TechTreeAndHowToWinOpenAndReturn()
     {
         Play();
