@@ -221,7 +221,7 @@ public class E_GameViewTests
         UICamera.Click(item);
         Assert.Equal("Ceremonial Burial (7)", View.techLabel.text);
         Game.Click(GV + "Tech/Tree");
-        Assert.Contains("UI object TechTreeView is not in the project", Game.Log);
+        Assert.True(Active("UI Root/Anchor/TechTreeView"));
     }
 
     [Fact]
@@ -290,11 +290,12 @@ public class E_GameViewTests
         Key(DUp);
         Key(A);
         Assert.False(UCivGame.persistentData.enableMusic);
-        Game.Click(GV + "Setting/Save");
-        Assert.Contains("UI object SaveGameView is not in the project", Game.Log);
-        Game.Click(GV + "Setting/Ach");
-        Assert.Contains("UI object AchievementsView is not in the project", Game.Log);
-        Assert.True(Active("UI Root/Anchor/InGameMask"));
+        foreach (string b in new[] { "Save", "Ach" })
+        {
+            Game.Click(GV + "Setting/" + b);
+            Assert.False(View.gameObject.activeSelf);
+            Game.Click("UI Root/Anchor/Return");
+        }
         Game.Click(GV + "SysBtn");
         Game.Frames(30);
         Game.Click(GV + "Setting/Quit/Bg");
@@ -314,7 +315,7 @@ public class E_GameViewTests
         Assert.False(Active(GV + "Info/Grid/Government"));
         Assert.Equal(5 * 90 + 135, Game.Find(GV + "Info/Bg").GetComponent<UISprite>().height);
         Game.Click(GV + "Info/Grid/CityReport");
-        Assert.Contains("UI object CityReportView is not in the project", Game.Log);
+        Assert.True(Active("UI Root/Anchor/CityReportView"));
         Assert.Equal(UISlideToggleWidget.PanelStatus.IsClosing, Status(View.informationPanel));
         Game.Click(GV + "Info/Grid/Space");
         Assert.True(Game.Until(() => Active("UI Root/Anchor/SpaceShipView")));
