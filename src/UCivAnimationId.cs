@@ -9,5 +9,6 @@ public enum UCivAnimationId
     Surrender,
     Florish,
     Heal,
+    Attack,
     Unknown,
 }

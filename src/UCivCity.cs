@@ -30,6 +30,7 @@ public class UCivCity : UCivCppMonoBehaviour
     public UCivEraType era;
     public GameObject model;
     public CityInfo cityInfo = new CityInfo();
+    public UICityInfo cityBanner;
 
     bool mRequestDestroy;
 
@@ -73,6 +74,12 @@ public class UCivCity : UCivCppMonoBehaviour
             go.transform.position = city.pos.ToWorld();
         }
         city.LoadModel(UCivGame.eraMap[civIndex]);
+        GameObject banner = Tk.LoadGameObject("Cities/CityInfo");
+        banner.transform.parent = go.transform;
+        city.cityBanner = banner.GetComponent<UICityInfo>();
+        city.cityBanner.index = allCities.Count;
+        city.cityBanner.civ = civIndex;
+        city.cityBanner.bIsMyCity = civIndex == (int)UCivCivType.HUMAN;
         allCities.Add(city);
         Tk.Log(string.Format("City created: {0} nameit {1} settler {2}", go.name, nameit, settlerIndex));
         return city;
@@ -140,6 +147,24 @@ public class UCivCity : UCivCppMonoBehaviour
         cityInfo.cityInfo.pop = pop;
     }
 
+    /// <summary>Each turn: the banner's production and food bars, and whether the city can attack now.</summary>
+    [UCivCppExport]
+    void UpdateCityProgress(int production, int productionTarget, int productionIncrement, int food, int foodTarget, int foodIncrement, bool canCombat)
+    {
+        if (UCivThreadUtil.CanSubmitThreadRequestFromGameThread())
+        {
+            UCivThreadUtil.mainThreadRequests.SubmitRequest(EThreadRequestType.CsUICallback, false, (Action)(() =>
+            {
+                if (this)
+                    UpdateCityProgress(production, productionTarget, productionIncrement, food, foodTarget, foodIncrement, canCombat);
+            }));
+            return;
+        }
+        cityBanner.UpdateProductionProgress(production, productionTarget, productionIncrement);
+        cityBanner.UpdateFoodProgress(food, foodTarget, foodIncrement);
+        cityBanner.CanCombat(canCombat);
+    }
+
     //----------------------------------------------------------------
     // Native bridge
     //----------------------------------------------------------------
@@ -174,10 +199,14 @@ public class UCivCity : UCivCppMonoBehaviour
         public delegate void CppToCsDelegate_UpdateCityInfo(long _objId_, int index, int pop);
         public CppToCsDelegate_UpdateCityInfo UpdateCityInfo;
 
+        public delegate void CppToCsDelegate_UpdateCityProgress(long _objId_, int production, int productionTarget, int productionIncrement, int food, int foodTarget, int foodIncrement, bool canCombat);
+        public CppToCsDelegate_UpdateCityProgress UpdateCityProgress;
+
         public void _Init_()
         {
             OnCppDestroy = CppToCs_OnCppDestroy;
             UpdateCityInfo = CppToCs_UpdateCityInfo;
+            UpdateCityProgress = CppToCs_UpdateCityProgress;
         }
 
         [AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_OnCppDestroy))]
@@ -196,6 +225,15 @@ public class UCivCity : UCivCppMonoBehaviour
                 return;
 
             _cppObjDict[_objId_].UpdateCityInfo(index, pop);
+        }
+
+        [AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_UpdateCityProgress))]
+        static void CppToCs_UpdateCityProgress(long _objId_, int production, int productionTarget, int productionIncrement, int food, int foodTarget, int foodIncrement, bool canCombat)
+        {
+            if (_objId_ == 0)
+                return;
+
+            _cppObjDict[_objId_].UpdateCityProgress(production, productionTarget, productionIncrement, food, foodTarget, foodIncrement, canCombat);
         }
     }
 

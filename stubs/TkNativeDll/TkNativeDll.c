@@ -12,7 +12,8 @@
  *   player<i>=team,era,highway            per civ slot i (team = UCivType 0..24, era 0..3)
  *   map=W,H,seed                          tiles come from the seed unless rows are given:
  *   t<y>=<W digits>  f<y>=<W digits>      tile types (0 Ocean .. 8 Mountains) and fog (0..2) of row y
- *   city=civ,x,y,pop,style   resource=type,x,y   unit=civ,type,x,y,bits,gender[,movesLeft]
+ *   city=civ,x,y,pop,style[,production,food]   resource=type,x,y
+ *   unit=civ,type,x,y,bits,gender[,movesLeft[,carry,powerups,elite]]   (carry: index of the civ's carrying unit, -1 none)
  *   tech=a,b,...  (researched)   research=tech,progress   space=s,c,m (parts built)   objective=i,start,interval
  * Units get indices 0.. per civ in line order; moves per turn come from the unit type table below (UT).
  * Saving: BackToMainMenu -1 writes slot 11 (normal games); an event game (suspend, 0) writes its folder's slot 0.
@@ -93,11 +94,14 @@ typedef struct {
     void (*SetCityControlList)(oid, IntArr, IntArr); void (*SetTileResInfo)(oid, IntArr);
 } DCC;
 typedef struct { void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); void (*SetMapSize)(oid, int, int); void (*SetTile)(oid, int, int, int, int); } DTerrain;
-typedef struct { void (*OnCppDestroy)(oid); void (*UpdateCityInfo)(oid, int, int); } DCity;
+typedef struct {
+    void (*OnCppDestroy)(oid); void (*UpdateCityInfo)(oid, int, int);
+    void (*UpdateCityProgress)(oid, int, int, int, int, int, int, int);
+} DCity;
 typedef struct { void (*OnCppDestroy)(oid); } DDestroy;
 typedef struct { void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); } DCreate;
 typedef struct { void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); void (*ShowAdvice)(oid, int, int, const char *); } DAdv;
-typedef struct { void (*SetPendingCombat)(int); } DCombat;
+typedef struct { void (*SetPendingCombat)(int); void (*ShowCombat)(void *, void *, int, int); } DCombat;
 typedef struct { void (*SetInformationItemState)(IntArr); } DReport;
 typedef struct {
     void (*OnCppDestroy)(oid); void (*UpdateAttributes)(oid, void *); void (*SetRotation)(oid, float, float, float);
@@ -118,7 +122,7 @@ static Obj oGame, oUI, oCC, oTer, oObj, oLoc, oNet, oAdv;
 typedef struct {
     Attr a; oid id; int alive, gender, moves, order, sx, sy, dx, dy, n, k, pending, tx, ty;
 } Unit;                                       /* order: 0 none, 1 move, 2 city combat, 3 found city, 4 icbm */
-typedef struct { int alive, civ, x, y, pop, style; oid id; } City;
+typedef struct { int alive, civ, x, y, pop, style; oid id; int prod, food; } City;
 typedef struct { int type, x, y; oid id; } Res;
 
 enum { NTECH = 24 };
@@ -188,6 +192,12 @@ static int T(int x, int y) { return y * MAXW + x; }
 static int inMap(int x, int y) { return x >= 0 && x < G.W && y >= 0 && y < G.H; }
 static int isSettler(int t) { return t <= 2; }
 static int isTransport(int t) { return t == 26 || t == 27 || t == 32 || t == 38; }
+/* city production and combat, at the end of the file */
+static int savedIndex(int civ, int index);
+static void carryAfterMove(Unit *u);
+static void citiesTurn(void);
+static void cityProgress(const City *c);
+static int attack(Unit *u, int x, int y);
 
 static Unit *unitAt(int civ, int i) { return civ >= 0 && civ < NCIV && i >= 0 && i < MAXU && G.u[civ][i].alive ? &G.u[civ][i] : NULL; }
 static Unit *unitPtr(void *p)
@@ -406,7 +416,7 @@ static void resetGame(void)
 static int parseSlot(FILE *f)
 {
     char line[1024];
-    int i, a[7];
+    int i, a[10];
     G.W = 40; G.H = 24; G.seed = 1; G.turn = 1; G.players = 0;
     for (i = 0; i < NCIV; ++i) G.team[i] = i;
     while (fgets(line, sizeof line, f))
@@ -445,12 +455,12 @@ static int parseSlot(FILE *f)
             }
             if (k[0] == 't') G.trow[i] = 1;
         }
-        else if (!strcmp(k, "city") && G.nc < MAXC && sscanf(v, "%d,%d,%d,%d,%d", &a[0], &a[1], &a[2], &a[3], &a[4]) == 5
-                 && a[0] >= 0 && a[0] < NCIV)
+        else if (!strcmp(k, "city") && G.nc < MAXC && (a[5] = a[6] = 0, sscanf(v, "%d,%d,%d,%d,%d,%d,%d", &a[0], &a[1], &a[2],
+                 &a[3], &a[4], &a[5], &a[6]) >= 5) && a[0] >= 0 && a[0] < NCIV)
         {
             City *c = &G.c[G.nc];
             c->alive = 1; c->civ = a[0]; c->x = a[1]; c->y = a[2]; c->pop = a[3] > 0 ? a[3] : 1; c->style = a[4];
-            c->id = 0;
+            c->id = 0; c->prod = a[5] > 0 ? a[5] : 0; c->food = a[6] > 0 ? a[6] : 0;
             G.nc++;
         }
         else if (!strcmp(k, "resource") && G.nr < MAXR && sscanf(v, "%d,%d,%d", &a[0], &a[1], &a[2]) == 3 && a[0] >= 0 && a[0] < 3)
@@ -460,13 +470,13 @@ static int parseSlot(FILE *f)
         }
         else if (!strcmp(k, "unit"))
         {
-            a[6] = -1;
-            if (sscanf(v, "%d,%d,%d,%d,%d,%d,%d", &a[0], &a[1], &a[2], &a[3], &a[4], &a[5], &a[6]) < 6
+            a[6] = a[7] = -1; a[8] = a[9] = 0;
+            if (sscanf(v, "%d,%d,%d,%d,%d,%d,%d,%d,%d,%d", &a[0], &a[1], &a[2], &a[3], &a[4], &a[5], &a[6], &a[7], &a[8], &a[9]) < 6
                 || a[0] < 0 || a[0] >= NCIV || a[1] < 0 || a[1] >= NTYPE || G.nu[a[0]] >= MAXU) continue;
             Unit *u = &G.u[a[0]][G.nu[a[0]]];
             u->alive = 1;
             u->a.type = a[1]; u->a.who = a[0]; u->a.index = G.nu[a[0]]++; u->a.x = a[2]; u->a.y = a[3];
-            u->a.bits = a[4] & 3; u->a.carry = -1;
+            u->a.bits = a[4] & 3; u->a.carry = a[7] >= 0 ? a[7] : -1; u->a.powerups = a[8]; u->a.elite = a[9];
             u->gender = a[5] == 1;
             u->moves = a[6] >= 0 && a[6] <= UT[a[1]][2] ? a[6] : UT[a[1]][2];
         }
@@ -534,7 +544,8 @@ static int saveSlot(int slot)
             fputc('\n', f);
         }
     for (int i = 0; i < G.nc; ++i)
-        if (G.c[i].alive) fprintf(f, "city=%d,%d,%d,%d,%d\n", G.c[i].civ, G.c[i].x, G.c[i].y, G.c[i].pop, G.c[i].style);
+        if (G.c[i].alive)
+            fprintf(f, "city=%d,%d,%d,%d,%d,%d,%d\n", G.c[i].civ, G.c[i].x, G.c[i].y, G.c[i].pop, G.c[i].style, G.c[i].prod, G.c[i].food);
     for (int i = 0; i < G.nr; ++i)
         if (G.r[i].type >= 0) fprintf(f, "resource=%d,%d,%d\n", G.r[i].type, G.r[i].x, G.r[i].y);
     for (int c = 0; c < NCIV; ++c)
@@ -542,8 +553,8 @@ static int saveSlot(int slot)
         {
             Unit *u = &G.u[c][i];
             if (u->alive)
-                fprintf(f, "unit=%d,%d,%d,%d,%d,%d,%d\n", c, u->a.type, u->pending ? u->tx : u->a.x,
-                        u->pending ? u->ty : u->a.y, u->a.bits, u->gender, u->moves);
+                fprintf(f, "unit=%d,%d,%d,%d,%d,%d,%d,%d,%d,%d\n", c, u->a.type, u->pending ? u->tx : u->a.x,
+                        u->pending ? u->ty : u->a.y, u->a.bits, u->gender, u->moves, savedIndex(c, u->a.carry), u->a.powerups, u->a.elite);
         }
     fprintf(f, "tech=");
     for (int t = 1, first = 1; t <= NTECH; ++t)
@@ -655,6 +666,7 @@ static void finishMove(Unit *u)
 {
     u->pending = 0;
     u->a.x = u->tx; u->a.y = u->ty;
+    carryAfterMove(u);
     u->k++;
     if (u->moves > 0) u->moves--;
     if (u->order == 1 && u->k >= u->n) clearOrder(u);
@@ -698,6 +710,7 @@ static void endTurn(void)
             }
         }
     }
+    citiesTurn();
     G.turn++;
     for (int c = 0; c < NCIV; ++c)
         for (int i = 0; i < G.nu[c]; ++i)
@@ -771,6 +784,9 @@ static void foundCity(Unit *u)
 }
 static void resolveCombat(Unit *u)
 {
+    int x, y;
+    lineTile(u, u->n, &x, &y);
+    if (attack(u, x, y)) return;
     clearOrder(u);
     logf_(0, "City combat of unit %d resolved at (%d,%d)", u->a.index, u->a.x, u->a.y);
     if (dCombat.SetPendingCombat) dCombat.SetPendingCombat(0);
@@ -807,6 +823,7 @@ static void step(void)
                 return;
             }
             lineTile(u, u->k + 1, &u->tx, &u->ty);
+            if (attack(u, u->tx, u->ty)) return;
             u->pending = 1;
             if (dUnit.MoveTo && u->id) dUnit.MoveTo(u->id, u->tx, u->ty);
             return;
@@ -885,6 +902,7 @@ EX void CsToCpp_UCivCity_SetObjId(void *p, oid id)
     if (c < G.c || c >= G.c + MAXC || !c->alive) return;
     c->id = id;
     if (dCity.UpdateCityInfo && id) dCity.UpdateCityInfo(id, (int)(c - G.c), c->pop);
+    cityProgress(c);
 }
 EX void CsToCpp_UCivResource_SetObjId(void *p, oid id)
 {
@@ -1331,4 +1349,122 @@ EX void CsToCpp_UCivAdvisorMenu_SendAdvisorMenuEvent(void *p, int index)
     (void)p;
     G.advice = 0;
     if (index >= 0 && index < G.nlast && G.running) chooseTech(G.last[index]);
+}
+
+/* ---------------- city production, carrying and combat ----------------
+ * A city builds the cheapest unit with an attack its civ's era allows (lowest type on ties): production grows by its
+ * population each turn and the unit is made on the city tile when it reaches the cost. Food grows by 2 a turn; at
+ * 10 x population the city grows. The banner hears both each turn, and whether its city can attack now: a human
+ * city holding a human unit with an attack and moves left.
+ * A land unit that ends a move on a tile with its civ's transport boards it (carry = the transport's index) and
+ * leaves it on moving off. A unit with an attack ordered onto a tile with another civ's unit (for a city attack, the
+ * city's tile) fights the first such unit: the attacker wins when 2 x attack + veteran >= 2 x defense + veteran.
+ * The combat display asks for each hit's damage (CauseDamage: the hit kills when its side wins); when it is done the
+ * loser is destroyed and the winner's elite rises, up to 2 (veteran), which plays its promotion. */
+static int cityBuild(const City *c)
+{
+    int best = -1;
+    for (int t = 0; t < NTYPE; ++t)
+        if (UT[t][0] && UT[t][3] && UT[t][4] <= G.era[c->civ] && (best < 0 || UT[t][3] < UT[best][3])) best = t;
+    return best;
+}
+static int canAttackFrom(const City *c)
+{
+    for (int i = 0; i < G.nu[0] && c->civ == 0; ++i)
+    {
+        const Unit *u = &G.u[0][i];
+        if (u->alive && u->a.x == c->x && u->a.y == c->y && UT[u->a.type][0] && u->moves > 0) return 1;
+    }
+    return 0;
+}
+static void cityProgress(const City *c)
+{
+    int t = cityBuild(c);
+    if (dCity.UpdateCityProgress && c->id)
+        dCity.UpdateCityProgress(c->id, c->prod, UT[t][3], c->pop, c->food, 10 * c->pop, 2, canAttackFrom(c));
+}
+static void citiesTurn(void)
+{
+    for (int i = 0; i < G.nc; ++i)
+    {
+        City *c = &G.c[i];
+        if (!c->alive) continue;
+        int t = cityBuild(c);
+        c->food += 2;
+        if (c->food >= 10 * c->pop)
+        {
+            c->food = 0;
+            c->pop++;
+            if (dCity.UpdateCityInfo && c->id) dCity.UpdateCityInfo(c->id, i, c->pop);
+        }
+        c->prod += c->pop;
+        if (c->prod >= UT[t][3] && G.nu[c->civ] < MAXU)
+        {
+            Unit *u = &G.u[c->civ][G.nu[c->civ]];
+            c->prod -= UT[t][3];
+            memset(u, 0, sizeof *u);
+            u->alive = 1;
+            u->a.type = t; u->a.who = c->civ; u->a.index = G.nu[c->civ]++; u->a.x = c->x; u->a.y = c->y; u->a.carry = -1;
+            u->moves = UT[t][2];
+            logf_(0, "City %d of civ %d built unit %d (type %d)", i, c->civ, u->a.index, t);
+            if (dG.OnCreateUnit) dG.OnCreateUnit(u, &u->a, 0);
+        }
+        cityProgress(c);
+    }
+}
+static int savedIndex(int civ, int index)
+{
+    int n = 0;
+    if (index < 0) return -1;
+    for (int i = 0; i < index && i < G.nu[civ]; ++i) n += G.u[civ][i].alive;
+    return n;
+}
+static void carryAfterMove(Unit *u)
+{
+    int carry = -1;
+    if (u->a.type >= 26) return;
+    for (int i = 0; i < G.nu[u->a.who] && carry < 0; ++i)
+    {
+        const Unit *t = &G.u[u->a.who][i];
+        if (t->alive && isTransport(t->a.type) && t->a.x == u->a.x && t->a.y == u->a.y) carry = i;
+    }
+    if (carry == u->a.carry) return;
+    u->a.carry = carry;
+    if (dUnit.UpdateAttributes && u->id) dUnit.UpdateAttributes(u->id, &u->a);
+}
+
+static struct { Unit *u[2]; int winner; } K;     /* the combat being shown */
+static int attack(Unit *a, int x, int y)
+{
+    Unit *d = anyUnitAt(x, y, a->a.who);
+    if (!d || !UT[a->a.type][0]) return 0;
+    int gen = G.gen;
+    clearOrder(a);
+    a->moves = 0;
+    K.u[0] = a; K.u[1] = d;
+    K.winner = 2 * UT[a->a.type][0] + (a->a.elite == 2) >= 2 * UT[d->a.type][1] + (d->a.elite == 2) ? 0 : 1;
+    logf_(0, "Combat: unit %d of civ %d attacks unit %d of civ %d at (%d,%d)", a->a.index, a->a.who, d->a.index, d->a.who, x, y);
+    if (dCombat.SetPendingCombat) dCombat.SetPendingCombat(1);
+    if (dUI.CombatMode && oUI.id) dUI.CombatMode(oUI.id, 1);
+    if (dCombat.ShowCombat) dCombat.ShowCombat(&a->a, &d->a, a->gender, d->gender);
+    if (gen != G.gen) return 1;
+    Unit *w = K.u[K.winner], *l = K.u[1 - K.winner];
+    K.u[0] = K.u[1] = NULL;
+    logf_(0, "Combat won by unit %d of civ %d", w->a.index, w->a.who);
+    l->alive = 0;
+    if (dUnit.OnCppDestroy && l->id) dUnit.OnCppDestroy(l->id);
+    if (l->a.who == 0 && G.active == l->a.index) G.active = -1;
+    if (dCombat.SetPendingCombat) dCombat.SetPendingCombat(0);
+    if (dUI.CombatMode && oUI.id) dUI.CombatMode(oUI.id, 0);
+    fogUpdate(1);
+    hudUnits();
+    if (w->a.elite >= 2) return 1;
+    w->a.elite++;
+    if (dUnit.UpdateAttributes && w->id) dUnit.UpdateAttributes(w->id, &w->a);
+    if (w->a.elite == 2 && dUnit.PlaySpecialAnimation && w->id) dUnit.PlaySpecialAnimation(w->id, 1, 1);
+    return 1;
+}
+EX void CsToCpp_UCivCombatDisplay_CauseDamage(int side, int *killed)
+{
+    if (killed) *killed = !K.u[0] || side == K.winner;
 }
