@@ -35,6 +35,7 @@
  *   - Era of civ 0 = researched techs / 6 (never lower); SetEra when it rises.
  *   - GetPlayerRecord when a game begins and a player is signed in; SyncronizePlayerData on SendGameTime (game end)
  *     and when UpdatePlayerConnection signs a player in.
+ *   - City production, boarding and combat: see the block at the end of the file.
  */
 #include <stdio.h>
 #include <stdlib.h>
@@ -710,11 +711,11 @@ static void endTurn(void)
             }
         }
     }
-    citiesTurn();
     G.turn++;
     for (int c = 0; c < NCIV; ++c)
         for (int i = 0; i < G.nu[c]; ++i)
             if (G.u[c][i].alive && G.u[c][i].a.type != ICBM) G.u[c][i].moves = UT[G.u[c][i].a.type][2];
+    citiesTurn();
     if (G.turn == 20 && !G.rated && dG.SetRateCame) { G.rated = 1; dG.SetRateCame(gid, 1); }
     if (dG.OnBeginTurn) dG.OnBeginTurn(gid);
     hudProduction(0);
@@ -1466,5 +1467,7 @@ static int attack(Unit *a, int x, int y)
 }
 EX void CsToCpp_UCivCombatDisplay_CauseDamage(int side, int *killed)
 {
-    if (killed) *killed = !K.u[0] || side == K.winner;
+    int k = !K.u[0] || side == K.winner;
+    logf_(0, "Combat damage by side %d: %s", side, k ? "killed" : "survived");
+    if (killed) *killed = k;
 }

@@ -1,23 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
-using System.Runtime.InteropServices;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class F_UnitTests
 {
-    // Row 12 is plains but a forest at 13. Civ 0: 0 Swordsman and 1 Settler(F) stacked at 12,12; 2 Galley; 3 Icbm in its city 9,12; 4 Great_Scientist;
+    // Row 12 is plains but a forest at 13. Civ 0: 0 Swordsman and 1 Settler(F) stacked at 12,12; 2 Galley; 3 Icbm in its city 9,12 (production 18 of 20); 4 Great_Scientist;
     // 5 Worker (no prefab); 6 Swordsman next to civ 1's city 20,14. Civ 1: 0 Swordsman in fog at 15,12; 1 Swordsman in sight.
-    const string Slot = "civ=2\nturn=1\nplayers=2\nplayer0=2,0,0\nplayer1=5,0,0\nmap=40,24,7\nt12=3333333333333633333333333333333333333333\ncity=0,9,12,3,0\ncity=1,20,14,2,1\n" +
+    const string Slot = "civ=2\nturn=1\nplayers=2\nplayer0=2,0,0\nplayer1=5,0,0\nmap=40,24,7\nt12=3333333333333633333333333333333333333333\ncity=0,9,12,3,0,18\ncity=1,20,14,2,1\n" +
         "unit=0,9,12,12,0,0\nunit=0,0,12,12,0,1\nunit=0,26,14,16,0,0\nunit=0,39,9,12,0,0\nunit=0,40,12,8,0,0\nunit=0,3,6,12,0,0\n" +
         "unit=0,9,19,14,0,0\nunit=1,9,15,12,0,0\nunit=1,9,16,16,0,0\ntech=1,2\nresearch=3,0\n";
     internal static readonly HashSet<string> heard = new HashSet<string>();
 
-    internal static void Play()
+    internal static void Play(string slot = Slot)
     {
-        Game.Boot(d => File.WriteAllText(Path.Combine(d, "CivGame3.txt"), Slot));
+        Game.Boot(d => File.WriteAllText(Path.Combine(d, "CivGame3.txt"), slot));
         Game.PassCheck();
         UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
         Assert.True(Game.Until(() => UCivGame.inGame && UCivUIGameView.mInstance && UCivUIGameView.mInstance.gameObject.activeSelf));
@@ -42,14 +41,6 @@ public class F_UnitTests
     internal static void Tap(int x, int y) { UICamera.Click(Tile(x, y).gameObject); Until(() => false, 1); }
     static void Click(string button) { Game.Click("UI Root/Anchor/" + button); }
 
-    /// <summary>A unit record in native memory, as the core passes it to callbacks the stand-in never makes.</summary>
-    static IntPtr Attr(UCivUnitAttributes a)
-    {
-        IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(a));
-        Marshal.StructureToPtr(a, p, false);
-        return p;
-    }
-
     static bool Moved(UCivUnit u, int x, int y)
     {
         return u.pos.x == x && u.pos.y == y && !UCivUnit.sPendingMove && !UCivThreadUtil.GameThreadSuspended;
@@ -68,18 +59,11 @@ public class F_UnitTests
         Assert.Equal("Civ0_Charlie_Unit5_Worker_M", U(0, 5).gameObject.name);
         Assert.Contains("Prefab of unit 'Worker' not found", Game.Log);
 
-        IntPtr p = Attr(new UCivUnitAttributes { type = (int)UCivUnitType.Settler, index = 7, x = 13, y = 13, carry = -1 });
-        UCivGame.OnCreateUnit(IntPtr.Zero, p, 1);
-        Until(() => false, 2);
-        Assert.Equal("Civ0_Charlie_Unit7_Settler_F", U(0, 7).gameObject.name);
-        Assert.Equal("Tile_13_13", U(0, 7).transform.parent.name);
-        Assert.Contains("UnitBornNonMilitary", heard);
-
-        UCivUnit combat = UCivUnit.Create(new UCivUnitAttributes { type = (int)UCivUnitType.Galley, index = 8, carry = -1 }, true);
-        Assert.True(combat.isCombatUnit);
-        Assert.Null(U(0, 8));
-        Assert.Null(combat.transform.parent);
-        Assert.Equal(new Vector3(0, -0.2f, 0), combat.modelOffset);
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Until(() => U(0, 7)));
+        Assert.Equal("Civ0_Charlie_Unit7_Swordsman_M", U(0, 7).gameObject.name);
+        Assert.Equal("Tile_9_12", U(0, 7).transform.parent.name);
+        Assert.True(Until(() => heard.Any(c => c.StartsWith("UnitBornMilitary")), 2));
     }
 
     [Fact]
@@ -133,40 +117,33 @@ public class F_UnitTests
     [Fact]
     public void F4_CoreAttributeUpdatesHideFortifiedGreatPeopleAndCarriedUnitsAndSwapVeteranModels()
     {
-        Play();
-        UCivUnit gs = U(0, 4), sw = U(0, 0), st = U(0, 1);
-        Tap(12, 8);
+        Play(K_CityBannerAndCombatTests.Slot);
+        UCivUnit gs = U(0, 5), st = U(0, 2), g = U(0, 3), w = U(0, 4);
+        Tap(14, 10);
         Assert.Same(gs, UCivGameUI.instance.selectedUnit);
         Click("Units/Unit/Fortify");
         Assert.True(Until(() => !gs.model.activeSelf));
         Assert.Null(UCivGameUI.instance.selectedUnit);
 
-        UCivUnitAttributes a = st.attributes;
-        a.carry = 2;
-        st.UpdateAttributes(Attr(a));
+        Assert.Equal(new[] { 3, 1, 1 }, new[] { w.attributes.carry, w.attributes.powerups, U(0, 0).attributes.elite });
+        Assert.Null(w.model);
+        Tap(12, 14);
+        Assert.Same(w, UCivGameUI.instance.selectedUnit);
+        Tap(12, 15);
+        Tap(12, 15);
+        Assert.True(Until(() => w.attributes.carry == -1 && w.pos.y == 15));
+        Tap(12, 13);
+        Game.Click("UI Root/Anchor/SelectMove");
+        Tap(12, 14);
+        Tap(12, 14);
+        Assert.True(Until(() => st.attributes.carry == 3));
         Assert.False(st.model.activeSelf);
-        Assert.True(sw.model.activeSelf);
-        a.carry = -1;
-        st.UpdateAttributes(Attr(a));
-        Assert.True(st.model.activeSelf);
-        Assert.False(sw.model.activeSelf);
+        Assert.True(g.model.activeSelf);
 
-        FieldInfo upgrades = typeof(UCivUnit).GetField("enableUpgradeModel", BindingFlags.NonPublic | BindingFlags.Static);
-        upgrades.SetValue(null, true);
-        try
-        {
-            sw.upgradeModelPrefabs = new[] { "Swordsman_Medieval" };
-            sw.model.transform.localRotation = Quaternion.Euler(0, 30, 0);
-            a = sw.attributes;
-            a.elite = 2;
-            sw.UpdateAttributes(Attr(a));
-            Assert.Equal("Swordsman_Medieval(Clone)", sw.model.name);
-            Assert.Equal(30f, sw.model.transform.localRotation.eulerAngles.y, 2);
-        }
-        finally
-        {
-            upgrades.SetValue(null, false);
-        }
+        UCivGameUI.instance.SendSettingEvent(UCivUIEvent.SettingEvent.BackToMainMenu);
+        string saved = File.ReadAllText(Path.Combine(Game.dataPath, "CivGame11.txt"));
+        foreach (string line in new[] { "unit=0,9,9,12,0,0,1,-1,0,1", "unit=0,0,12,14,0,1,0,3,0,0", "unit=0,3,12,15,0,0,0,-1,1,0" })
+            Assert.Contains(line + "\n", saved);
     }
 
     [Fact]

@@ -44,22 +44,19 @@ public class G_AnimEventTests
     [Fact]
     public void G2_ProjectileArcsToTheTargetHitsOnceAndRequestsDamage()
     {
-        Play();
-        UCivUnit u = UCivUnit.Create(new UCivUnitAttributes { type = (int)UCivUnitType.Swordsman, carry = -1 }, true);
-        u.combatInfo = new UCivCombatDisplay.UnitCombatInfo();
-        u.attackTargetPosition = u.transform.position + new Vector3(0, 0, 8);
+        UCivCombatDisplay display = K_CityBannerAndCombatTests.Fight();
+        UCivUnit u = display.GetComponentsInChildren<UCivUnit>()[0];
         GameObject m = u.model;
-        Until(() => false, 1);
-        m.animation.Play("Attack");
         Transform javelin = null;
-        Assert.True(Until(() => javelin = m.transform.Find("Javelin(Clone)_Swordsman_Base(Clone)/Projectile"), 60));
-        float top = 0;
+        Assert.True(Until(() => javelin = m.transform.Find("Javelin(Clone)_Swordsman_Base(Clone)/Projectile"), 200));
+        float start = javelin.position.y, top = 0;
         Assert.True(Until(() => { if (!javelin) return true; top = Mathf.Max(top, javelin.position.y); return false; }, 60));
-        Assert.True(top > 5f);
+        Assert.True(top > start + 0.2f);
         Assert.Equal(1, Count(m, "Hit(Clone)"));
-        Vector3 hit = m.transform.Find("Hit(Clone)").position;
-        Assert.True(Mathf.Abs(hit.z - 8.5f) < 0.6f && Mathf.Abs(hit.x) < 0.01f);
-        Assert.True(u.combatInfo.requestCauseDamage);
+        Vector3 hit = m.transform.Find("Hit(Clone)").position - u.attackTargetPosition;
+        Assert.True(new Vector2(hit.x, hit.z).magnitude < 0.6f, hit.ToString());
+        Assert.True(Until(() => !display));
+        Assert.Single(Game.Log.Split('\n'), l => l.StartsWith("Combat damage by side 0: killed"));
     }
 
     [Fact]

@@ -533,33 +533,23 @@ public class J_UIControlTests
     [Fact]
     public void J14_CityBannerEntersCityCombatOrShowsTheTip()
     {
-        Play();
+        Play("unit=0,9,9,12,0,0\n");
         UCivGameUI ui = UCivGameUI.instance;
-        UICityInfo banner = Item<UICityInfo>(null, b =>
-        {
-            b.cityCombatButton.AddComponent<BoxCollider>();
-            b.cityCombatButton.AddComponent<UIImageButton>();
-            b.cityPanelButton.AddComponent<BoxCollider>();
-            b.foodProgress.AddComponent<UISprite>();
-            b.index = 1;
-        });
-        Game.Frames(1);
-        UICamera.Click(banner.cityCombatButton);
+        UICityInfo own = UCivCity.allCities[0].cityBanner, foe = UCivCity.allCities[1].cityBanner;
+        UICamera.Click(foe.cityCombatButton);
         Assert.Equal("This city cannot attack now", ui.topDisplayPanel.tipLabel.text);
         Assert.Equal(UCivGameUI.PickTileMode.Normal, ui.pickMode);
-        banner.CanCombat(true);
-        UICamera.Click(banner.cityCombatButton);
+        UICamera.Click(own.cityCombatButton);
         Assert.Equal(UCivGameUI.PickTileMode.CityCombat, ui.pickMode);
-        Assert.Equal(1, UCivCity.GetCurrentCityIndex());
+        Assert.Equal(0, UCivCity.GetCurrentCityIndex());
         Game.Click("UI Root/Anchor/Top/CancelCombat");
         Assert.Equal(UCivGameUI.PickTileMode.Normal, ui.pickMode);
-        UCivCity.SetCurrentCityIndexWithIndex(0);
-        UICamera.Click(banner.cityPanelButton);
+        UICamera.Click(foe.cityPanelButton);
         Assert.Equal(1, UCivCity.GetCurrentCityIndex());
         Assert.True(Game.Until(() => (UCivGame.instance.camCtrl.focus - UCivCity.allCities[1].transform.position).magnitude < 0.01f));
-        banner.UpdateProductionProgress(30, 60, 10);
-        banner.UpdateFoodProgress(5, 20, 5);
-        Assert.True(banner.productionProgress.value == 0.5f && banner.foodProgress.GetComponent<UISprite>().fillAmount == 0.25f);
+        Assert.Equal(0f, own.productionProgress.value);
+        Assert.Equal(3f / 20, own.transform.Find("Production/Increment").GetComponent<UISprite>().fillAmount, 4);
+        Assert.Equal(2f / 30, own.transform.Find("Food/Increment").GetComponent<UISprite>().fillAmount, 4);
     }
 
     [Fact]
