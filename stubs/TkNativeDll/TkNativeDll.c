@@ -1050,7 +1050,7 @@ EX void CsToCpp_UCivGame_GetAppVersion(void *p, CppStr *r) { (void)p; setStr(r, 
 
 /* ---------------- the views' rows: city report and diplomacy (UCivGameReport), achievements, civilopedia ----------------
  * CityReport event: one AddCityReportItem per own city (named after its civ and its number among the civ's cities, its
- * size the population; the core keeps no builds, famous people, wonders, buildings or focus).
+ * size the population, its build the unit it is making; the core keeps no famous people, wonders, buildings or focus).
  * GoDiplomacy: one AddDiplomacyItem per other civ slot (civ -1 until one of its units or cities is on a seen tile;
  * no government changes and no unhappiness here), then ShowDiplomacy.
  * Achievements: progress from the game state. Civilopedia: the techs, the civilizations, the terrains. */
@@ -1058,6 +1058,7 @@ static const char *ACH[4][2] = { { "Founder", "Own 4 cities" }, { "Scholar", "Re
     { "Ruler", "Play 50 turns" }, { "Astronaut", "Build every space station part" } };
 static const int ACHTOTAL[4] = { 4, 12, 50, 8 };
 EX void CsToCpp_UCivGameReport_GetItemInfo(int type, int index, CppStr *title, CppStr *icon);
+static int cityBuild(const City *c);
 static int seenCiv(int c)
 {
     for (int i = 0; i < G.nu[c]; ++i)
@@ -1075,7 +1076,7 @@ static void reportEvent(int e)
             if (G.c[i].alive && G.c[i].civ == 0 && dReport.AddCityReportItem)
             {
                 snprintf(t[0], sizeof t[0], "%s %d", G.team[0] < 22 ? CIVN[G.team[0]] : "City", ++n);
-                dReport.AddCityReportItem(t[0], "", G.c[i].pop, 0, 0, 0, "", -1);
+                dReport.AddCityReportItem(t[0], "", G.c[i].pop, 0, 0, 0, "", (short)cityBuild(&G.c[i]));
             }
         return;
     }

@@ -72,7 +72,7 @@ public class K_GameMenuViewTests
         UICityReportItem city = rows[1];
         Assert.Equal("Charlie 1|Charlie 2||5|0|0|0|", Texts(rows[0].cityNameLabel, city.cityNameLabel, city.currentBuildLabel, city.citySizeNumLabel,
             city.famousPeopleNumLabel, city.wondersNumLabel, city.buildingsNumLabel, city.focusStringLabel));
-        Assert.Equal("", city.mBuildIcon.spriteName);
+        Assert.Equal("Build_9", city.mBuildIcon.spriteName);
         UICamera.Press(city.gameObject, true);
         Assert.Equal(UCivUIColor.ButtonBoardHighlight, city.backBoard.color);
         UICamera.Press(city.gameObject, false);
