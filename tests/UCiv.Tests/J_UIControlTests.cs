@@ -20,12 +20,10 @@ public class J_UIControlTests
         return go;
     }
 
-    /// <summary>A holder scaled as NGUI's UIRoot scales a 768-high screen: one screen pixel is one unit below it.</summary>
+    /// <summary>A holder under the UI root, which is scaled as NGUI's UIRoot scales a 768-high screen: one screen pixel is one unit below it.</summary>
     static GameObject Root()
     {
-        GameObject root = Obj("Root");
-        root.transform.localScale = Vector3.one * (2f / 768f);
-        return root;
+        return Obj("Root");
     }
 
     /// <summary>T with a collider, built as a prefab: object and widget fields get children, init sets the rest, then it wakes.</summary>
