@@ -8,7 +8,7 @@ public class UCivUIEvent
 
     public enum MainMenuEvent
     {
-        LoadGame, EnterLoadView,
+        LoadGame, EnterLoadView, NewGame,
     }
 
     public enum SettingEvent

@@ -1127,6 +1127,57 @@ EX void CsToCpp_UCivCivilopedia_GetEntry(int i, CppStr *name, CppStr *sprite)
     }
 }
 
+/* ---------------- new game (StartGameView) ----------------
+ * SendMainMenuEvent(NewGame = 2, civ, difficulty, map size, players) takes the view's option indices. The core writes
+ * the new game as the continue slot (11) and begins it from there as any loaded slot. Player i plays civ (civ + i) % 22,
+ * players = 2 + index, the map seed follows the choices, and each player starts with a Settler and a Swordsman on
+ * the land tile nearest its start (the middle of its share of the width, half-way down). */
+static const char *DIFF[5] = { "Beginner", "Easy", "Normal", "Hard", "Expert" };
+static const int MAPSIZE[3][2] = { { 32, 20 }, { 40, 24 }, { 56, 32 } };
+static void landNear(int x0, int y0, int *x, int *y)
+{
+    *x = x0; *y = y0;
+    for (int r = 0; r < G.W; ++r)
+        for (int dy = -r; dy <= r; ++dy)
+            for (int dx = -r; dx <= r; ++dx)
+            {
+                int t, tx = wrapX(x0 + dx), ty = y0 + dy;
+                if ((abs(dx) == r || abs(dy) == r) && ty >= 0 && ty < G.H && (t = genTile(tx, ty)) >= 2 && t <= 7)
+                {
+                    *x = tx; *y = ty;
+                    return;
+                }
+            }
+}
+static void newGame(int civ, int diff, int size, int players)
+{
+    char path[1200], tbuf[64];
+    if (civ < 0 || civ >= 22 || diff < 0 || diff >= 5 || size < 0 || size >= 3 || players < 0 || players > NCIV - 2)
+    {
+        logf_(1, "NewGame: no such choice (%d,%d,%d,%d)", civ, diff, size, players);
+        return;
+    }
+    players += 2;
+    G.W = MAPSIZE[size][0]; G.H = MAPSIZE[size][1];
+    G.seed = 1 + civ + 22 * (diff + 5 * (size + 3 * players));
+    slotPath(path, sizeof path, 11);
+    FILE *f = fopen(path, "w");
+    if (!f) { logf_(1, "Cannot write %s", path); return; }
+    time_t now = time(NULL);
+    strftime(tbuf, sizeof tbuf, "%Y-%m-%d %H:%M", localtime(&now));
+    fprintf(f, "saveTime=%s\ndifficulty=%s\nage=%s\nleaderName=%s Leader\ngameMode=%s\nciv=%d\nplayers=%d\nmap=%d,%d,%d\n",
+            tbuf, DIFF[diff], ERA[0], CIVN[civ], MODE[0], civ, players, G.W, G.H, G.seed);
+    for (int i = 0; i < players; ++i)
+    {
+        int x, y;
+        landNear(i * G.W / players + G.W / (2 * players), G.H / 2, &x, &y);
+        fprintf(f, "player%d=%d,0,0\nunit=%d,0,%d,%d,0,0\nunit=%d,9,%d,%d,0,0\n", i, (civ + i) % 22, i, x, y, i, x, y);
+    }
+    fclose(f);
+    logf_(0, "NewGame: %s Leader, %s, map %dx%d, %d players", CIVN[civ], DIFF[diff], G.W, G.H, players);
+    loadGame(11);
+}
+
 /* ---------------- exports: UCivGameUI ---------------- */
 EX void CsToCpp_UCivGameUI_SetGameMapInfo(void *p, int mapMode, const char *mapID, int isEvent_)
 {
@@ -1195,8 +1246,9 @@ EX void CsToCpp_UCivGameUI_SendGameViewEvent(void *p, int e, int param)
 }
 EX void CsToCpp_UCivGameUI_SendMainMenuEvent(void *p, int e, int p1, int p2, int p3, int p4)
 {
-    (void)p; (void)p2; (void)p3; (void)p4;
+    (void)p;
     if (e == 0) loadGame(p1);
+    else if (e == 2) newGame(p1, p2, p3, p4);
 }
 EX void CsToCpp_UCivGameUI_SendSettingEvent(void *p, int e, int param)
 {

@@ -196,7 +196,7 @@ public class J_UIControlTests
     [Fact]
     public void J7_SelectorsSnapToTheNearestOptionAndReportIt()
     {
-        Game.Boot();
+        Game.Menu();
         UISlideButton button = Item<UISlideButton>(Root(), b =>
         {
             b.target = Obj("Strip", b.gameObject).transform;
@@ -215,25 +215,20 @@ public class J_UIControlTests
         Assert.Equal(1, chosen);
         Assert.Equal(new Vector3(100, 0, 0), button.indicator.transform.localPosition);
 
-        GameObject view = Obj("GeneratorView", Root()), size = Obj("MapSize", view);
-        UCivUIGeneratorView generator = view.AddComponent<UCivUIGeneratorView>();
-        UISlideOption option = size.AddComponent<UISlideOption>();
-        option.optionRoot = Obj("Options", size);
-        for (int i = 0; i < 3; ++i)
-            Obj("O" + i, option.optionRoot, 105 * i).AddComponent<BoxCollider>().size = new Vector3(105, 50, 0);
-        option.indicator = Obj("Indicator", size);
-        option.target = option.indicator.transform;
-        Game.Frames(1);
-        UICamera.Click(option.optionRoot.transform.GetChild(2).gameObject);
+        Game.Frames(45);
+        Game.Click("UI Root/Anchor/MainMenuView/Buttons/L1/Start");
+        UCivUIGeneratorView generator = Game.Find("UI Root/Anchor/StartGameView").GetComponent<UCivUIGeneratorView>();
+        GameObject ind = Game.Find("UI Root/Anchor/StartGameView/Difficulty/Ind");
+        Game.Click("UI Root/Anchor/StartGameView/Difficulty/Opt/Normal");
         Game.Frames(10);
-        Assert.Equal(2, generator.variatorStates["MapSize"]);
-        UICamera.Press(option.indicator, true);
-        UICamera.Drag(option.indicator, new Vector2(-90, 0));
-        Assert.Equal(120f, option.target.localPosition.x, 2);
-        UICamera.Press(option.indicator, false);
+        Assert.Equal(2, generator.variatorStates["Difficulty"]);
+        UICamera.Press(ind, true);
+        UICamera.Drag(ind, new Vector2(-90, 0));
+        Assert.Equal(120f, ind.transform.localPosition.x, 2);
+        UICamera.Press(ind, false);
         Game.Frames(10);
-        Assert.Equal(1, generator.variatorStates["MapSize"]);
-        Assert.Equal(new Vector3(105, 0, 0), option.target.localPosition);
+        Assert.Equal(1, generator.variatorStates["Difficulty"]);
+        Assert.Equal(new Vector3(105, 0, 0), ind.transform.localPosition);
     }
 
     [Fact]
