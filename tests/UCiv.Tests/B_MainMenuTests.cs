@@ -45,7 +45,7 @@ public class B_MainMenuTests
         Assert.Equal("CommunityView", View);
         Game.Click("UI Root/Anchor/Return");
         Assert.Equal("MainMenuView", View);
-        foreach (string[] b in new[] { new[] { "Trophy", "MedalsView" }, new[] { "Credits", "CreditsView" } })
+        foreach (string[] b in new[] { new[] { "Credits", "CreditsView" } })
         {
             Game.Click(MM + "Buttons/" + b[0]);
             Assert.Contains("UI object " + b[1] + " is not in the project", Game.Log);

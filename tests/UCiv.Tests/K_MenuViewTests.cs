@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,6 +15,43 @@ public class K_MenuViewTests
     static string View
     {
         get { return UCivGameUI.instance.m_sCurrentView; }
+    }
+
+    [Fact]
+    public void K4_TrophyShowsTheMedalsOfEndedTournaments()
+    {
+        Game.End();
+        string dir = Path.Combine(Path.GetTempPath(), "uciv-k4-" + Environment.ProcessId);
+        Directory.CreateDirectory(Path.Combine(dir, "Tour_K4"));
+        DateTime end = DateTime.UtcNow.AddSeconds(2);
+        File.WriteAllText(Path.Combine(dir, "events.json"), "{\"compatible\":[\"9.9.9\"],\"challenges\":[],\"tournments\":[{\"id\":\"Tour_K4\"," +
+            "\"open\":\"2024-01-01T00:00:00Z\",\"end\":\"" + end.ToString("yyyy-MM-ddTHH:mm:ssZ") + "\"}]}");
+        GameServer server = new GameServer(dir);
+        server.Start();
+        try
+        {
+            using (HttpClient http = new HttpClient())
+                foreach (string p in new[] { "\"gc:p1\",\"score\":500", "\"gc:p2\",\"score\":700" })
+                    http.Send(new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:8080/?act=tournment_completed")
+                    {
+                        Content = new StringContent("{\"tournment_id\":\"Tour_K4\",\"session_id\":\"s\",\"turns\":9,\"player_id\":" + p + "}", Encoding.UTF8)
+                    });
+            Game.Boot(d => File.WriteAllText(Path.Combine(d, "TkNativeDll.cfg"), "player_id=gc:p1\nsession_id=s1\n"));
+            Game.PassCheck();
+            Thread.Sleep(end.AddSeconds(1.1) - DateTime.UtcNow);
+            Game.Frames(45);
+            Game.Click(MM + "Trophy");
+            UILabel medals = Game.Find("UI Root/Anchor/MedalsView/Medals").GetComponent<UILabel>();
+            Assert.True(Game.Until(() => medals.text != ""));
+            Assert.Equal("Tour_K4: silver", medals.text);
+            Game.Click(Return);
+            Assert.Equal("MainMenuView", View);
+        }
+        finally
+        {
+            server.Stop();
+            Directory.Delete(dir, true);
+        }
     }
 
     [Fact]
