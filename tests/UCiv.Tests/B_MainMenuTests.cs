@@ -33,7 +33,7 @@ public class B_MainMenuTests
     }
 
     [Fact]
-    public void B2_MenuButtonsOpenTheirViewsCommunityOnlyWhenLiveAndMissingViewsAreReported()
+    public void B2_MenuButtonsOpenTheirViewsCommunityOnlyWhenLive()
     {
         Game.Menu();
         UCivUIMainMenuView mm = Ready();
@@ -45,12 +45,6 @@ public class B_MainMenuTests
         Assert.Equal("CommunityView", View);
         Game.Click("UI Root/Anchor/Return");
         Assert.Equal("MainMenuView", View);
-        foreach (string[] b in new[] { new[] { "Credits", "CreditsView" } })
-        {
-            Game.Click(MM + "Buttons/" + b[0]);
-            Assert.Contains("UI object " + b[1] + " is not in the project", Game.Log);
-            Assert.True(mm.gameObject.activeSelf);
-        }
         UIWidget tip = mm.versionTip.GetComponent<UIWidget>();
         UCivGame.forceBlockLiveEvent = true;
         try
@@ -87,7 +81,7 @@ public class B_MainMenuTests
     }
 
     [Fact]
-    public void B4_MoreGamesOpensTheStoreAndStoreReportsItsMissingView()
+    public void B4_MoreGamesOpensTheStoreAndStoreOpensAfterTheMenuCloses()
     {
         Game.Menu();
         UCivUIMainMenuView mm = Ready();
@@ -95,10 +89,11 @@ public class B_MainMenuTests
         UIEventListener.Get(mm.moreGamesButton).onClick(mm.moreGamesButton);
         Assert.Contains("OpenStore: there is no store in this build", Game.Log);
         Game.Click(MM + "Buttons/Store");
-        Game.Frames(40);
-        Assert.Contains("UI object StoreView is not in the project", Game.Log);
+        Game.Frames(15);
         Assert.Equal("MainMenuView", View);
-        Assert.Equal(300f, mm.buttonGroup.transform.localPosition.x);
+        Game.Frames(25);
+        Assert.Equal("StoreView", View);
+        Assert.False(mm.gameObject.activeSelf);
     }
 
     [Fact]

@@ -75,4 +75,25 @@ public class K_MenuViewTests
         Assert.Contains("difficulty=Hard\nage=Ancient\nleaderName=Echo Leader\n", slot);
         Assert.Contains("map=56,32,", slot);
     }
+
+    [Fact]
+    public void K6_StoreAndCreditsOpenAndReturn()
+    {
+        Game.Menu();
+        Game.Frames(45);
+        Transform group = UCivUIMainMenuView.instance.buttonGroup.transform;
+        Game.Click(MM + "Credits");
+        Assert.Equal("CreditsView", View);
+        Game.Click(Return);
+        Assert.Equal("MainMenuView", View);
+        Game.Click(MM + "Store");
+        Assert.True(Game.Until(() => View == "StoreView"));
+        Assert.Contains("Store: nothing on offer in this build", Game.Log);
+        Assert.Equal(900f, group.localPosition.x);
+        Game.Click(Return);
+        Assert.Equal("MainMenuView", View);
+        Game.Frames(35);
+        Assert.Equal(300f, group.localPosition.x);
+        Assert.False(GameObject.Find("UI Root/Anchor/StoreView") || GameObject.Find(Return));
+    }
 }
