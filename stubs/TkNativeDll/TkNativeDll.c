@@ -81,6 +81,7 @@ typedef struct {
     void (*ShowEndTurnSandglass)(oid, int); void (*SetObjectiveTurn)(oid, int, const char *); void (*CombatMode)(oid, int);
     void (*PlayEndTurnAnimation)(oid, int); void (*ActiveTutorialWidget)(oid, int); void (*ShowTutorial)(oid, int);
     void (*SelectUnitWithIndex)(oid, int); void (*SetObjective)(oid, const char *);
+    void (*EndEventGame)(oid, int, int, int);
 } DUI;
 typedef struct {
     void (*UCiv_Create)(void *); void (*OnCppDestroy)(oid); void (*UpdateExtraFile)(oid, const char *);
@@ -584,16 +585,59 @@ static int cfg(const char *key, char *out, size_t n)
 }
 static int signedIn(void) { char b[256]; return cfg("player_id", b, sizeof b); }
 
+/* ---------------- event games ----------------
+ * An event game loads its folder's CivGame<slot>.txt, else the package's own CivGame.txt. The package's
+ * CivGame.civscen holds its rules, key=value a line: turns=N (the game ends once N turns are played) and
+ * stars=a,b,c (the score each star needs). Score = gold + 10 * population of the human cities + 5 * researched
+ * techs. At the end the folder's slot 0 is removed, the game stops and UCivGameUI.EndEventGame gets the result. */
+static struct { int turns, nstar, star[3]; } EV;
+static FILE *eventFile(const char *name, char *path, size_t n)
+{
+    char d[1024];
+    eventDir(d, sizeof d);
+    snprintf(path, n, "%s%s", d, name);
+    return fopen(path, "r");
+}
+static void eventRules(void)
+{
+    char path[1200], line[256];
+    memset(&EV, 0, sizeof EV);
+    FILE *f = eventFile("CivGame.civscen", path, sizeof path);
+    if (!f) return;
+    while (fgets(line, sizeof line, f))
+    {
+        sscanf(line, "turns=%d", &EV.turns);
+        int k = sscanf(line, "stars=%d,%d,%d", &EV.star[0], &EV.star[1], &EV.star[2]);
+        if (k > 0) EV.nstar = k;
+    }
+    fclose(f);
+}
+static int eventOver(void)
+{
+    if (!isEvent() || EV.turns <= 0 || G.turn <= EV.turns) return 0;
+    int score = G.gold + 10 * humanPop(NULL) + 5 * researchedCount(), stars = 0;
+    for (int i = 0; i < EV.nstar; ++i) stars += score >= EV.star[i];
+    char path[1200];
+    slotPath(path, sizeof path, 0);
+    remove(path);
+    G.running = 0;
+    logf_(0, "Event %s over after %d turns: score %d, %d stars", S.mapID, EV.turns, score, stars);
+    if (dUI.EndEventGame && oUI.id) dUI.EndEventGame(oUI.id, score, EV.turns, stars);
+    return 1;
+}
+
 /* ---------------- game flow ---------------- */
 static void loadGame(int slot)
 {
     char path[1200];
     slotPath(path, sizeof path, slot);
     FILE *f = fopen(path, "r");
+    if (!f && isEvent()) f = eventFile("CivGame.txt", path, sizeof path);
     if (!f) { logf_(0, "LoadGame: slot %d has no file %s; no game started", slot, path); return; }
     resetGame();
     parseSlot(f);
     fclose(f);
+    if (isEvent()) eventRules();
     G.tutorial |= S.showTut;
     G.running = 1;
     int gen = G.gen;
@@ -714,6 +758,7 @@ static void endTurn(void)
     cameraToFirst();
     if (gen != G.gen || !G.running) return;
     if (dG.OnShowEndTurnMask) dG.OnShowEndTurnMask(gid, 0);
+    if (eventOver()) return;
     wantAdvice();
 }
 /* tile k of the straight line from (sx,sy) by (dx,dy) in n steps */
