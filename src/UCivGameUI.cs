@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Xml;
 using UnityEngine;
 
 /// <summary>
@@ -37,8 +38,13 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	/// <summary>A downloaded tournament or challenge event as the poster and result panel show it.</summary>
 	public class PosterInfo
 	{
+		public string name;
+		public string description;
+		public string rule;
 		public string startTime;
 		public string endTime;
+		/// <summary>The score of the game just ended, for its result.</summary>
+		public int score;
 	}
 
 	public interface CppMethods
@@ -361,14 +367,62 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			info.startTime = extra.StartTime;
 			info.endTime = extra.EndTime;
 		}
+		XmlDocument doc = new XmlDocument();
+		doc.Load(path + "/Info.xml");
+		info.name = doc.DocumentElement["Name"].InnerText;
+		info.description = doc.DocumentElement["Description"].InnerText;
+		info.rule = doc.DocumentElement["Rule"].InnerText;
 		return info;
 	}
 
 	/// <summary>Shows an event's poster or result in the "ResultView" overlay.</summary>
 	public void OpenResultPanel(PosterInfo info, bool isTournament, bool showScore, bool newRecord, int rank)
 	{
+		if (info == null)
+			return;
+		ToggleView("ResultView", true);
+		((UCivUIResultView)LoadedView("ResultView")).Show(info, isTournament, showScore, newRecord, rank);
+	}
+
+	/// <summary>The core ended an event game: its result is sent, then shown with the player's rank.</summary>
+	void EndEventGame(int score, int turns, int stars)
+	{
+		UCivNetwork network = UCivGame.instance.network;
+		string id = UCivGame.instance.selectedMapID;
+		bool isTournament = UCivGame.instance.mapMode == MapMode.Tournament;
+		int best;
+		bool newRecord = !(isTournament ? network.GetTournamentScore(id, out best) : network.GetChallengeScore(id, out best)) || score > best;
+		if (isTournament)
+			network.SendTournamentResultInfo(score, turns);
+		else
+			network.SendChallengeResultInfo(score, stars);
+		PosterInfo info = GetPosterInfo(isTournament ? UCivNetwork.TournamentDataDir : UCivNetwork.ChallengeDataDir, id, true);
 		if (info != null)
-			ToggleView("ResultView", true);
+		{
+			info.score = score;
+			StartCoroutine(CoShowResult(info, isTournament, newRecord));
+		}
+	}
+
+	/// <summary>The rank is asked once the result's own request has had time to be answered.</summary>
+	IEnumerator CoShowResult(PosterInfo info, bool isTournament, bool newRecord)
+	{
+		yield return new WaitForSeconds(1f);
+		if (!UCivGame.instance.network.ProcessPlayerRank((text, t, type) => OpenResultPanel(info, isTournament, true, newRecord,
+			TkJson.Decode(out UILeaderboard.Entry own, text) ? own.rank : -1), isTournament, UILeaderboard.LeaderboardType.Brief))
+			OpenResultPanel(info, isTournament, true, newRecord, -1);
+	}
+
+	/// <summary>A result still in flight is kept as pending when the game is paused or quit.</summary>
+	void OnApplicationPause(bool paused)
+	{
+		if (paused)
+			UCivGame.instance.network.RecordPendingResultInfo();
+	}
+
+	void OnApplicationQuit()
+	{
+		UCivGame.instance.network.RecordPendingResultInfo();
 	}
 
 	/// <summary>Shows the poster of a newly downloaded event once (PlayerPrefs Tournament/ChallengePosterID).</summary>
@@ -380,11 +434,12 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			string id = PlayerPrefs.GetString(key, string.Empty);
 			if (id == string.Empty)
 				continue;
-			PlayerPrefs.DeleteKey(key);
 			PosterInfo info = GetPosterInfo(i == 0 ? UCivNetwork.TournamentDataDir : UCivNetwork.ChallengeDataDir, id, true);
 			if (info != null)
 			{
 				OpenResultPanel(info, i == 0, false, false, -1);
+				// The key goes only once the poster is up.
+				PlayerPrefs.DeleteKey(key);
 				return;
 			}
 		}
@@ -802,6 +857,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		public delegate void CppToCsDelegate_SetActiveUnitNum(long _objId_, int activeUnitNum, bool showArrow);
 		public delegate void CppToCsDelegate_SetObjectiveTurn(long _objId_, int num, string text);
 		public delegate void CppToCsDelegate_SetObjective(long _objId_, string proposal);
+		public delegate void CppToCsDelegate_EndEventGame(long _objId_, int score, int turns, int stars);
 
 		public CppToCsDelegate_UCiv_Create UCiv_Create;
 		public CppToCsDelegate_Id OnCppDestroy;
@@ -817,6 +873,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		public CppToCsDelegate_Int ShowTutorial;
 		public CppToCsDelegate_Int SelectUnitWithIndex;
 		public CppToCsDelegate_SetObjective SetObjective;
+		public CppToCsDelegate_EndEventGame EndEventGame;
 
 		public void _Init_()
 		{
@@ -834,6 +891,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			ShowTutorial = CppToCs_ShowTutorial;
 			SelectUnitWithIndex = CppToCs_SelectUnitWithIndex;
 			SetObjective = CppToCs_SetObjective;
+			EndEventGame = CppToCs_EndEventGame;
 		}
 
 		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_UCiv_Create))]
@@ -922,6 +980,12 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		static void CppToCs_SetObjective(long _objId_, string proposal)
 		{
 			Post(_objId_, ui => ui.StartCoroutine(ui.CoSetObjective(proposal)));
+		}
+
+		[AOT.MonoPInvokeCallback(typeof(CppToCsDelegate_EndEventGame))]
+		static void CppToCs_EndEventGame(long _objId_, int score, int turns, int stars)
+		{
+			Post(_objId_, ui => ui.EndEventGame(score, turns, stars));
 		}
 	}
 

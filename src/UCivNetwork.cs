@@ -1611,6 +1611,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         {
             frineds.Add(item.playerID);
         }
+        frineds.AddRange(friendIDList);
         // Add self.
         frineds.Add(playerID);
         lfr.friends.gamecenter = frineds.ToArray();

@@ -11,4 +11,21 @@ public class UILeaderboard : MonoBehaviour
         Brief,
         Full,
     }
+
+    /// <summary>One row of a leaderboard answer, or the player's own rank (turns for tournaments, count for challenges).</summary>
+    public class Entry
+    {
+        public int rank;
+        public string player_id;
+        public int score;
+        public int turns;
+        public int count;
+    }
+
+    /// <summary>A leaderboard answer: the rows asked for and how many there are in all.</summary>
+    public class Page
+    {
+        public int total;
+        public Entry[] entries;
+    }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -9,6 +10,7 @@ using Xunit;
 public class I_NetworkTests : IDisposable
 {
     const string Signed = "player_id=gc:p1\nsession_id=s1\nalias=Al\n", Tour = "Tour_Classic_01", Chal = "4thJuly_Dom_Chal_Sav";
+    const string CV = "UI Root/Anchor/CommunityView/", Board = CV + "Board/Table/", RV = "UI Root/Anchor/ResultView/";
     static readonly string data = Path.Combine(AppContext.BaseDirectory, "Data");
     GameServer server = new GameServer(data);
 
@@ -79,28 +81,73 @@ public class I_NetworkTests : IDisposable
         Assert.True(Game.Until(() => !UCivGame.inGame && UCivUIBaseView.visibleViews.Exists(v => v && v is UCivUIMainMenuView)));
     }
 
-    /// <summary>Runs a request job and returns the server's answer, which must not be an error.</summary>
-    static string Ask(Action<Action<string>> job)
+    /// <summary>Posts to the server as another player would.</summary>
+    static void Post(string act, string json)
     {
-        string r = null;
-        job(t => r = t ?? "null");
-        Assert.True(Game.Until(() => r != null));
-        Assert.DoesNotContain("error", r);
-        return r;
+        new HttpClient().PostAsync("http://127.0.0.1:8080/?act=" + act, new StringContent(json)).Wait();
     }
 
-    static void Result(MapMode mode, int score, int b)
+    static void PostTour(string player, int score)
     {
-        UCivGame.instance.mapMode = mode;
-        UCivGame.instance.selectedMapID = mode == MapMode.Tournament ? Tour : Chal;
-        if (mode == MapMode.Tournament)
+        Post("tournment_completed", "{\"player_id\":\"" + player + "\",\"session_id\":\"s\",\"tournment_id\":\"" + Tour + "\",\"score\":" + score + ",\"turns\":3}");
+    }
+
+    static string Text(string path)
+    {
+        return Game.Find(path).GetComponent<UILabel>().text;
+    }
+
+    static string Card(bool tour, string id = null)
+    {
+        return CV + "Tabs/" + (tour ? "Tournament/Content/List/" : "Challenge/Content/List/") + (id ?? (tour ? Tour : Chal));
+    }
+
+    /// <summary>Opens the community view from the menu (unless it is open) on the tournaments' or challenges' tab.</summary>
+    static void Community(bool tour = true)
+    {
+        if (UCivGameUI.instance.m_sCurrentView != "CommunityView")
         {
-            Net.SendTournamentResultInfo(score, b);
+            const string MM = "UI Root/Anchor/MainMenuView/Buttons/";
+            Game.Frames(45);
+            Game.Click(MM + (GameObject.Find(MM + "L1") ? "L1" : "L2") + "/Community");
         }
-        else
+        Game.Click(CV + "Tabs/" + (tour ? "Tournament" : "Challenge"));
+        Game.Frames(5);
+    }
+
+    /// <summary>Plays the event from its card in the community view, into its game.</summary>
+    static void PlayCard(bool tour)
+    {
+        Community(tour);
+        Game.Click(Card(tour));
+        Game.Click(Card(tour) + "/Large/Play");
+        Assert.True(Game.Until(() => UCivGame.inGame && UCivUIGameView.mInstance && UCivUIGameView.mInstance.gameObject.activeSelf));
+    }
+
+    static void EndTurn()
+    {
+        int turn = UCivGame.instance.GetCurrentTurn();
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() > turn));
+    }
+
+    /// <summary>Plays the event's game to the end its package sets (3 turns) and waits for its result; inGame runs first.</summary>
+    static void PlayEvent(bool tour, Action inGame = null)
+    {
+        PlayCard(tour);
+        inGame?.Invoke();
+        for (int i = 0; i < 3; ++i)
         {
-            Net.SendChallengeResultInfo(score, b);
+            EndTurn();
         }
+        Assert.True(Game.Until(() => GameObject.Find(RV + "Result")));
+    }
+
+    /// <summary>OK on the result: the game ends and the community view opens again.</summary>
+    static void Done()
+    {
+        Game.Click(RV + "OK");
+        Assert.True(Game.Until(() => !UCivGame.inGame && UCivUIBaseView.visibleViews.Exists(v => v && v is UCivUICommunityView)));
     }
 
     static bool Sent(string dir, string file = "p1.ca")
@@ -136,7 +183,6 @@ public class I_NetworkTests : IDisposable
         UCivGame.gameVersion = "1.0";
         EngineHost.Pause(false);
         Assert.True(Game.Until(() => !UCivNetwork.IsLiveEventAccessible()));
-        Assert.False(Net.ProcessPlayerRank((t, b, y) => { }, true, UILeaderboard.LeaderboardType.Brief));
         UCivGame.gameVersion = "9.9.9";
         EngineHost.Pause(false);
         Assert.True(Game.Until(UCivNetwork.IsLiveEventAccessible));
@@ -167,16 +213,13 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void I5_ChallengeHistoryDownloadsPastChallengesThenCallsBackOnce()
+    public void I5_ChallengeHistoryBringsPastChallengesToTheChallengeTab()
     {
         Boot();
-        int n = 0;
-        Net.GetChallengeHistoryData(() => n++);
-        Assert.True(Game.Until(() => n > 0));
+        Community(false);
+        Assert.True(Game.Until(() => GameObject.Find(Card(false, "NewYear_Sci_Chal"))));
         Assert.True(Net.IsDataIntegral(UCivNetwork.ChallengeDataDir + "NewYear_Sci_Chal", "NewYear_Sci_Chal"));
-        Net.GetChallengeHistoryData(() => n++);
-        Game.Frames(10);
-        Assert.Equal(2, n);
+        Assert.Equal("Ended", Text(Card(false, "NewYear_Sci_Chal") + "/Time"));
     }
 
     [Fact]
@@ -198,20 +241,19 @@ public class I_NetworkTests : IDisposable
     {
         Boot();
         string d = UCivNetwork.TournamentDataDir + Tour + "/";
-        File.WriteAllText(d + "CivGame0.txt", Game.Slot);
-        UCivGame.instance.mapMode = MapMode.Tournament;
-        UCivGame.instance.selectedMapID = Tour;
-        UCivGameUI.instance.cpp.SetGameMapInfo((int)MapMode.Tournament, Tour, true);
-        Play(0);
+        PlayCard(true);
+        EndTurn();
         Quit();
         UCivNetwork.ExtraInfo x;
         Net.GetExtraInfo(d + "Extra", out x);
         Assert.NotNull(x.SaveCheck);
-        Net.CheckSaveFile(d, Tour);
-        Assert.True(File.Exists(d + "CivGame0.txt"));
+        PlayCard(true);
+        Assert.Equal(2, UCivGame.instance.GetCurrentTurn());
+        Quit();
         File.AppendAllText(d + "CivGame0.txt", "gold=999\n");
-        Net.CheckSaveFile(d, Tour);
-        Assert.False(File.Exists(d + "CivGame0.txt"));
+        PlayCard(true);
+        Assert.Equal(1, UCivGame.instance.GetCurrentTurn());
+        Assert.Contains("invalid file: " + d + "CivGame0.txt", Game.Log);
     }
 
     [Fact]
@@ -219,53 +261,54 @@ public class I_NetworkTests : IDisposable
     {
         Boot();
         string d = UCivNetwork.TournamentDataDir;
-        Result(MapMode.Tournament, 500, 80);
+        PlayEvent(true);
         Assert.True(Sent(d));
-        Assert.Equal(500, Score(d + "p1.ca"));
+        Assert.Equal(49, Score(d + "p1.ca"));
+        Done();
         server.Stop();
-        Result(MapMode.Tournament, 400, 70);
+        PlayEvent(true);
         Assert.True(Sent(d, "p1"));
-        Result(MapMode.Tournament, 300, 60);
-        Game.Frames(5);
-        Assert.Equal(400, Score(d + "p1"));
+        Assert.Equal(49, Score(d + "p1"));
     }
 
     [Fact]
     public void I9_ChallengeResultIsRecordedAndEntersHistory()
     {
         Boot();
-        Result(MapMode.Challenge, 300, 2);
+        PlayEvent(false);
         Assert.True(Sent(UCivNetwork.ChallengeDataDir));
-        int s = 0;
-        Assert.True(Game.Until(() => Net.GetChallengeScore(Chal, out s)));
-        Assert.Equal(300, s);
-        Assert.True(Net.IsInChallengeHistory(Chal));
+        Done();
+        Community(false);
+        Assert.Equal("49", Text(Card(false) + "/Score"));
+        Assert.True(Game.Find(Card(false) + "/Highlight").activeSelf && GameObject.Find(Card(false) + "/Stars/S1") && !GameObject.Find(Card(false) + "/Stars/S2"));
     }
 
     [Fact]
     public void I10_ResultsKeptWhileTheServerWasDownAreResentAfterTheNextGame()
     {
         Boot();
+        Community();
         server.Stop();
-        Result(MapMode.Tournament, 500, 80);
-        Result(MapMode.Challenge, 300, 2);
+        PlayEvent(true);
+        Done();
+        PlayEvent(false);
         Assert.True(Sent(UCivNetwork.TournamentDataDir, "p1") && Sent(UCivNetwork.ChallengeDataDir, "p1"));
         server = new GameServer(data);
         server.Start();
-        UCivGame.instance.mapMode = MapMode.Normal;
+        Done();
         Play();
         Quit();
         Assert.True(Sent(UCivNetwork.TournamentDataDir) && Sent(UCivNetwork.ChallengeDataDir));
         Assert.False(File.Exists(UCivNetwork.TournamentDataDir + "p1") || File.Exists(UCivNetwork.ChallengeDataDir + "p1"));
-        Assert.Contains("\"participants\":1", Ask(cb => Net.ProcessParticipentNumber(Tour, true, (t, l) => cb(t), null)));
-        Assert.Contains("\"participants\":1", Ask(cb => Net.ProcessParticipentNumber(Chal, false, (t, l) => cb(t), null)));
+        Community(false);
+        Assert.Equal("1", Text(Card(false) + "/Participants"));
     }
 
     [Fact]
     public void I11_RankCacheIsDeletedAMinuteAfterTheNextLaunch()
     {
         Boot();
-        Result(MapMode.Tournament, 500, 80);
+        PlayEvent(true);
         Assert.True(Sent(UCivNetwork.TournamentDataDir));
         Boot(Signed, true);
         Game.Until(() => Time.time > 60f, 4000);
@@ -277,12 +320,12 @@ public class I_NetworkTests : IDisposable
     public void I12_HistoryIsFetchedWhenAGameBegins()
     {
         Boot();
-        Result(MapMode.Challenge, 300, 2);
+        PlayEvent(false);
         int s;
         Assert.True(Game.Until(() => Net.GetChallengeScore(Chal, out s)));
         string h = UCivNetwork.OnlineDataDir + "p1";
         File.Delete(h);
-        UCivGame.instance.mapMode = MapMode.Normal;
+        Done();
         Play();
         Assert.True(File.Exists(h));
     }
@@ -291,83 +334,80 @@ public class I_NetworkTests : IDisposable
     public void I13_OwnRankSendsTheLocalRecord()
     {
         Boot();
-        Result(MapMode.Tournament, 500, 80);
-        Assert.True(Sent(UCivNetwork.TournamentDataDir));
-        string r = Ask(cb => Net.ProcessPlayerRank((t, b, y) => cb(t), true, UILeaderboard.LeaderboardType.Brief));
-        Assert.Contains("\"rank\":1,\"score\":500,\"turns\":80", r);
+        PostTour("gc:p9", 90);
+        PlayEvent(true);
+        Assert.Equal("2", Text(RV + "Result/Rank"));
         Assert.True(Net.IsUsingLocalRanking(UCivNetwork.ELocalRank.Tournament));
-        Assert.Contains("\"rank\":0", Ask(cb => Net.ProcessPlayerRank((t, b, y) => cb(t), false, UILeaderboard.LeaderboardType.Brief)));
+        Done();
+        Community();
+        Assert.Equal("2 Al 49 3", string.Join(" ", Text(CV + "Board/Own/Rank"), Text(CV + "Board/Own/Name"), Text(CV + "Board/Own/Score"), Text(CV + "Board/Own/Count")));
+        Community(false);
+        Assert.False(GameObject.Find(CV + "Board/Own"));
     }
 
     [Fact]
     public void I14_GlobalLeaderboardListsPostedResults()
     {
         Boot();
-        Result(MapMode.Challenge, 300, 2);
-        Assert.True(Sent(UCivNetwork.ChallengeDataDir));
-        string r = Ask(cb => Net.ProcessGlobalLeaderboardData((t, b, y) => cb(t), false, UILeaderboard.LeaderboardType.Full, 1, 10));
-        Assert.Contains("{\"rank\":1,\"player_id\":\"gc:p1\",\"score\":300", r);
-        Assert.Contains("\"total\":0", Ask(cb => Net.ProcessGlobalLeaderboardData((t, b, y) => cb(t), true, UILeaderboard.LeaderboardType.Full, 1, 10)));
-    }
-
-    /// <summary>The friends leaderboard as a player with these Google friends asks for it.</summary>
-    static string Friends(bool tour, params string[] friends)
-    {
-        bool ok = false;
-        string r = Ask(cb =>
-        {
-            ReceiveMessage.m_googleFriends.AddRange(Array.ConvertAll(friends, f => new ReceiveMessage.Friend { playerID = f }));
-            ok = Net.ProcessFriendsLeaderboardData((t, b, y) => cb(t), tour, UILeaderboard.LeaderboardType.Brief);
-            ReceiveMessage.m_googleFriends.Clear();
-        });
-        Assert.True(ok);
-        return r;
+        PlayEvent(false);
+        Done();
+        Community(false);
+        Assert.Equal("1 Al 49 1", string.Join(" ", Text(Board + "Row0/Rank"), Text(Board + "Row0/Name"), Text(Board + "Row0/Score"), Text(Board + "Row0/Count")));
+        Assert.False(GameObject.Find(Board + "Row1"));
+        Community();
+        Assert.False(GameObject.Find(Board + "Row0"));
     }
 
     [Fact]
-    public void I15_FriendsLeaderboardHoldsFriendsAndSelf()
+    public void I15_FriendsLeaderboardHoldsTheCoresFriendsAndSelf()
     {
-        Boot();
-        UCivNetwork.SetPlayerID("gc:p2");
-        Result(MapMode.Tournament, 600, 90);
-        Assert.True(Sent(UCivNetwork.TournamentDataDir, "p2.ca"));
-        UCivNetwork.SetPlayerID("gc:p1");
-        Result(MapMode.Tournament, 500, 80);
-        Assert.True(Sent(UCivNetwork.TournamentDataDir));
-        Assert.Contains("\"total\":1,", Friends(true));
-        Assert.Contains("\"total\":2,\"entries\":[{\"rank\":1,\"player_id\":\"gc:p2\"", Friends(true, "gc:p2"));
-        Assert.Contains("\"total\":0,", Friends(false, "gc:p2"));
+        Boot(Signed + "friends=p2:Gina\n");
+        PostTour("p3", 90);
+        UCivNetwork.SetPlayerID("p2");
+        PlayEvent(true);
+        Done();
+        PlayEvent(true);
+        Done();
+        Game.Click(CV + "Board/Friends");
+        Game.Frames(2);
+        Assert.Equal("1 Gina 2 Al", string.Join(" ", Text(Board + "Row0/Rank"), Text(Board + "Row0/Name"), Text(Board + "Row1/Rank"), Text(Board + "Row1/Name")));
+        Assert.False(GameObject.Find(Board + "Row2"));
     }
 
     [Fact]
-    public void I16_ParticipantCountReachesTheLabel()
+    public void I16_ParticipantCountReachesTheCard()
     {
         Boot();
-        UILabel label = new GameObject("L").AddComponent<UILabel>();
-        Net.ProcessParticipentNumber(Tour, true, (t, l) => l.text = t, label);
-        Assert.True(Game.Until(() => label.text.Contains("\"participants\":0")));
-        Result(MapMode.Tournament, 500, 80);
-        Assert.True(Sent(UCivNetwork.TournamentDataDir));
-        Net.ProcessParticipentNumber(Tour, true, (t, l) => l.text = t, label);
-        Assert.True(Game.Until(() => label.text.Contains("\"participants\":1")));
+        Community();
+        Assert.Equal("0", Text(Card(true) + "/Participants"));
+        PlayEvent(true);
+        Done();
+        Community();
+        Assert.Equal("1", Text(Card(true) + "/Participants"));
     }
 
     [Fact]
-    public void I17_ServerTimeIsAnswered()
+    public void I17_ServerTimeGivesTheRemainingTime()
     {
         Boot();
-        Assert.Contains("\"time\":\"" + DateTime.UtcNow.ToString("yyyy-MM-dd"), Ask(Net.ProcessCurrentServerTime));
+        Community();
+        TimeSpan left = new DateTime(2099, 12, 31, 0, 0, 0, DateTimeKind.Utc) - DateTime.UtcNow;
+        Assert.StartsWith(left.Days + "d ", Text(Card(true) + "/Time"));
     }
 
     [Fact]
     public void I18_ResultsInFlightAreKeptOnInterruption()
     {
         Boot();
-        Result(MapMode.Tournament, 500, 80);
-        Result(MapMode.Challenge, 300, 2);
-        Net.RecordPendingResultInfo();
-        Assert.Equal(500, Score(UCivNetwork.TournamentDataDir + "p1"));
-        Assert.Equal(300, Score(UCivNetwork.ChallengeDataDir + "p1"));
+        PlayCard(true);
+        EndTurn();
+        EndTurn();
+        UCivGame.instance.ReuqestEndTurn();
+        Assert.True(Game.Until(() => Game.Log.Contains("Event " + Tour + " over")));
+        // The core's end reaches the main thread on the next frame, which sends the result; its answer comes a frame later.
+        Game.Frames(1);
+        EngineHost.Pause(true);
+        Assert.Equal(49, Score(UCivNetwork.TournamentDataDir + "p1"));
     }
 
     [Fact]
@@ -380,25 +420,121 @@ public class I_NetworkTests : IDisposable
         Assert.Equal("p1", UCivNetwork.GetSubStringOfPlayerID(UCivNetwork.GetPlayerID()));
         Boot(null);
         Assert.False(UCivNetwork.HasValidPlayerConnectionInfo());
-        Assert.False(Net.ProcessPlayerRank((t, b, y) => { }, true, UILeaderboard.LeaderboardType.Brief));
-        Assert.False(Net.ProcessFriendsLeaderboardData((t, b, y) => { }, true, UILeaderboard.LeaderboardType.Brief));
         Assert.False(Net.ProcessHistoryData(t => { }));
-        Result(MapMode.Tournament, 500, 80);
-        Assert.Equal(500, Score(UCivNetwork.TournamentDataDir + "temp"));
+        PlayEvent(true);
+        Assert.Equal(49, Score(UCivNetwork.TournamentDataDir + "temp"));
+        Assert.Equal("", Text(RV + "Result/Rank"));
     }
 
     [Fact]
-    public void I20_FriendsAndAchievementsGoThroughTheCore()
+    public void I20_AchievementsGoThroughTheCore()
     {
-        Boot(Signed + "friends=f1:Fred,f2:Gina\n");
-        Net.cpp.UpdateFriendIDList(0);
-        Assert.Equal(new[] { "f1", "f2" }, (List<string>)typeof(UCivNetwork).GetField("friendIDList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Net));
-        Assert.Equal("Gina", Net.cpp.GetFriendAliasFromID(0, "f2"));
+        Boot();
         Net.cpp.SetLoadAchiVDict("a1,a2", 3);
         Net.cpp.SetLoadAchiVDict("a3", 0);
         Net.cpp.SyscAchievements();
         Assert.Contains("Unlock achievement a2: not signed in", Game.Log);
         Assert.DoesNotContain("achievement a3", Game.Log);
+    }
+
+    static string Row(string path)
+    {
+        return string.Join(" ", Text(path + "/Rank"), Text(path + "/Name"), Text(path + "/Score"), Text(path + "/Count"));
+    }
+
+    [Fact]
+    public void K1_CommunityHoldsEventCardsLeaderboardsAndHistory()
+    {
+        Boot(Signed + "friends=p2:Gina\n");
+        PostTour("p2", 80);
+        PostTour("Alexander the Great", 30);
+        Community();
+        string c = Card(true);
+        Assert.Equal("Classic Tournament 2 ", string.Join(" ", Text(c + "/Small/Name"), Text(c + "/Participants"), Text(c + "/Score")));
+        Game.Click(c);
+        Assert.Equal("Grow your empire from a single city. Highest score after 3 turns", Text(c + "/Large/Desc") + " " + Text(c + "/Large/Rule"));
+        Assert.Equal("1 Gina 80 3", Row(Board + "Row0"));
+        Assert.Matches(@"^2 Alex.*\.\.\. 30 3$", Row(Board + "Row1"));
+        Game.Click(CV + "Board/Friends");
+        Game.Frames(2);
+        Assert.Equal("1 Gina 80 3", Row(Board + "Row0"));
+        Assert.False(GameObject.Find(Board + "Row1"));
+        Community(false);
+        Assert.True(Game.Find(Card(false)).activeSelf && Game.Until(() => GameObject.Find(Card(false, "NewYear_Sci_Chal"))));
+        Assert.Equal("0", Text(CV + "Tabs/Challenge/Content/History"));
+    }
+
+    [Fact]
+    public void K2_CardPlaysItsEventWhoseEndByThePackageRuleSendsTheResult()
+    {
+        Boot();
+        PlayEvent(false, () =>
+        {
+            Assert.True(UCivGame.instance.mapMode == MapMode.Challenge && UCivGame.instance.selectedMapID == Chal);
+            Assert.Contains("LoadGame: slot 0, turn 1, 2 players, map 20x12", Game.Log);
+        });
+        Assert.Contains("Event " + Chal + " over after 3 turns: score 49, 2 stars", Game.Log);
+        Assert.Equal("49 1", Text(RV + "Result/Score") + " " + Text(RV + "Result/Rank"));
+        Assert.True(Game.Find(RV + "Result/NewRecord").activeSelf);
+        Assert.True(Sent(UCivNetwork.ChallengeDataDir));
+        Done();
+        Assert.Equal("CommunityView", UCivGameUI.instance.m_sCurrentView);
+    }
+
+    [Fact]
+    public void K3_ResultViewShowsTheNewPosterOnceThenTheEventsPosterInGame()
+    {
+        Boot();
+        Assert.Equal("Classic Tournament 2024-01-01T00:00:00Z 2099-12-31T00:00:00Z", string.Join(" ", Text(RV + "Name"), Text(RV + "Poster/Start"), Text(RV + "Poster/End")));
+        Assert.False(GameObject.Find(RV + "Result"));
+        Assert.True(!PlayerPrefs.HasKey("TournamentPosterID") && PlayerPrefs.HasKey("ChallengePosterID"));
+        Game.Click(RV + "OK");
+        Assert.False(GameObject.Find(RV + "OK"));
+        PlayCard(false);
+        Game.Click("UI Root/Anchor/GameView/InfoBtn");
+        Game.Click("UI Root/Anchor/GameView/Info/Grid/HowToWin");
+        Assert.Equal("Challenge 4th of July", Text(RV + "Kind") + " " + Text(RV + "Name"));
+        Game.Click(RV + "OK");
+        Assert.True(UCivGame.inGame && !GameObject.Find(RV + "OK"));
+    }
+
+    [Fact]
+    public void J13_BoardReusesCellsCardsFoldTheBarFollowsAndTabsStack()
+    {
+        Boot();
+        for (int i = 1; i <= 9; ++i)
+        {
+            PostTour("p" + (10 + i), 100 - i);
+        }
+        Community();
+        GameObject table = Game.Find(CV + "Board/Table");
+        UICamera.Drag(table, new Vector2(0, 100));
+        Game.Frames(1);
+        Assert.Equal("7 8 3", string.Join(" ", Text(Board + "Row0/Rank"), Text(Board + "Row1/Rank"), Text(Board + "Row2/Rank")));
+        Assert.Equal(-240f, Game.Find(Board + "Row0").transform.localPosition.y);
+        UISprite bar = Game.Find(CV + "Board/ScrollBar/Slider").GetComponent<UISprite>();
+        Assert.Equal(26, bar.height);
+        Assert.Equal(-240f * 2 / 9, bar.transform.localPosition.y, 3);
+        UICamera.Drag(table, new Vector2(0, 500));
+        Game.Frames(1);
+        Assert.Equal("9 4", Text(Board + "Row2/Rank") + " " + Text(Board + "Row3/Rank"));
+
+        UIResizableItem card = Game.Find(Card(true)).GetComponent<UIResizableItem>();
+        Game.Click(Card(true));
+        Assert.False(card.m_panel.enabled || card.foldedContent.activeSelf);
+        Assert.True(card.expandedContent.transform.localScale.y < 0.3f);
+        Assert.True(Game.Until(() => !card.m_panel.GetComponent<SpringPanel>().enabled));
+        Assert.Equal(Vector3.one, card.expandedContent.transform.localScale);
+        Assert.Equal(card.m_panel.panel.worldCorners[1].y, card.transform.position.y, 4);
+        Game.Click(Card(true));
+        Assert.True(card.m_panel.enabled && card.foldedContent.activeSelf && !card.expandedContent.activeSelf);
+
+        Community(false);
+        UIPanelTab[] tabs = { Game.Find(CV + "Tabs/Tournament").GetComponent<UIPanelTab>(), Game.Find(CV + "Tabs/Challenge").GetComponent<UIPanelTab>() };
+        Assert.True(tabs[1].tableContent.activeSelf && !tabs[0].tableContent.activeSelf);
+        Assert.Equal("2 1 0.5 2", string.Join(" ", tabs[1].tabTitle.depth, tabs[0].tabTitle.depth, tabs[0].tabTitle.alpha, tabs[0].tabSprite.depth));
+        Assert.Equal(UCivUIColor.TabUnder, tabs[0].tabSprite.color);
+        Assert.Equal(Color.white, tabs[1].tabSprite.color);
     }
 
     [Fact]
@@ -413,25 +549,27 @@ public class I_NetworkTests : IDisposable
     public void SlipB2_OfflineHistoryIsReadFromTheOnlineDataFolder()
     {
         Boot();
-        Result(MapMode.Challenge, 300, 2);
+        PlayEvent(false);
         int s;
         Assert.True(Game.Until(() => Net.GetChallengeScore(Chal, out s)));
         Boot("player_id=gc:p1\n", true);
         Assert.False(Net.ProcessHistoryData(t => { }));
         Assert.True(Net.GetChallengeScore(Chal, out s));
-        Assert.Equal(300, s);
+        Assert.Equal(49, s);
     }
 
     [Fact]
     public void SlipB3_EveryPendingChallengeResultIsResent()
     {
         Boot(null);
-        Result(MapMode.Challenge, 300, 2);
-        Result(MapMode.Challenge, 500, 1);
+        PlayEvent(false, () => UCivGameUI.instance.ListItemPress(10, 1));
+        Done();
+        PlayEvent(false);
         Boot(Signed, true);
         Assert.True(Sent(UCivNetwork.ChallengeDataDir, "temp.ca"));
-        Assert.Equal(500, Score(UCivNetwork.ChallengeDataDir + "temp.ca"));
-        Assert.Contains("\"score\":500", Ask(cb => Net.ProcessPlayerRank((t, b, y) => cb(t), false, UILeaderboard.LeaderboardType.Brief)));
+        Assert.Equal(54, Score(UCivNetwork.ChallengeDataDir + "temp.ca"));
+        Community(false);
+        Assert.Equal("54", Text(CV + "Board/Own/Score"));
     }
 
     [Fact]

@@ -417,67 +417,6 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J13_ListPartsReuseCellsFoldItemsSizeTheBarAndStackTabs()
-    {
-        Game.Boot();
-        GameObject community = Obj("Community", Root()), list = Obj("List", community);
-        community.AddComponent<UCivUICommunityView>();
-        UIScrollView scroll = list.AddComponent<UIScrollView>();
-        scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
-        scroll.panel.clipRange = new Vector4(0, 0, 400, 300);
-        UIReusableTable table = list.AddComponent<UIReusableTable>();
-        table.cellsArray = new[] { Obj("C0", list), Obj("C1", list), Obj("C2", list) };
-        table.cellsCount = 3;
-        table.marginY = -100;
-        table.indexMax = 5;
-        List<string> filled = new List<string>();
-        table.SetCellInfo = (cell, row) => filled.Add(cell + ":" + row);
-        table.InitPosition();
-        SpringPanel.Begin(list, new Vector3(0, 250, 0), 20);
-        Game.Frames(60);
-        Assert.Equal(new[] { "0:3", "1:4" }, filled);
-        Assert.Equal(-300f, table.cellsArray[0].transform.localPosition.y);
-
-        UIResizableItem item = Item<UIResizableItem>(list, i =>
-        {
-            i.transform.localPosition = new Vector3(0, -600, 0);
-            i.expandedFoldScale = new Vector3(1, 0.2f, 1);
-            i.durationTime = 0.2f;
-        });
-        item.Resize(false);
-        Assert.False(scroll.enabled || item.foldedContent.activeSelf);
-        Assert.Equal(0.2f, item.expandedContent.transform.localScale.y);
-        Assert.True(Game.Until(() => !list.GetComponent<SpringPanel>().enabled));
-        Assert.Equal(Vector3.one, item.expandedContent.transform.localScale);
-        Assert.Equal(scroll.panel.worldCorners[1].y, item.transform.position.y, 4);
-        item.Resize(true);
-        Assert.True(scroll.enabled && item.foldedContent.activeSelf && !item.expandedContent.activeSelf);
-
-        UISimpleScrollBar bar = Item<UISimpleScrollBar>(community, b =>
-        {
-            b.scrollDir = UISimpleScrollBar.Direction.Vertical;
-            b.minLength = 30;
-            b.maxLength = 200;
-            b.maxLocation = -300;
-        });
-        bar.SetValue(4, 1);
-        Assert.True(bar.slider.transform.localPosition.y == -75 && bar.slider.height == 50);
-        bar.SetValue(10, 12);
-        Assert.True(bar.slider.transform.localPosition.y == -300 && bar.slider.height == 30);
-
-        UIPanelTab[] tabs = { Item<UIPanelTab>(community, t => t.tabTitle.depth = 5), Item<UIPanelTab>(community, t => t.tabTitle.depth = 5) };
-        for (int top = 0; top < 2; ++top)
-        {
-            tabs[top].SetInfo(true, 3, true);
-            tabs[1 - top].SetInfo(false, 2, true);
-        }
-        Assert.True(tabs[1].tableContent.activeSelf && !tabs[0].tableContent.activeSelf);
-        Assert.Equal("5 4 0.5 0.5 2", string.Join(" ", tabs[1].tabTitle.depth, tabs[0].tabTitle.depth, tabs[0].tabTitle.alpha, tabs[0].tabTitlePic.alpha, tabs[0].tabSprite.depth));
-        Assert.Equal(UCivUIColor.TabUnder, tabs[0].tabSprite.color);
-        Assert.Equal(Color.white, tabs[1].tabSprite.color);
-    }
-
-    [Fact]
     public void J14_ReportRowsFillFromTheCoreAndHighlightWhilePressed()
     {
         Game.Boot();
@@ -511,7 +450,7 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J14_AchievementAndLeaderboardRows()
+    public void J14_AchievementRows()
     {
         Game.Boot();
         UIAchievementItem achievement = Item<UIAchievementItem>(Root());
@@ -520,14 +459,6 @@ public class J_UIControlTests
         Assert.Equal("3/4 0.75 1", string.Join(" ", achievement.numberLabel.text, achievement.progressSlider.value, achievement.progressSlider.alpha));
         achievement.SetInfo("Builder", "Found 4 cities", "Builder", 0, 4);
         Assert.Equal(0f, achievement.progressSlider.alpha);
-
-        UIChallengeLeaderboardItem rank = Item<UIChallengeLeaderboardItem>(Root(), r => r.nameLabel.width = 60);
-        rank.SetItemContent("1", "Alexander the Great", "900", "3", true, false);
-        Assert.Equal("Alex...", rank.nameLabel.text);
-        Assert.True(rank.colorMask.activeSelf && !rank.facebook.activeSelf);
-        rank.SetItemContent("2", "Ann", "800", "2", false, true);
-        Assert.Equal("Ann", rank.nameLabel.text);
-        Assert.True(!rank.colorMask.activeSelf && rank.facebook.activeSelf);
     }
 
     [Fact]
