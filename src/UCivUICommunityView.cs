@@ -103,7 +103,7 @@ public class UCivUICommunityView : UCivUIBaseView
 
 	void OnHistory()
 	{
-		if (gameObject.activeSelf && mTab == 1)
+		if (mTab == 1)
 			FillCards();
 	}
 
@@ -204,7 +204,7 @@ public class UCivUICommunityView : UCivUIBaseView
 	void OnParticipants(string text, UILabel label)
 	{
 		Participants p;
-		if (label && TkJson.Decode(out p, text))
+		if (TkJson.Decode(out p, text))
 			label.text = p.participants.ToString();
 	}
 

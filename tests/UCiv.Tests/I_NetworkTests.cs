@@ -489,11 +489,14 @@ public class I_NetworkTests : IDisposable
         Assert.False(GameObject.Find(RV + "Result"));
         Assert.True(!PlayerPrefs.HasKey("TournamentPosterID") && PlayerPrefs.HasKey("ChallengePosterID"));
         Game.Click(RV + "OK");
-        Assert.False(GameObject.Find(RV + "OK"));
-        PlayCard(false);
+        File.AppendAllText(UCivNetwork.ChallengeDataDir + Chal + "/CivGame.txt", "x");
+        Community();
+        Game.Click("UI Root/Anchor/Return");
+        Assert.True(PlayerPrefs.HasKey("ChallengePosterID") && !GameObject.Find(RV + "OK"));
+        PlayCard(true);
         Game.Click("UI Root/Anchor/GameView/InfoBtn");
         Game.Click("UI Root/Anchor/GameView/Info/Grid/HowToWin");
-        Assert.Equal("Challenge 4th of July", Text(RV + "Kind") + " " + Text(RV + "Name"));
+        Assert.Equal("Tournament Classic Tournament", Text(RV + "Kind") + " " + Text(RV + "Name"));
         Game.Click(RV + "OK");
         Assert.True(UCivGame.inGame && !GameObject.Find(RV + "OK"));
     }
