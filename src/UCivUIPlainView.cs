@@ -19,7 +19,7 @@ public class UCivUIPlainView : UCivUIBaseView
 		UCivGameUI.instance.SetReturnButton(false, OnReturn);
 	}
 
-	void OnReturn(GameObject go)
+	protected virtual void OnReturn(GameObject go)
 	{
 		Close();
 		if (lastView != UCivGameUI.instance.m_sCurrentView)
