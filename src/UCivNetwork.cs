@@ -981,7 +981,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 								ErrorMsg errorMsg = LitJson.JsonMapper.ToObject<ErrorMsg>(deltaText);
 								if (errorMsg.error == null)
 								{
-									CreateOrReplaceTournamentResult(System.IO.Path.GetFileName(filePath) + RankFileSurfix, ts);
+									CreateOrReplaceTournamentResult(GetSubStringOfPlayerID(playerID) + RankFileSurfix, ts);
 									File.Delete(filePath);
 
 									ProcessHistoryData(OnGetRecordOfHistory);
@@ -1135,7 +1135,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 								if (bestChallenge != -1)
 								{
 									ChallengeResult result = new ChallengeResult(infoList[bestChallenge].challenge_id, infoList[bestChallenge].score, 1);
-									CreateOrReplaceChallengeResult(System.IO.Path.GetFileName(filePath) + RankFileSurfix, result);
+									CreateOrReplaceChallengeResult(GetSubStringOfPlayerID(playerID) + RankFileSurfix, result);
 								}
 							}
 
@@ -1283,6 +1283,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 
             if (tScore > 0 || cScores != null)
             {
+                Directory.CreateDirectory(OnlineDataDir);
                 using (FileStream fs = new FileStream(eventFilePath, FileMode.Create))
                 {
                     localEventData = new EventLocalData(tScore, cScores);

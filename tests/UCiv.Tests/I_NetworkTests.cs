@@ -36,7 +36,7 @@ public class I_NetworkTests : IDisposable
     }
 
     /// <summary>A fresh launch with the core's settings file (null: nobody signed in), behind the check; keep: the data folder stays.</summary>
-    static void Boot(string cfg = Signed, bool keep = false, string dir = "OnlineData")
+    static void Boot(string cfg = Signed, bool keep = false, string dir = null)
     {
         Set(typeof(UCivNetwork), "playerID", null);
         Set(typeof(UCivNetwork), "sessionID", null);
@@ -53,7 +53,10 @@ public class I_NetworkTests : IDisposable
         {
             Game.Boot(d =>
             {
-                Directory.CreateDirectory(Path.Combine(d, dir));
+                if (dir != null)
+                {
+                    Directory.CreateDirectory(Path.Combine(d, dir));
+                }
                 if (cfg != null)
                 {
                     File.WriteAllText(Path.Combine(d, "TkNativeDll.cfg"), cfg);
@@ -429,9 +432,30 @@ public class I_NetworkTests : IDisposable
         Result(MapMode.Challenge, 300, 2);
         Result(MapMode.Challenge, 500, 1);
         Boot(Signed, true);
-        Assert.True(Sent(UCivNetwork.ChallengeDataDir, "temp.ca"));
-        Assert.Equal(500, Score(UCivNetwork.ChallengeDataDir + "temp.ca"));
+        Assert.True(Sent(UCivNetwork.ChallengeDataDir));
+        Assert.Equal(500, Score(UCivNetwork.ChallengeDataDir + "p1.ca"));
         Assert.Contains("\"score\":500", Ask(cb => Net.ProcessPlayerRank((t, b, y) => cb(t), false, UILeaderboard.LeaderboardType.Brief)));
+    }
+
+    [Fact]
+    public void Slip11_5_FirstLaunchKeepsTheHistoryBeforeAnyPackage()
+    {
+        Boot();
+        Assert.True(Game.Until(() => File.Exists(UCivNetwork.OnlineDataDir + "p1")));
+        Assert.DoesNotContain("DirectoryNotFound", Game.Log);
+    }
+
+    [Fact]
+    public void Slip11_6_AResentResultReplacesTheWorseRankCache()
+    {
+        Boot();
+        Result(MapMode.Tournament, 650, 80);
+        Assert.True(Sent(UCivNetwork.TournamentDataDir));
+        Boot(null, true);
+        Result(MapMode.Tournament, 720, 80);
+        Boot(Signed, true);
+        Assert.True(Game.Until(() => Score(UCivNetwork.TournamentDataDir + "p1.ca") == 720));
+        Assert.False(File.Exists(UCivNetwork.TournamentDataDir + "temp.ca"));
     }
 
     [Fact]
