@@ -59,6 +59,10 @@ public class UIRoot : MonoBehaviour
 {
     static readonly List<UIRoot> list = new List<UIRoot>();
 
+    /// <summary>The UI's height in its own units: the root is scaled so that the UI camera's view (2 units high) spans it.</summary>
+    public int manualHeight = 720;
+
+    void Awake() { transform.localScale = Vector3.one * (2f / manualHeight); }
     void OnEnable() { list.Add(this); }
     void OnDisable() { list.Remove(this); }
 

@@ -20,11 +20,11 @@ public class J_UIControlTests
         return go;
     }
 
-    /// <summary>A holder scaled as NGUI's UIRoot scales a 768-high screen: one screen pixel is one unit below it.</summary>
+    /// <summary>A holder where one screen pixel is one unit: twice the UI Root's scale, whose 1536 units span the 768-high screen.</summary>
     static GameObject Root()
     {
         GameObject root = Obj("Root");
-        root.transform.localScale = Vector3.one * (2f / 768f);
+        root.transform.localScale = Vector3.one * 2f;
         return root;
     }
 
@@ -193,6 +193,13 @@ public class J_UIControlTests
         Assert.True(UCivGame.persistentData.enableSound);
         Game.Click(GV + "Setting/Sound/Opt/Max");
         Assert.True(!UCivGame.persistentData.enableSound && TkAudioSystem.FindBus("SFX").mute && !TkAudioSystem.FindBus("BGM").mute);
+        UICamera.Press(ind.gameObject, true);
+        UICamera.Drag(ind.gameObject, new Vector2(30, 0));
+        Assert.Equal(60f, ind.localPosition.x, 2);
+        UICamera.Press(ind.gameObject, false);
+        Game.Frames(10);
+        Assert.Equal(80f, ind.localPosition.x, 3);
+        Assert.False(UCivGame.persistentData.enableMusic);
     }
 
     [Fact]
