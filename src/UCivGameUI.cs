@@ -169,6 +169,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			return null;
 		}
 		go.name = name;
+		Language.ApplyGameFont(go);
 		return go;
 	}
 

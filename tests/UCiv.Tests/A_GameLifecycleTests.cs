@@ -125,6 +125,7 @@ public class A_GameLifecycleTests
             UCivGame.SwitchLanguage(UCivLanguage.DEU, true);
             Assert.Equal(UCivLanguage.DEU, UCivGame.language);
             Assert.Same(UCivGame.instance.defaultFont, label.trueTypeFont);
+            Assert.Same(UCivGame.instance.defaultFont, UCivGameUI.instance.viewGroup.GameView.GetView().techLabel.trueTypeFont);
             Assert.Equal("Hello", UCivGame.LocalizeText("Hello"));
             Assert.Equal("Slot 4 of 9", UCivGame.LocalizeTextParamInt("Slot @NUM of 9", 4));
         }
