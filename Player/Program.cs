@@ -35,6 +35,7 @@ public static class Program
                     }
                     EngineHost.SetKey(key, w[2] == "down");
                     break;
+                case "pause": EngineHost.Pause(rest == "on"); break;
                 case "type": EngineHost.TypeText(rest); break;
                 case "button": EngineHost.PressButton(rest); break;
                 case "tree": Tree(rest); continue;

@@ -126,6 +126,8 @@ namespace UnityEngine
         static void CallStart(MonoBehaviour b)
         {
             b.m_started = true;
+            // As the engine does on a device's start: after Awake, each script hears it is not paused.
+            Messages.Send(b, "OnApplicationPause", false);
             if (Messages.Call(b, "Start") is System.Collections.IEnumerator e && b.m_on) b.StartCoroutine(e);
         }
 

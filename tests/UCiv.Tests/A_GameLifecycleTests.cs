@@ -286,6 +286,8 @@ public class A_GameLifecycleTests
     public void A13_ResumeChecksVersionWhenOnlineAndReportsLaunchQuitEndsTheGame()
     {
         Game.Play();
+        Assert.Contains("OnApplicationPause False", Game.Log);
+        Assert.Contains("[AdX] app open", Game.Log);
         UCivNetwork.urlAddress = "http://127.0.0.1:1/";
         int mark = Game.Log.Length;
         EngineHost.Pause(true);
