@@ -390,11 +390,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			}
 		}
 	}
-
-	public void OpenStore()
-	{
-		Tk.Log("OpenStore: there is no store in this build");
-	}
 	#endregion
 
 	#region input

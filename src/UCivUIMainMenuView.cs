@@ -293,7 +293,7 @@ public class UCivUIMainMenuView : UCivUIBaseView
 	
 	protected void OnMoreGames(GameObject go)
 	{
-		UCivGameUI.instance.OpenStore();
+		UCivGame.ShowMoreGames();
 	}
 	
 	protected void OnContinueGame(GameObject go)

@@ -94,7 +94,7 @@ public class B_MainMenuTests
         UCivUIMainMenuView mm = Ready();
         Assert.False(mm.moreGamesButton.activeSelf);
         UIEventListener.Get(mm.moreGamesButton).onClick(mm.moreGamesButton);
-        Assert.Contains("OpenStore: there is no store in this build", Game.Log);
+        Assert.Contains("ShowMoreGames: no store in this build", Game.Log);
         Game.Click(MM + "Buttons/Store");
         Game.Frames(40);
         Assert.Contains("UI object StoreView is not in the project", Game.Log);
