@@ -124,7 +124,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		screenMode = (float)Screen.width / Screen.height > 1.4f ? UI.Mode.iPhone : UI.Mode.iPad;
 		UCivUIBaseView.visibleViews.Clear();
 		unitList = unitListPanel.GetComponent<UnitListGrid>();
 		control = new UCivCityControl();
@@ -133,6 +132,12 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		// The loading control outlives a scene reload, so only the first scene makes it.
 		if (!sLoadingControl)
 			ToggleLoadingView(true);
+	}
+
+	void Start()
+	{
+		// The UI Root's UIScreenMode (before this component) has set the mode by now.
+		screenMode = GetComponent<UIScreenMode>().mode;
 	}
 
 	void Update()

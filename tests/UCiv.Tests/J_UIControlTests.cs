@@ -114,6 +114,7 @@ public class J_UIControlTests
     public void J3_ScreenModeFollowsTheCameraAspect()
     {
         Game.Boot();
+        Assert.Equal(Game.Find("UI Root").GetComponent<UIScreenMode>().mode, UCivGameUI.screenMode);
         UIScreenMode screen = Item<UIScreenMode>(null, s => s.mode = UI.Mode.iPhone);
         Game.Frames(1);
         Assert.Equal(UI.Mode.iPad, screen.mode);
