@@ -130,7 +130,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 	void Awake()
 	{
 		instance = this;
-		screenMode = (float)Screen.width / Screen.height > 1.4f ? UI.Mode.iPhone : UI.Mode.iPad;
 		UCivUIBaseView.visibleViews.Clear();
 		unitList = unitListPanel.GetComponent<UnitListGrid>();
 		control = new UCivCityControl();
@@ -139,6 +138,12 @@ public class UCivGameUI : UCivCppMonoBehaviour
 		// The loading control outlives a scene reload, so only the first scene makes it.
 		if (!sLoadingControl)
 			ToggleLoadingView(true);
+	}
+
+	void Start()
+	{
+		// The UI Root's UIScreenMode (before this component) has set the mode by now.
+		screenMode = GetComponent<UIScreenMode>().mode;
 	}
 
 	void Update()
@@ -175,6 +180,7 @@ public class UCivGameUI : UCivCppMonoBehaviour
 			return null;
 		}
 		go.name = name;
+		Language.ApplyGameFont(go);
 		return go;
 	}
 
@@ -443,11 +449,6 @@ public class UCivGameUI : UCivCppMonoBehaviour
 				return;
 			}
 		}
-	}
-
-	public void OpenStore()
-	{
-		Tk.Log("OpenStore: there is no store in this build");
 	}
 	#endregion
 

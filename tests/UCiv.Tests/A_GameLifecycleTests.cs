@@ -125,6 +125,7 @@ public class A_GameLifecycleTests
             UCivGame.SwitchLanguage(UCivLanguage.DEU, true);
             Assert.Equal(UCivLanguage.DEU, UCivGame.language);
             Assert.Same(UCivGame.instance.defaultFont, label.trueTypeFont);
+            Assert.Same(UCivGame.instance.defaultFont, UCivGameUI.instance.viewGroup.GameView.GetView().techLabel.trueTypeFont);
             Assert.Equal("Hello", UCivGame.LocalizeText("Hello"));
             Assert.Equal("Slot 4 of 9", UCivGame.LocalizeTextParamInt("Slot @NUM of 9", 4));
         }
@@ -293,6 +294,8 @@ public class A_GameLifecycleTests
     public void A13_ResumeChecksVersionWhenOnlineAndReportsLaunchQuitEndsTheGame()
     {
         Game.Play();
+        Assert.Contains("OnApplicationPause False", Game.Log);
+        Assert.Contains("[AdX] app open", Game.Log);
         UCivNetwork.urlAddress = "http://127.0.0.1:1/";
         int mark = Game.Log.Length;
         EngineHost.Pause(true);

@@ -38,7 +38,7 @@ public class I_NetworkTests : IDisposable
     }
 
     /// <summary>A fresh launch with the core's settings file (null: nobody signed in), behind the check; keep: the data folder stays.</summary>
-    static void Boot(string cfg = Signed, bool keep = false, string dir = "OnlineData")
+    static void Boot(string cfg = Signed, bool keep = false, string dir = null)
     {
         Set(typeof(UCivNetwork), "playerID", null);
         Set(typeof(UCivNetwork), "sessionID", null);
@@ -55,7 +55,10 @@ public class I_NetworkTests : IDisposable
         {
             Game.Boot(d =>
             {
-                Directory.CreateDirectory(Path.Combine(d, dir));
+                if (dir != null)
+                {
+                    Directory.CreateDirectory(Path.Combine(d, dir));
+                }
                 if (cfg != null)
                 {
                     File.WriteAllText(Path.Combine(d, "TkNativeDll.cfg"), cfg);
@@ -569,10 +572,33 @@ public class I_NetworkTests : IDisposable
         Done();
         PlayEvent(false);
         Boot(Signed, true);
-        Assert.True(Sent(UCivNetwork.ChallengeDataDir, "temp.ca"));
-        Assert.Equal(54, Score(UCivNetwork.ChallengeDataDir + "temp.ca"));
+        Assert.True(Sent(UCivNetwork.ChallengeDataDir));
+        Assert.Equal(54, Score(UCivNetwork.ChallengeDataDir + "p1.ca"));
         Community(false);
         Assert.Equal("54", Text(CV + "Board/Own/Score"));
+    }
+
+    [Fact]
+    public void Slip11_5_FirstLaunchKeepsTheHistoryBeforeAnyPackage()
+    {
+        Boot();
+        Assert.True(Game.Until(() => File.Exists(UCivNetwork.OnlineDataDir + "p1")));
+        Assert.DoesNotContain("DirectoryNotFound", Game.Log);
+    }
+
+    [Fact]
+    public void Slip11_6_AResentResultReplacesTheWorseRankCache()
+    {
+        Boot();
+        PlayEvent(true);
+        Done();
+        Assert.True(Sent(UCivNetwork.TournamentDataDir));
+        int first = Score(UCivNetwork.TournamentDataDir + "p1.ca");
+        Boot(null, true);
+        PlayEvent(true, () => UCivGameUI.instance.ListItemPress(10, 1));
+        Boot(Signed, true);
+        Assert.True(Game.Until(() => Score(UCivNetwork.TournamentDataDir + "p1.ca") > first));
+        Assert.False(File.Exists(UCivNetwork.TournamentDataDir + "temp.ca"));
     }
 
     [Fact]

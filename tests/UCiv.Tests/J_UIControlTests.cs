@@ -20,10 +20,12 @@ public class J_UIControlTests
         return go;
     }
 
-    /// <summary>A holder under the UI root, which is scaled as NGUI's UIRoot scales a 768-high screen: one screen pixel is one unit below it.</summary>
+    /// <summary>A holder where one screen pixel is one unit: twice the UI Root's scale, whose 1536 units span the 768-high screen.</summary>
     static GameObject Root()
     {
-        return Obj("Root");
+        GameObject root = Obj("Root");
+        root.transform.localScale = Vector3.one * 2f;
+        return root;
     }
 
     /// <summary>T with a collider, built as a prefab: object and widget fields get children, init sets the rest, then it wakes.</summary>
@@ -112,6 +114,7 @@ public class J_UIControlTests
     public void J3_ScreenModeFollowsTheCameraAspect()
     {
         Game.Boot();
+        Assert.Equal(Game.Find("UI Root").GetComponent<UIScreenMode>().mode, UCivGameUI.screenMode);
         UIScreenMode screen = Item<UIScreenMode>(null, s => s.mode = UI.Mode.iPhone);
         Game.Frames(1);
         Assert.Equal(UI.Mode.iPad, screen.mode);
@@ -191,6 +194,13 @@ public class J_UIControlTests
         Assert.True(UCivGame.persistentData.enableSound);
         Game.Click(GV + "Setting/Sound/Opt/Max");
         Assert.True(!UCivGame.persistentData.enableSound && TkAudioSystem.FindBus("SFX").mute && !TkAudioSystem.FindBus("BGM").mute);
+        UICamera.Press(ind.gameObject, true);
+        UICamera.Drag(ind.gameObject, new Vector2(30, 0));
+        Assert.Equal(60f, ind.localPosition.x, 2);
+        UICamera.Press(ind.gameObject, false);
+        Game.Frames(10);
+        Assert.Equal(80f, ind.localPosition.x, 3);
+        Assert.False(UCivGame.persistentData.enableMusic);
     }
 
     [Fact]
