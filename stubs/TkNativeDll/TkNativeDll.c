@@ -168,7 +168,7 @@ static struct {
     char difficulty[64], leader[64];
 } G;
 /* session settings (reset by Start) and process environment (kept) */
-static struct { int mapMode, isEvent, showTut; char mapID[128]; int nach; char ach[32][64]; int achSteps[32]; int ntag; char tag[32][64]; int tagN[32]; } S;
+static struct { int mapMode, isEvent, showTut; char mapID[128]; int ntag; char tag[32][64]; int tagN[32]; } S;
 static char gPath[512] = ".";
 static int gLang = 0, gLangPending = 0;
 static pthread_t gMain;
@@ -1482,25 +1482,9 @@ EX void CsToCpp_UCivNetwork_GetFriendAliasFromID(void *p, CppStr *r, int type, c
         }
     setStr(r, alias);
 }
-EX void CsToCpp_UCivNetwork_SetLoadAchiVDict(void *p, const char *ids, int steps)
-{
-    (void)p;
-    char b[1024];
-    copyStr(b, sizeof b, ids);
-    for (char *s = strtok(b, ","); s; s = strtok(NULL, ","))
-    {
-        int i = 0;
-        while (i < S.nach && strcmp(S.ach[i], s)) ++i;
-        if (i == S.nach && S.nach < 32) copyStr(S.ach[S.nach++], 64, s);
-        if (i < 32) S.achSteps[i] = steps;
-    }
-}
-EX void CsToCpp_UCivNetwork_SyscAchievements(void *p)
-{
-    (void)p;
-    for (int i = 0; i < S.nach; ++i)
-        if (S.achSteps[i] > 0 && dNet.SendAchievementCompletionStatus && oNet.id) dNet.SendAchievementCompletionStatus(oNet.id, S.ach[i]);
-}
+/* The C# declares these two and never calls them: they keep nothing. */
+EX void CsToCpp_UCivNetwork_SetLoadAchiVDict(void *p, const char *ids, int steps) { (void)p; (void)ids; (void)steps; }
+EX void CsToCpp_UCivNetwork_SyscAchievements(void *p) { (void)p; }
 
 /* ---------------- exports: other classes ---------------- */
 EX void CsToCpp_UCivObjective_GetTurnsText(void *p, CppStr *r, int turns)
