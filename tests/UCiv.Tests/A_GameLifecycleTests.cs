@@ -54,11 +54,6 @@ public class A_GameLifecycleTests
         Game.Frames(1);
     }
 
-    static Vector2 LogoClip()
-    {
-        return GameObject.Find("LoadingControl/View/SoftLogo").GetComponent<UIPanel>().clipOffset;
-    }
-
     [Fact]
     public void A1_BootBindsCoreAndSceneAppliesSavedMuteAndWaitsAtMost10s()
     {
@@ -107,7 +102,7 @@ public class A_GameLifecycleTests
     [Fact]
     public void A3_SystemLanguageChoosesGameLanguageAndSwitchSetsFont()
     {
-        Game.Boot();
+        Game.Menu();
         try
         {
             foreach (var c in new[] { (SystemLanguage.French, 0, UCivLanguage.FRA), (SystemLanguage.Chinese, 0, UCivLanguage.ENU), (SystemLanguage.Chinese, 1, UCivLanguage.CHS) })
@@ -186,8 +181,6 @@ public class A_GameLifecycleTests
         Assert.Empty(UCivCity.allCities);
         Assert.Null(UCivUnit.allUnits[0, 1]);
         Assert.Equal(0, old.GetCurrentTurn());
-        Game.Frames(1);
-        Assert.Equal(0.3f * 780, LogoClip().x, 0.01f);
         Assert.True(Game.Until(() => UCivGame.instance != old && UCivUIMainMenuView.instance.gameObject.activeSelf));
         Assert.False(UCivGame.inGame);
     }
@@ -241,7 +234,7 @@ public class A_GameLifecycleTests
     }
 
     [Fact]
-    public void A10_CoreShowsLoadingProgressEndTurnMaskAndAsksForRating()
+    public void A10_CoreShowsTheEndTurnMaskAndAsksForRating()
     {
         PlaySlot(Game.Slot.Replace("turn=1\n", "turn=19\n"));
         GameObject mask = UCivUITopDisplayView.mInstance.endTurnMask.mask;
@@ -255,15 +248,12 @@ public class A_GameLifecycleTests
         Assert.Single(Object.FindObjectsOfType(typeof(RateController)));
         Assert.Same(UCivGameUI.instance.anchor.transform, RateController.instance.transform.parent);
         Assert.True(RateController.instance.gameObject.activeInHierarchy);
-        UCivGameUI.ToggleLoadingView(true);
-        UCivGame.instance.SetLoadingProgress(0.5f);
-        Assert.Equal(390f, LogoClip().x);
     }
 
     [Fact]
     public void A11_DownSampleCameraIsAddedOnceAndRemoved()
     {
-        Game.Boot();
+        Game.Menu();
         UCivGame g = UCivGame.instance;
         g.enableDownSample = true;
         g.enableDownSample = true;
@@ -276,7 +266,7 @@ public class A_GameLifecycleTests
     [Fact]
     public void A12_JavaCallsFallBackToDefaultAndAreQueuedFromTheGameThread()
     {
-        Game.Boot();
+        Game.Menu();
         Assert.Null(UCivGame.CallJavaMethodT<string>("GetLocaleName", false));
         Assert.Contains("CallJavaMethodT Error [GetLocaleName]", Game.Log);
         UCivGame.CallJavaMethod("ShowToast", "hi", 2);

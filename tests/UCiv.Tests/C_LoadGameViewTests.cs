@@ -58,6 +58,9 @@ public class C_LoadGameViewTests
         UICamera.Press(item, false);
         Assert.True(Game.Until(() => Shines(3)));
         Assert.False(Shines(0));
+        Transform above = item.transform.parent.Find("List 2");
+        Assert.Equal(250f / 1.2f, above.localPosition.y, 3);
+        Assert.Equal(0.3f, above.GetComponent<UIPanel>().alpha, 4);
         Assert.Contains("Advisors/" + (UCivAdvisor)(2 + 4), Game.Log);
         Key(KeyCode.JoystickButton9);
         Assert.True(Game.Until(() => Shines(4)));

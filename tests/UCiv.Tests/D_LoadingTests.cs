@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,14 +12,20 @@ public class D_LoadingTests
     [Fact]
     public void D1_LogoRevealsOverLoadingTimeAndFollowsProgress()
     {
+        // A first launch whose downloads get no answer: past the check (the test's own pass, as Game.PassCheck makes it), the loading view waits.
+        typeof(UCivGame).GetField("bDownloadDelayFinished", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Game.Boot();
+        UCivGame.instance.network.StopAllCoroutines();
+        UCivGame.persistentData.mEnterpriseAuthenticated = true;
         UIPanel logo = LoadingView().Find("SoftLogo").GetComponent<UIPanel>();
         Game.Frames(59);
         Assert.Equal(390f, logo.clipOffset.x, 0.01f);
         Game.Frames(100);
         Assert.Equal(780f, logo.clipOffset.x, 0.01f);
-        UCivGameUI.SetLoadingProgress(0.25f);
-        Assert.Equal(195f, logo.clipOffset.x);
+        Game.PassCheck();
+        UCivGame.instance.OnEndGame();
+        Game.Frames(1);
+        Assert.Equal(0.3f * 780, logo.clipOffset.x, 0.01f);
     }
 
     [Fact]

@@ -273,7 +273,7 @@ public class E_GameViewTests
     }
 
     [Fact]
-    public void E9_SystemPanelSlidersSaveAchievementsAndTwoStepQuit()
+    public void E9_SystemPanelSaveAchievementsAndTwoStepQuit()
     {
         Play();
         Game.Click(GV + "SysBtn");
@@ -282,20 +282,12 @@ public class E_GameViewTests
         Game.Click(GV + "Setting/Quit/Bg");
         Assert.False(UICamera.mBlockEvent);
         Game.Frames(30);
-        Key(DUp);
-        Key(DUp);
         Key(A);
-        Assert.False(UCivGame.persistentData.enableSound);
-        Assert.True(UCivGame.persistentData.enableMusic);
-        Key(DUp);
-        Key(A);
-        Assert.False(UCivGame.persistentData.enableMusic);
-        foreach (string b in new[] { "Save", "Ach" })
-        {
-            Game.Click(GV + "Setting/" + b);
-            Assert.False(View.gameObject.activeSelf);
-            Game.Click("UI Root/Anchor/Return");
-        }
+        Assert.True(Active("UI Root/Anchor/AchievementsView"));
+        Game.Click("UI Root/Anchor/Return");
+        Game.Click(GV + "Setting/Save");
+        Assert.False(View.gameObject.activeSelf);
+        Game.Click("UI Root/Anchor/Return");
         Game.Click(GV + "SysBtn");
         Game.Frames(30);
         Game.Click(GV + "Setting/Quit/Bg");

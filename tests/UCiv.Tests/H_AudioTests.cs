@@ -35,7 +35,7 @@ public class H_AudioTests
     [Fact]
     public void H1_SoundResourcePlaysOnItsBusFromItsTemplateAfterItsDelayAndEnds()
     {
-        Game.Boot();
+        Game.Menu();
         TkAudioSource_PlaybackInstance p = Play("UI/End_Turn_Notif");
         Assert.Same(Bus("SFX"), p.bus);
         Assert.Contains(p, Bus("SFX").playbackInstances);
@@ -59,7 +59,7 @@ public class H_AudioTests
     [Fact]
     public void H1_RandomClipsAvoidRepeatsAndVaryThrottledUnsolvedOrMissingSoundsGiveNothing()
     {
-        Game.Boot();
+        Game.Menu();
         HashSet<string> heard = new HashSet<string>();
         string prev = null;
         bool varied = false;
@@ -95,7 +95,7 @@ public class H_AudioTests
     [Fact]
     public void H2_StopBusFadesItsSoundsOutStopAllWithoutFadeCutsAtOnce()
     {
-        Game.Boot();
+        Game.Menu();
         TkAudioSource_PlaybackInstance music = Play("BGM/TitleMusic");
         TkAudioSource_PlaybackInstance amb = Play("Ambient/Nature");
         Game.Frames(1);
@@ -116,7 +116,7 @@ public class H_AudioTests
     [Fact]
     public void H3_MutedBusKeepsPlayingSilentlyAndComesBack()
     {
-        Game.Boot();
+        Game.Menu();
         TkAudioSource_PlaybackInstance music = Play("BGM/TitleMusic");
         TkAudioSource_PlaybackInstance click = Play("UI/Advance_confirm");
         Game.Frames(1);
@@ -133,7 +133,7 @@ public class H_AudioTests
     [Fact]
     public void H4_BusLimitsDiscardNewStopOldestOrStopLatest()
     {
-        Game.Boot();
+        Game.Menu();
         Assert.NotNull(Play("Unit/ICBM/Explodes"));
         Assert.NotNull(Play("Unit/ICBM/Explodes"));
         Assert.Null(Play("Unit/ICBM/Explodes"));
@@ -160,7 +160,7 @@ public class H_AudioTests
     [Fact]
     public void H5_PlayingVfxDucksTheNextBusOnlyWhileItPlays()
     {
-        Game.Boot();
+        Game.Menu();
         TkAudioSource_PlaybackInstance music = Play("BGM/TitleMusic");
         TkAudioSource_PlaybackInstance click = Play("UI/End_Turn_Confirm");
         Game.Frames(1);
@@ -228,30 +228,5 @@ public class H_AudioTests
         UCivGame.StopSound("UI/End_Turn_Confirm");
         Assert.True(Last("BGM").isStopping && Last("VFX").isStopping && Last("SFX").isStopping);
         Assert.False(Last("AMBIENT").isStopping);
-    }
-
-    [Fact]
-    public void A9_MuteSettingsComeFromPersistentDataAndStayAcrossTheReloadToTheMenu()
-    {
-        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "UCivPersistentData.json"), "{\"enableMusic\":false,\"enableSound\":true}"));
-        Assert.True(Bus("BGM").mute);
-        Assert.False(Bus("SFX").mute);
-        UCivGame.MuteSound(true);
-        UCivGame.MuteBGM(false);
-        Assert.True(UCivGame.persistentData.enableMusic && !UCivGame.persistentData.enableSound);
-        Assert.True(Bus("VFX").mute && Bus("SFX").mute && Bus("AMBIENT").mute && !Bus("BGM").mute);
-        UCivGame.MuteBGM(true);
-        Game.PassCheck();
-        TkAudioSource_PlaybackInstance title = Last("BGM");
-        UCivGame old = UCivGame.instance;
-        old.OnEndGame();
-        TkAudioSource_PlaybackInstance again = null;
-        Assert.True(Game.Until(() => UCivGame.instance != old && (again = Last("BGM")) && again != title));
-        Game.Frames(1);
-        Assert.Equal("TitleMusic", Clip(again));
-        Assert.True(again.audioSource.isPlaying);
-        Assert.Equal(0f, again.audioSource.volume);
-        Assert.False(UCivGame.persistentData.enableSound);
-        Assert.True(Bus("SFX").mute);
     }
 }

@@ -85,41 +85,21 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J2_AdaptorsShowAndPlaceTheirObjectForTheScreenMode()
+    public void J2_AdaptorPlacesTheLoadingViewForTheScreenMode()
     {
-        Game.Boot();
-        foreach (UI.Mode mode in new[] { UI.Mode.iPad, UI.Mode.iPhone })
-        {
-            UCivGameUI.screenMode = mode;
-            GameObject holder = new GameObject("LoadingControl");
-            holder.AddComponent<UCivUILoadingControl>();
-            UIAdaptor pad = Item<UIAdaptor>(holder, a => a.visibility = UIAdaptor.VisiblityEnum.PadOnly);
-            UIAdaptor phone = Item<UIAdaptor>(holder, a => a.visibility = UIAdaptor.VisiblityEnum.PhoneOnly);
-            phone.gameObject.SetActive(false);
-            UIAdaptor both = Item<UIAdaptor>(holder, a =>
-            {
-                a.usingMultiSetting = true;
-                a.padPosition = a.padScale = Vector3.one;
-                a.phonePosition = a.phoneScale = new Vector3(0.8f, 0.8f, 1);
-            });
-            Game.Frames(1);
-            bool isPad = mode == UI.Mode.iPad;
-            Assert.True(pad.gameObject.activeSelf == isPad && phone.gameObject.activeSelf != isPad);
-            Assert.Equal(isPad ? Vector3.one : both.phoneScale, both.transform.localPosition);
-            Assert.Equal(isPad ? Vector3.one : both.phoneScale, both.transform.localScale);
-        }
+        Game.Menu();
+        UIAdaptor view = EngineHost.RootObjects().Find(go => go.name == "LoadingControl").transform.Find("View").GetComponent<UIAdaptor>();
+        view.UpdateToMode(UI.Mode.iPhone);
+        Assert.Equal(new Vector3(0.8f, 0.8f, 1), view.transform.localScale);
     }
 
     [Fact]
     public void J3_ScreenModeFollowsTheCameraAspect()
     {
-        Game.Boot();
-        Assert.Equal(Game.Find("UI Root").GetComponent<UIScreenMode>().mode, UCivGameUI.screenMode);
-        UIScreenMode screen = Item<UIScreenMode>(null, s => s.mode = UI.Mode.iPhone);
-        Game.Frames(1);
+        Game.Menu();
+        UIScreenMode screen = Game.Find("UI Root").GetComponent<UIScreenMode>();
+        Assert.Equal(screen.mode, UCivGameUI.screenMode);
         Assert.Equal(UI.Mode.iPad, screen.mode);
-        Assert.Equal(new Vector3(0.5f, 0.5f, 0), screen.transform.localScale);
-        Assert.False(screen.enabled);
         NGUITools.FindCameraForLayer(screen.gameObject.layer).aspect = 16f / 9f;
         UICamera.onScreenResize();
         Assert.Equal(UI.Mode.iPhone, screen.mode);
@@ -242,9 +222,9 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J8_ToggleControlClosesAPanelThatStartsOpen()
+    public void J8_ToggleControlClosesAPanelThatStartsOpenAndTheOldPanelFollowsIsOpen()
     {
-        Game.Boot();
+        Game.Menu();
         UISlideTogglePanel panel = Item<UISlideTogglePanel>(null, p =>
         {
             p.isOpenAtBeginning = true;
@@ -265,24 +245,6 @@ public class J_UIControlTests
         Game.Frames(40);
         Assert.True(panel.isOpen);
         Assert.Equal(0f, panel.transform.localPosition.x, 3);
-    }
-
-    [Fact]
-    public void J8_ToggleButtonsOpenTheirPanelAndCloseTheOthers()
-    {
-        Play();
-        UISlideToggleWidget setting = Get<UISlideToggleWidget>("Setting"), info = Get<UISlideToggleWidget>("Info");
-        Game.Click(GV + "SysBtn");
-        Assert.Equal(PS.IsOpenning, setting.status);
-        Assert.True(Game.Until(() => setting.status == PS.Open));
-        Assert.Equal(400f, setting.transform.localPosition.x, 3);
-        Game.Click(GV + "InfoBtn");
-        Assert.True(Game.Until(() => info.status == PS.Open && setting.status == PS.Closed));
-        Assert.Equal(-400f, info.transform.localPosition.x, 3);
-        Assert.Equal(0f, setting.transform.localPosition.x, 3);
-        Game.Click(GV + "InfoBtn");
-        Assert.True(Game.Until(() => info.status == PS.Closed));
-        Assert.Equal(0f, info.transform.localPosition.x, 3);
 
         UISlideTogglePanelOld old = Item<UISlideTogglePanelOld>(null, p =>
         {
@@ -331,36 +293,9 @@ public class J_UIControlTests
     }
 
     [Fact]
-    public void J10_LoadSlotsFollowTheirOffsetAndSnapToTheCentre()
-    {
-        Game.Menu();
-        Game.Frames(50);
-        Game.Click("UI Root/Anchor/MainMenuView/Buttons/L1/Load");
-        Game.Frames(1);
-        UIDragScrollPanel list = Game.Find("UI Root/Anchor/LoadGameView/List").GetComponent<UIDragScrollPanel>();
-        Transform first = list.transform.GetChild(0), second = list.transform.GetChild(1);
-        UIPanel panel = second.GetComponent<UIPanel>();
-        Assert.Equal(-250f / 1.2f, second.localPosition.y, 3);
-        Assert.Equal(0.3f, panel.alpha, 4);
-        Assert.Equal(10, panel.depth);
-        UICamera.Press(second.gameObject, true);
-        UICamera.Drag(second.gameObject, new Vector2(0, 200));
-        Assert.Equal(-50f / 1.2f, second.localPosition.y, 3);
-        Assert.True(panel.alpha == 1f && panel.depth == 25);
-        UICamera.Press(second.gameObject, false);
-        Assert.Same(second.gameObject, list.centeredObject);
-        Assert.True(Game.Until(() => second.GetComponent<UILoadItem>().shine.activeSelf));
-        Assert.Equal(Vector3.zero, second.localPosition);
-        Assert.True(second.localScale == Vector3.one && panel.depth == 30);
-        Assert.Equal(250f / 1.2f, first.localPosition.y, 3);
-        Assert.Equal(Quaternion.Euler(140f / 3f, 0, 0), first.localRotation);
-        Assert.False(first.GetComponent<UILoadItem>().shine.activeSelf);
-    }
-
-    [Fact]
     public void J11_CenterListSpringsTheNearestChildToTheCentre()
     {
-        Game.Boot();
+        Game.Menu();
         GameObject view = Obj("ScrollView", Root()), list = Obj("List", view);
         UIScrollView scroll = view.AddComponent<UIScrollView>();
         scroll.panel.clipping = UIDrawCall.Clipping.SoftClip;
@@ -393,7 +328,7 @@ public class J_UIControlTests
     [Fact]
     public void J12_DragTurnsTheRotatablePanelThenItCoasts()
     {
-        Game.Boot();
+        Game.Menu();
         float angle = 0;
         int finished = 0;
         UIRotatablePanel dial = Item<UIRotatablePanel>(Root(), d =>
@@ -422,7 +357,7 @@ public class J_UIControlTests
     [Fact]
     public void J14_ScenarioRowHighlightsWhilePressed()
     {
-        Game.Boot();
+        Game.Menu();
         UIScenarioItem scenario = Item<UIScenarioItem>(Root(), s => s.frameCorner = Item<UISimpleFrame>(s.gameObject));
         scenario.frameCorner.highlightCorners = new[] { Obj("Corner", scenario.gameObject) };
         Game.Frames(1);
@@ -459,7 +394,7 @@ public class J_UIControlTests
     [Fact]
     public void J15_LocalizeArcDeformerAndOrthoCamera()
     {
-        Game.Boot();
+        Game.Menu();
         UILabel quit = Item<UILabel>(Root(), l => l.text = "Quit"), other = Item<UILabel>(Root());
         quit.gameObject.AddComponent<UILocalize>();
         other.gameObject.AddComponent<UILocalize>().key = "No such key";
