@@ -117,8 +117,7 @@ public class B_MainMenuTests
     [Fact]
     public void B6_RatePromptOpensOnMenuStartWhenTheCoreAskedForIt()
     {
-        Game.Boot();
-        PlayerPrefs.SetInt("bCivRevRateThisGame", 1);
+        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), "{\"bCivRevRateThisGame\": 1}"));
         Game.PassCheck();
         Ready();
         Assert.True(RateController.instance.gameObject.activeInHierarchy);
