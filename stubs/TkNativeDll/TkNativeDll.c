@@ -1097,7 +1097,7 @@ EX void CsToCpp_UCivGame_GetAppVersion(void *p, CppStr *r) { (void)p; setStr(r, 
  * CityReport event: one AddCityReportItem per own city (named after its civ and its number among the civ's cities, its
  * size the population, its build the unit it is making; the core keeps no famous people, wonders, buildings or focus).
  * GoDiplomacy: one AddDiplomacyItem per other civ slot (civ -1 until one of its units or cities is on a seen tile;
- * no government changes and no unhappiness here), then ShowDiplomacy.
+ * the core keeps no government or happiness, so both are empty), then ShowDiplomacy.
  * Achievements: progress from the game state. Civilopedia: the techs, the civilizations, the terrains. */
 static const char *ACH[4][2] = { { "Founder", "Own 4 cities" }, { "Scholar", "Research 12 technologies" },
     { "Ruler", "Play 50 turns" }, { "Astronaut", "Build every space station part" } };
@@ -1135,7 +1135,7 @@ static void reportEvent(int e)
         snprintf(t[1], sizeof t[1], "Cities: %d", cities);
         snprintf(t[2], sizeof t[2], "Citizens: %d", pop);
         if (dReport.AddDiplomacyItem)
-            dReport.AddDiplomacyItem(c < G.players && seenCiv(c) ? G.team[c] : -1, "Despotism", "Content", t[0], t[1], t[2], ERA[G.era[c]]);
+            dReport.AddDiplomacyItem(c < G.players && seenCiv(c) ? G.team[c] : -1, "", "", t[0], t[1], t[2], ERA[G.era[c]]);
     }
     if (dReport.ShowDiplomacy) dReport.ShowDiplomacy();
 }

@@ -91,7 +91,7 @@ public class K_GameMenuViewTests
         UIDiplomacyItem[] rows = Rows<UIDiplomacyItem>("DiplomacyView");
         Assert.Equal(new[] { 5, -1, -1, -1, -1 }, rows.Select(r => r.itemCivIndex));
         UIDiplomacyItem civ = rows[0];
-        Assert.Equal("Foxtrot Leader|Foxtrot|Despotism|Units: 2|Cities: 1|Citizens: 2|Ancient", Texts(civ.leaderName, civ.civName, civ.governmentLabel,
+        Assert.Equal("Foxtrot Leader|Foxtrot||Units: 2|Cities: 1|Citizens: 2|Ancient", Texts(civ.leaderName, civ.civName, civ.governmentLabel,
             civ.dominationLabel, civ.cultrualLabel, civ.economicLabel, civ.technologyLabel));
         Assert.Equal("Leader_5", civ.leaderPortrait.spriteName);
         UICamera.Press(civ.gameObject, true);
