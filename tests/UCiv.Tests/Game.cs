@@ -58,17 +58,17 @@ static class Game
         Assert.True(Until(() => UCivUIBaseView.visibleViews.Count > 0));
     }
 
-    /// <summary>Boots with the example slot as slot 3 and stands at the main menu, behind the check.</summary>
-    public static void Menu()
+    /// <summary>Boots with the example slot (plus slotExtra's lines) as slot 3 and stands at the main menu, behind the check.</summary>
+    public static void Menu(string slotExtra = "")
     {
-        Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), Slot));
+        Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), Slot + slotExtra));
         PassCheck();
     }
 
     /// <summary>From the main menu, loads slot 3 as the core does and waits for the game view.</summary>
-    public static void Play()
+    public static void Play(string slotExtra = "")
     {
-        Menu();
+        Menu(slotExtra);
         UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
         Assert.True(Until(() => UCivGame.inGame && UCivUIGameView.mInstance && UCivUIGameView.mInstance.gameObject.activeSelf));
     }

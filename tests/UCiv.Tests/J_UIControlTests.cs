@@ -57,10 +57,7 @@ public class J_UIControlTests
     /// <summary>Game.Play with extra lines in slot 3, then a frame so the just-opened game view's controls have started.</summary>
     static void Play(string slotExtra = "")
     {
-        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), Game.Slot + slotExtra));
-        Game.PassCheck();
-        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
-        Assert.True(Game.Until(() => UCivGame.inGame && UCivUIGameView.mInstance && UCivUIGameView.mInstance.gameObject.activeSelf));
+        Game.Play(slotExtra);
         Game.Frames(1);
     }
 

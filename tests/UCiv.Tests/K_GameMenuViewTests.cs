@@ -9,10 +9,7 @@ public class K_GameMenuViewTests
 
     static void Play(string slotExtra = "")
     {
-        Game.Boot(dir => File.WriteAllText(Path.Combine(dir, "CivGame3.txt"), Game.Slot + slotExtra));
-        Game.PassCheck();
-        UCivGameUI.instance.SendMainMenuEvent(UCivUIEvent.MainMenuEvent.LoadGame, 3);
-        Assert.True(Game.Until(() => UCivGame.inGame && UCivUIGameView.mInstance && UCivUIGameView.mInstance.gameObject.activeSelf));
+        Game.Play(slotExtra);
         Game.Frames(2);
     }
 
