@@ -36,6 +36,7 @@ public static class Program
                     EngineHost.SetKey(key, w[2] == "down");
                     break;
                 case "pause": EngineHost.Pause(rest == "on"); break;
+                case "axis": EngineHost.SetAxis(w[1], float.Parse(w[2])); break;
                 case "type": EngineHost.TypeText(rest); break;
                 case "button": EngineHost.PressButton(rest); break;
                 case "tree": Tree(rest); continue;

@@ -17,7 +17,7 @@ public static class Language
             return;
         }
         sFont = font;
-        foreach (UILabel label in Object.FindObjectsOfType(typeof(UILabel)))
+        foreach (UILabel label in Resources.FindObjectsOfTypeAll(typeof(UILabel)))
         {
             label.trueTypeFont = font;
         }

@@ -177,7 +177,7 @@ public class UCivTileInteraction : MonoBehaviour
 
     void OnPress(bool pressed)
     {
-        if (!allowInteraction)
+        if (!allowInteraction || !UCivGameUI.instance.AllowUserTouch())
         {
             return;
         }

@@ -30,6 +30,9 @@ public class UILongPressMove : MonoBehaviour
     UCivTileInteraction m_tile = null;
     int maxTouchBeforeNoTouch = 0;
 
+    // The unit selected when the press began; a hold that selects a unit does not also order it.
+    UCivUnit mUnitBeforeHold;
+
     void Start()
     {
         isDragged = false;
@@ -111,6 +114,7 @@ public class UILongPressMove : MonoBehaviour
         if (pressed)
         {
             m_tile = tile;
+            mUnitBeforeHold = UCivGameUI.instance.selectedUnit;
 
             TkMath.MaxIt(ref maxTouchBeforeNoTouch, UICamera.touchCount);
         }
@@ -268,7 +272,7 @@ public class UILongPressMove : MonoBehaviour
     void OnLongPressed(UCivTileInteraction tile)
     {
         UCivUnit unit = UCivGameUI.instance.selectedUnit;
-        if (UCivGame.dbgControlSolution == UCivGame.EControlScheme.SelectByHold || (unit && unit.pos.x == tile.tile.x && unit.pos.y == tile.tile.y))
+        if (UCivGame.dbgControlSolution == UCivGame.EControlScheme.SelectByHold || (unit && unit == mUnitBeforeHold && unit.pos.x == tile.tile.x && unit.pos.y == tile.tile.y))
         {
             UCivGameUI.instance.MoveUnit(tile);
         }

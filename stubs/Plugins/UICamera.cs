@@ -28,7 +28,8 @@ public class UICamera : MonoBehaviour
     public static List<GameObject> mActiveObjList = new List<GameObject>();
     public static Action<GameObject> OnLockDelegate;
     internal static readonly List<UICamera> list = new List<UICamera>();
-    const float clickThreshold = 40f;
+    // A drag shorter than a quarter of a settings knob's 80-pixel travel (UISlideSetting.maxOffset) is still a tap.
+    const float clickThreshold = 20f;
     static bool mDown;
 
     /// <summary>Touches down; the one being released still counts during its release.</summary>

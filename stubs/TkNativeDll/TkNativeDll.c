@@ -32,7 +32,9 @@
  *   - Advisor: a turn begins with no research chosen -> AdvisorMenu UCiv_Create + ShowAdvice, on the main thread
  *     (at once when the turn begins there, else at the next main-thread call: SetActiveUnit, view/tutorial events,
  *     ShowMovePath, NeedShowTechPanel).
- *   - PlaySound: "BGM/GameMusic" right after OnBeginGame, "UI/Advance_confirm" when a research completes.
+ *   - PlaySound: "Ambient/Nature" right before OnBeginGame, "BGM/GameMusic" right after it, "UI/Advance_confirm" when
+ *     a research completes.
+ *   - SetLanguage: when a language is chosen, and again at each Start once one has been (the scene is new).
  *   - Era of civ 0 = researched techs / 6 (never lower); SetEra when it rises.
  *   - GetPlayerRecord when a game begins and a player is signed in; SyncronizePlayerData on SendGameTime (game end)
  *     and when UpdatePlayerConnection signs a player in.
@@ -134,10 +136,8 @@ typedef struct { int alive, civ, x, y, pop, style; oid id; int prod, food; } Cit
 typedef struct { int type, x, y; oid id; } Res;
 
 enum { NTECH = 24 };
-static const char *TECH[NTECH + 1] = { "", "Alphabet", "Bronze Working", "Pottery", "Horseback Riding", "Ceremonial Burial",
-    "Writing", "Monarchy", "Iron Working", "Mathematics", "Currency", "Literacy", "Philosophy", "Feudalism", "Astronomy",
-    "Banking", "Navigation", "Gunpowder", "Democracy", "Steam Engine", "Railroad", "Electricity", "Communism",
-    "Flight", "Rocketry" };
+/* a tech's name is its number */
+static const char *techName(int t) { static char b[16]; snprintf(b, sizeof b, "Tech %d", t); return b; }
 static const char *CIVN[22] = { "Alpha", "Bravo", "Charlie", "Delta", "Echo", "Foxtrot", "Golf", "Hotel", "India",
     "Juliet", "Kilo", "Lima", "Mike", "November", "Oscar", "Papa", "Quebec", "Romeo", "Sierra", "Tango", "Uniform", "Victor" };
 static const char *TERR[9] = { "Ocean", "Sea", "Grassland", "Plains", "Desert", "Tundra", "Forest", "Hills", "Mountains" };
@@ -170,7 +170,7 @@ static struct {
 /* session settings (reset by Start) and process environment (kept) */
 static struct { int mapMode, isEvent, showTut; char mapID[128]; int ntag; char tag[32][64]; int tagN[32]; } S;
 static char gPath[512] = ".";
-static int gLang = 0, gLangPending = 0;
+static int gLang = 0, gLangChosen = 0;
 static pthread_t gMain;
 
 static int rtInfo[NTYPE];
@@ -330,8 +330,8 @@ static void sendTechInfo(void)
     for (int t = 1; t <= NTECH; ++t)
     {
         char des[128];
-        snprintf(des, sizeof des, "%s: %d science", TECH[t], techCost(t));
-        dCC.SetTechListInfo(oCC.id, t, TECH[t], des);
+        snprintf(des, sizeof des, "%s: %d science", techName(t), techCost(t));
+        dCC.SetTechListInfo(oCC.id, t, techName(t), des);
     }
 }
 static void unitTypesRealTime(void)
@@ -536,7 +536,7 @@ static int saveSlot(int slot)
     time_t now = time(NULL);
     strftime(tbuf, sizeof tbuf, "%Y-%m-%d %H:%M", localtime(&now));
     fprintf(f, "saveTime=%s\ndifficulty=%s\nage=%s\nleaderName=%s\ngameMode=%s\nciv=%d\n", tbuf,
-            G.difficulty[0] ? G.difficulty : "Chieftain", ERA[G.era[0]], G.leader[0] ? G.leader : "Leader",
+            G.difficulty[0] ? G.difficulty : "Normal", ERA[G.era[0]], G.leader[0] ? G.leader : "Leader",
             MODE[S.mapMode >= 0 && S.mapMode < 5 ? S.mapMode : 0], G.team[0]);
     fprintf(f, "turn=%d\ngold=%d\ntutorial=%d\nplayers=%d\n", G.turn, G.gold, G.tutorial, G.players);
     for (int i = 0; i < G.players; ++i) fprintf(f, "player%d=%d,%d,%d\n", i, G.team[i], G.era[i], G.hw[i]);
@@ -702,6 +702,7 @@ static void loadGame(int slot)
     if (dUI.ShowEndturn && oUI.id) dUI.ShowEndturn(oUI.id, 1);
     objective();
     if (gen != G.gen) return;
+    if (dG.PlaySound) dG.PlaySound("Ambient/Nature");
     if (dG.OnBeginGame) dG.OnBeginGame(gid);
     if (dG.PlaySound) dG.PlaySound("BGM/GameMusic");
     if (dG.OnBeginTurn) dG.OnBeginTurn(gid);
@@ -747,7 +748,7 @@ static void endTurn(void)
             G.done[G.tech] = 1;
             G.justDone = G.tech;
             G.tech = G.progress = 0;
-            logf_(0, "Research complete: %s", TECH[G.justDone]);
+            logf_(0, "Research complete: %s", techName(G.justDone));
             if (dG.PlaySound) dG.PlaySound("UI/Advance_confirm");
             int era = researchedCount() / 6;
             if (era > 3) era = 3;
@@ -805,7 +806,7 @@ static void showPath(Unit *u, int x, int y, int combat)
     int des = 0;
     if (combat) des = c && c->civ != u->a.who ? 3 : 0;
     else if (c && c->civ == u->a.who) des = 1;
-    else if ((c && c->civ != u->a.who) || (o && o->a.who != u->a.who)) des = 3;
+    else if ((c && c->civ != u->a.who) || (o && o->a.who != u->a.who)) des = UT[u->a.type][0] ? 3 : 0;
     else if (o && o != u && isTransport(o->a.type) && !isTransport(u->a.type) && u->a.type < 26) des = 2;
     if (dUnit.UpdateMovePath && u->id)
         dUnit.UpdateMovePath(u->id, tmp.n + 1, arr(px, tmp.n + 1), arr(py, tmp.n + 1), arr(ps, tmp.n + 1), des);
@@ -873,6 +874,7 @@ static void step(void)
             }
             lineTile(u, u->k + 1, &u->tx, &u->ty);
             if (attack(u, u->tx, u->ty)) return;
+            if (anyUnitAt(u->tx, u->ty, u->a.who)) { clearOrder(u); continue; }
             u->pending = 1;
             if (dUnit.MoveTo && u->id) dUnit.MoveTo(u->id, u->tx, u->ty);
             return;
@@ -890,8 +892,8 @@ EX void CsToCpp_SwitchLanguage(int lang, int adjustChinese)
     if (lang < 0 || lang > 9) lang = 0;
     if (adjustChinese && lang == 7 && gLang == 8) lang = 8;   /* keep Traditional when Simplified is asked again */
     gLang = lang;
-    if (dG.SetLanguage) { gLangPending = 0; dG.SetLanguage(lang); }
-    else gLangPending = 1;
+    gLangChosen = 1;
+    if (dG.SetLanguage) dG.SetLanguage(lang);
 }
 EX void CsToCpp_UCivLocalizeText(CppStr *s) { (void)s; }
 EX void CsToCpp_UCivLocalizeTextParamInt(CppStr *s, int param)
@@ -974,7 +976,7 @@ EX void CsToCpp_UCivGame_Start(void *p)
     if (dTer.UCiv_Create) dTer.UCiv_Create(&oTer);
     if (dObj.UCiv_Create) dObj.UCiv_Create(&oObj);
     if (dLoc.UCiv_Create) dLoc.UCiv_Create(&oLoc);
-    if (gLangPending && dG.SetLanguage) { gLangPending = 0; dG.SetLanguage(gLang); }
+    if (gLangChosen && dG.SetLanguage) dG.SetLanguage(gLang);
 }
 EX void CsToCpp_UCivGame_Stop(void *p)
 {
@@ -1364,7 +1366,7 @@ EX void CsToCpp_UCivCityControl_GetTileResInfo(void *p, int x, int y)
 EX void CsToCpp_UCivGameReport_GetItemInfo(int type, int index, CppStr *title, CppStr *icon)
 {
     char t[96] = "", ic[32] = "";
-    if (type == 2 && index >= 1 && index <= NTECH) { copyStr(t, sizeof t, TECH[index]); snprintf(ic, sizeof ic, "Tech_%d", index); }
+    if (type == 2 && index >= 1 && index <= NTECH) { copyStr(t, sizeof t, techName(index)); snprintf(ic, sizeof ic, "Tech_%d", index); }
     else if ((type == 0 || type == 1) && index >= 0 && index < 22)
     {
         if (type == 0) snprintf(t, sizeof t, "%s Leader", CIVN[index]); else copyStr(t, sizeof t, CIVN[index]);
@@ -1517,8 +1519,9 @@ EX void CsToCpp_UCivAdvisorMenu_SendAdvisorMenuEvent(void *p, int index)
  * 10 x population the city grows. The banner hears both each turn, and whether its city can attack now: a human
  * city holding a human unit with an attack and moves left.
  * A land unit that ends a move on a tile with its civ's transport boards it (carry = the transport's index) and
- * leaves it on moving off. A unit with an attack ordered onto a tile with another civ's unit (for a city attack, the
- * city's tile) fights the first such unit: the attacker wins when 2 x attack + veteran >= 2 x defense + veteran.
+ * leaves it on moving off; the transport's cargo moves with it (SetPos). A unit with an attack ordered onto a tile with
+ * another civ's unit (for a city attack, the city's tile) fights the first such unit: the attacker wins when
+ * 2 x attack + veteran >= 2 x defense + veteran. A unit with no attack stops before such a tile.
  * The combat display asks for each hit's damage (CauseDamage: the hit kills when its side wins); when it is done the
  * loser is destroyed and the winner's elite rises, up to 2 (veteran), which plays its promotion. */
 static int cityBuild(const City *c)
@@ -1582,6 +1585,13 @@ static int savedIndex(int civ, int index)
 static void carryAfterMove(Unit *u)
 {
     int carry = -1;
+    for (int i = 0; i < G.nu[u->a.who] && isTransport(u->a.type); ++i)
+    {
+        Unit *o = &G.u[u->a.who][i];
+        if (!o->alive || o->a.carry != u->a.index) continue;
+        o->a.x = u->a.x; o->a.y = u->a.y;
+        if (dUnit.SetPos && o->id) dUnit.SetPos(o->id, o->a.x, o->a.y);
+    }
     if (u->a.type >= 26) return;
     for (int i = 0; i < G.nu[u->a.who] && carry < 0; ++i)
     {

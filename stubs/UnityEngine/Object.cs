@@ -54,17 +54,17 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            Object[] all = Find(type, true);
+            Object[] all = Find(type, true, false);
             return all.Length > 0 ? all[0] : null;
         }
-        public static Object[] FindObjectsOfType(Type type) { return Find(type, false); }
+        public static Object[] FindObjectsOfType(Type type) { return Find(type, false, false); }
 
-        static Object[] Find(Type type, bool first)
+        internal static Object[] Find(Type type, bool first, bool inactive)
         {
             var r = new List<Object>();
             foreach (GameObject go in EngineHost.s_objects.ToArray())
             {
-                if (go.m_destroyed || !go.activeInHierarchy) continue;
+                if (go.m_destroyed || !(inactive || go.activeInHierarchy)) continue;
                 if (type.IsInstanceOfType(go)) r.Add(go);
                 else foreach (Component c in go.m_components) if (type.IsInstanceOfType(c)) r.Add(c);
                 if (first && r.Count > 0) break;

@@ -59,6 +59,9 @@ namespace UnityEngine
             return File.Exists(dir) ? dir : null;
         }
 
+        /// <summary>The scene's objects of the type, inactive ones included.</summary>
+        public static Object[] FindObjectsOfTypeAll(Type type) { return Object.Find(type, false, true); }
+
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(null); }
 
         internal static Type FindType(string name)

@@ -116,12 +116,15 @@ public class A_GameLifecycleTests
             UCivGame.InitLanguage();
             Assert.Equal(UCivLanguage.CHS, UCivGame.language);
             UILabel label = Game.Find("UI Root/Anchor/Units/Unit/Name").GetComponent<UILabel>();
-            label.trueTypeFont = null;
+            UILabel terrain = UCivGameUI.instance.terrainInfoPanel.GetComponent<UITerrainInfo>().terrainLabel.GetComponent<UILabel>();
+            label.trueTypeFont = terrain.trueTypeFont = null;
             UCivGame.SwitchLanguage(UCivLanguage.DEU, true);
             Assert.Equal(UCivLanguage.DEU, UCivGame.language);
             Assert.Same(UCivGame.instance.defaultFont, label.trueTypeFont);
+            Assert.Same(UCivGame.instance.defaultFont, terrain.trueTypeFont);
             Assert.Same(UCivGame.instance.defaultFont, UCivGameUI.instance.viewGroup.GameView.GetView().techLabel.trueTypeFont);
-            Assert.Equal("Hello", UCivGame.LocalizeText("Hello"));
+            Reload();
+            Assert.Same(UCivGame.instance.defaultFont, Game.Find("UI Root/Anchor/Units/Unit/Name").GetComponent<UILabel>().trueTypeFont);
             Assert.Equal("Slot 4 of 9", UCivGame.LocalizeTextParamInt("Slot @NUM of 9", 4));
         }
         finally
@@ -164,8 +167,10 @@ public class A_GameLifecycleTests
         UCivGameUI ui = UCivGameUI.instance;
         Assert.False(ui.uiBGCamera.enabled || ui.backgrounds[0].activeSelf || ui.backgrounds[1].activeSelf);
         Assert.Null(GameObject.Find("LoadingControl"));
-        Assert.Equal("GameMusic_Ancient", string.Join(",", TkAudioSystem.FindBus("BGM").playbackInstances
-            .FindAll(p => p && !p.isStopping).ConvertAll(p => p.audioSource.clip.name)));
+        System.Func<string, string> playing = bus => string.Join(",", TkAudioSystem.FindBus(bus).playbackInstances
+            .FindAll(p => p && !p.isStopping).ConvertAll(p => p.audioSource.clip.name));
+        Assert.Equal("GameMusic_Ancient", playing("BGM"));
+        Assert.Equal("Nature", playing("AMBIENT"));
         ui.SelectUnit(UCivUnit.allUnits[0, 1]);
         UCivGame.instance.ReuqestEndTurn();
         Assert.Null(ui.selectedUnit);

@@ -39,7 +39,7 @@ public class C_LoadGameViewTests
         Assert.Equal(10, Game.Find(View + "/List").transform.childCount);
         Assert.DoesNotContain("grid is null", Game.Log);
         Assert.Equal("Charlie Leader", Label(3, "LeaderNameLabel"));
-        Assert.Equal("Chieftain", Label(3, "DifficultyLabel"));
+        Assert.Equal("Easy", Label(3, "DifficultyLabel"));
         Assert.Equal("2025-01-01 10:00", Label(3, "SaveTimeLabel"));
         Assert.Equal("Ancient", Label(3, "AgeLabel"));
         Assert.Equal("Normal", Label(3, "GameModeLabel"));

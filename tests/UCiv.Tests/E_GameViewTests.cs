@@ -207,19 +207,19 @@ public class E_GameViewTests
         Key(DDown);
         Key(A);
         Assert.False(Active("UI Root/Anchor/AdvisorView"));
-        Assert.Equal("Horseback Riding (6)", View.techLabel.text);
+        Assert.Equal("Tech 4 (6)", View.techLabel.text);
         Game.Frames(30);
         Game.Click(GV + "Tech/Btn");
-        Assert.Equal("Pottery (5 turns) ", Text(GV + "Tech/Grid/TechItem3/Root/Label"));
+        Assert.Equal("Tech 3 (5 turns) ", Text(GV + "Tech/Grid/TechItem3/Root/Label"));
         GameObject item = Game.Find(GV + "Tech/Grid/TechItem5");
         UICamera.Press(item, true);
         Game.Frames(40);
-        Assert.Equal("Ceremonial Burial: 26 science", Text("UI Root/Anchor/Desc/Label"));
+        Assert.Equal("Tech 5: 26 science", Text("UI Root/Anchor/Desc/Label"));
         UICamera.Press(item, false);
         Assert.False(Active("UI Root/Anchor/Desc"));
-        Assert.Equal("Horseback Riding (6)", View.techLabel.text);
+        Assert.Equal("Tech 4 (6)", View.techLabel.text);
         UICamera.Click(item);
-        Assert.Equal("Ceremonial Burial (7)", View.techLabel.text);
+        Assert.Equal("Tech 5 (7)", View.techLabel.text);
         Game.Click(GV + "Tech/Tree");
         Assert.True(Active("UI Root/Anchor/TechTreeView"));
     }
@@ -246,7 +246,7 @@ public class E_GameViewTests
         Assert.Equal("[ffffff]4000 BC", Text(GV + "Era"));
         Assert.Equal("+3/10", Text(GV + "Gold"));
         Assert.Equal("+4", Text(GV + "Science"));
-        Assert.Equal("Pottery (1)", View.techLabel.text);
+        Assert.Equal("Tech 3 (1)", View.techLabel.text);
         Assert.Equal(16f / 18, View.techProgress.value, 3);
         Animation bounce = View.activeUnitButton.GetComponent<Animation>();
         Assert.True(bounce.isPlaying);
@@ -258,7 +258,7 @@ public class E_GameViewTests
         Assert.True(Game.Until(() => !View.endturnSandglass.activeSelf));
         Assert.Equal("[ffffff]3950 BC", Text(GV + "Era"));
         Assert.Equal("+3/13", Text(GV + "Gold"));
-        Assert.Equal("Pottery (completed)", View.techLabel.text);
+        Assert.Equal("Tech 3 (completed)", View.techLabel.text);
         Assert.Equal("ActiveUnit", View.activeUnitButton.GetComponent<UISprite>().spriteName);
         View.CombatMode(true);
         Assert.False(View.gameObject.activeSelf);

@@ -177,9 +177,6 @@ public class F_UnitTests
         Tap(14, 19);
         Assert.True(Until(() => g.animController.animation.IsPlaying("Run")));
         Assert.False(UCivGameUI.instance.AllowUserTouch());
-        Tap(14, 14);
-        Tap(14, 14);
-        Assert.Contains("RequestMove when game thread is suspended by MoveTo", Game.Log);
         Assert.True(Until(() => Moved(g, 14, 19)));
         foreach (int y in new[] { 17, 18, 19 })
             Assert.Contains("SuspendGameThread: MoveTo Civ0_Charlie_Unit2_Galley_M to (14," + y + ")", Game.Log);
@@ -295,11 +292,19 @@ public class F_UnitTests
     {
         Play();
         UCivUnit st = U(0, 1);
-        Tap(12, 12);
         GameObject tile = Tile(12, 12).gameObject;
-        UICamera.Press(tile, true);
-        Until(() => false, 40);
-        UICamera.Press(tile, false);
+        // The first hold selects the Settler, the second orders it onto its own tile.
+        foreach (bool founds in new[] { false, true })
+        {
+            UICamera.Press(tile, true);
+            Until(() => false, 40);
+            UICamera.Press(tile, false);
+            Assert.Same(st, UCivGameUI.instance.selectedUnit);
+            Assert.Equal(founds, Until(() => !UCivGameUI.instance.AllowUserTouch(), 30));
+        }
+        // A tap during the founding shows no move path.
+        Tap(14, 12);
+        Assert.False(Tile(14, 12).isMoveTarget);
         Assert.True(Until(() => !st && UCivCity.allCities.Count == 3));
     }
 
@@ -354,10 +359,9 @@ public class F_UnitTests
         Tap(12, 12);
         Assert.True(Until(() => heard.Contains("UnitSelectNonMilitary"), 2));
         Assert.DoesNotContain("UnitSelectMilitary", heard);
-        UCivUnit sw = U(0, 6);
-        TkAnimEventHelper helper = sw.model.GetComponent<TkAnimEventHelper>();
-        helper.TriggerEvent(new TkAnimEvent { actionPath = "Audio/Source/Unit/Footstep" }, false);
-        string terrain = UCivTerrain.instance.GetTile(sw.pos).mapType.ToString();
-        Assert.True(Until(() => heard.Contains("Footstep_" + terrain), 2));
+        // The Settler walks onto the forest: its steps sound the forest.
+        Tap(13, 12);
+        Tap(13, 12);
+        Assert.True(Until(() => heard.Contains("Footstep_Forest"), 60));
     }
 }

@@ -14,7 +14,7 @@ static class Game
     public static StringWriter log;
 
     public const string Slot =
-        "saveTime=2025-01-01 10:00\ndifficulty=Chieftain\nage=Ancient\nleaderName=Charlie Leader\ngameMode=Normal\n" +
+        "saveTime=2025-01-01 10:00\ndifficulty=Easy\nage=Ancient\nleaderName=Charlie Leader\ngameMode=Normal\n" +
         "civ=2\nturn=1\ngold=10\nplayers=3\nplayer0=2,0,0\nplayer1=5,0,0\nplayer2=9,1,0\nmap=40,24,7\n" +
         "city=0,9,12,3,0\ncity=1,20,12,2,1\nresource=0,11,12\nunit=0,0,10,12,0,0\nunit=0,9,11,13,0,1\nunit=1,9,19,12,0,0\ntech=1,2\nresearch=3,4\n";
 

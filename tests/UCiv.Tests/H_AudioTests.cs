@@ -223,7 +223,6 @@ public class H_AudioTests
         Assert.True(ancient.isStopping);
         UCivGame.PlaySound("Voice/Advisor");
         Assert.Equal("Advisor_Char", Clip(Last("VFX")));
-        UCivGame.PlaySound("Ambient/Nature");
         UCivGame.PlaySound("UI/End_Turn_Confirm");
         UCivGame.StopSound("UI/End_Turn_Confirm");
         Assert.True(Last("BGM").isStopping && Last("VFX").isStopping && Last("SFX").isStopping);

@@ -121,7 +121,7 @@ public class J_UIControlTests
         Assert.True(target.isMoveTarget && ui.moveTargetTile == target);
         UICamera.Click(target.gameObject);
         Assert.Null(ui.moveTargetTile);
-        Assert.True(Game.Until(() => settler.pos.x == 11 && settler.pos.y == 12));
+        Assert.True(Game.Until(() => settler.pos.x == 11 && settler.pos.y == 12 && ui.AllowUserTouch()));
 
         UICamera.Press(sea, true);
         Game.Frames(40);

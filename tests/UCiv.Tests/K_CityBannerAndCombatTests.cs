@@ -18,9 +18,9 @@ public class K_CityBannerAndCombatTests
     }
 
     /// <summary>Orders Swordsman 1 onto civ 1's Swordsman 1 and waits for the combat display.</summary>
-    internal static UCivCombatDisplay Fight()
+    internal static UCivCombatDisplay Fight(string slotExtra = "")
     {
-        Play(Slot);
+        Play(Slot + slotExtra);
         Tap(9, 13);
         Tap(9, 14);
         Tap(9, 14);
@@ -61,7 +61,7 @@ public class K_CityBannerAndCombatTests
     [Fact]
     public void K14_AUnitOrderedOntoAnEnemyFightsItThroughTheCombatDisplay()
     {
-        UCivCombatDisplay display = Fight();
+        UCivCombatDisplay display = Fight("unit=1,9,12,12,0,0\n");
         UCivUnit sw = U(0, 1), foe = U(1, 1);
         UCivUnit[] units = display.GetComponentsInChildren<UCivUnit>();
         Assert.Equal("Civ0_Charlie_Unit1_Swordsman_M Civ1_Foxtrot_Unit1_Swordsman_M", string.Join(" ", units.Select(u => u.name)));
@@ -74,5 +74,27 @@ public class K_CityBannerAndCombatTests
         Assert.Null(U(1, 1));
         Assert.Equal(1, sw.attributes.elite);
         Assert.True(Until(() => View.activeSelf && !UCivThreadUtil.GameThreadSuspended));
+
+        // The Settler, with no attack, is shown no attack on civ 1's Swordsman 2 and does not enter its tile.
+        UCivUnit st = U(0, 2), g = U(0, 3);
+        Tap(12, 13);
+        Game.Click("UI Root/Anchor/SelectMove");
+        Tap(12, 12);
+        Assert.NotEqual(UCivTileInteraction.EMovePathState.TailAttack, Tile(12, 12).movePathState);
+        Tap(12, 12);
+        Until(() => false, 90);
+        Assert.Equal(13, st.pos.y);
+        // It boards the Galley, which carries it along as it sails.
+        Tap(12, 14);
+        Tap(12, 14);
+        Assert.True(Until(() => st.attributes.carry == 3));
+        Tap(12, 14);
+        Game.Click("UI Root/Anchor/Units/Unit/Next");
+        Assert.Same(g, UCivGameUI.instance.selectedUnit);
+        Tap(12, 15);
+        Tap(12, 15);
+        Assert.True(Until(() => g.pos.y == 15 && !UCivThreadUtil.GameThreadSuspended));
+        Assert.Equal(new[] { 12, 15, 3 }, new[] { st.pos.x, st.pos.y, st.attributes.carry });
+        Assert.Same(Tile(12, 15).transform, st.transform.parent);
     }
 }

@@ -45,6 +45,7 @@ public class K_GameMenuViewTests
         Game.Frames(30);
         Game.Click(GV + "Setting/Save");
         Assert.Equal("Slot 5", Game.Find(A + "SaveGameView/List/List 5/DifficultyLabel").GetComponent<UILabel>().text);
+        Assert.DoesNotContain("grid is null", Game.Log);
         Game.Click(A + "SaveGameView/List/List 5");
         Assert.True(Game.Until(() => !Active(A + "SaveGameView"), 2) && Active(A + "GameView"));
         Assert.Contains("turn=2\ngold=13\n", File.ReadAllText(Path.Combine(Game.dataPath, "CivGame5.txt")));
@@ -122,7 +123,7 @@ public class K_GameMenuViewTests
         Game.Click(A + "MainMenuView/Buttons/Civilopedia");
         UICivilopediaItem[] rows = Rows<UICivilopediaItem>("CivilopediaView");
         Assert.Equal(55, rows.Length);
-        Assert.Equal("Alphabet Tech_1|Alpha Civ_0|Mountains Terrain_8", string.Join("|", new[] { rows[0], rows[24], rows[54] }.Select(r => r.nameLabel.text + " " + r.iconSprite.spriteName)));
+        Assert.Equal("Tech 1 Tech_1|Alpha Civ_0|Mountains Terrain_8", string.Join("|", new[] { rows[0], rows[24], rows[54] }.Select(r => r.nameLabel.text + " " + r.iconSprite.spriteName)));
         Assert.Equal("Civilopedia", rows[0].iconSprite.atlas.name);
         Game.Click(A + "Return");
         Assert.True(Active(A + "MainMenuView") && !Active(A + "CivilopediaView"));
