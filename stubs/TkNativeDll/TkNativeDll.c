@@ -1585,14 +1585,17 @@ static int savedIndex(int civ, int index)
 static void carryAfterMove(Unit *u)
 {
     int carry = -1;
-    for (int i = 0; i < G.nu[u->a.who] && isTransport(u->a.type); ++i)
+    if (u->a.type >= 26)                        /* not a land unit: its cargo, if any, moves with it */
     {
-        Unit *o = &G.u[u->a.who][i];
-        if (!o->alive || o->a.carry != u->a.index) continue;
-        o->a.x = u->a.x; o->a.y = u->a.y;
-        if (dUnit.SetPos && o->id) dUnit.SetPos(o->id, o->a.x, o->a.y);
+        for (int i = 0; i < G.nu[u->a.who]; ++i)
+        {
+            Unit *o = &G.u[u->a.who][i];
+            if (!o->alive || o->a.carry != u->a.index) continue;
+            o->a.x = u->a.x; o->a.y = u->a.y;
+            if (dUnit.SetPos && o->id) dUnit.SetPos(o->id, o->a.x, o->a.y);
+        }
+        return;
     }
-    if (u->a.type >= 26) return;
     for (int i = 0; i < G.nu[u->a.who] && carry < 0; ++i)
     {
         const Unit *t = &G.u[u->a.who][i];
