@@ -26,6 +26,7 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 	public Vector3 angularMomentum = new Vector3(0, 0, 120);
 
 	HitTargetCallback hitTargetCallback;
+	bool hitTarget;
 
 	Transform projectile;
 	float time;
@@ -162,8 +163,9 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 		}
 		else
 		{
-			if (time > totalTime)
+			if (!hitTarget && time > totalTime)
 			{
+				hitTarget = true;
 				OnHitTarget();
 				
 				// Disable particle render
@@ -208,10 +210,7 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 		if (projectile)
 		{
 			projectile.position = projectilePos;
-			if (alignOrientation)
-			{
-				projectile.rotation = projectileRotation;
-			}
+			projectile.rotation = projectileRotation;
 		}
 	}
 

@@ -11,7 +11,6 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 
 	public float hitTargetDestroyDelay;
 	public TkAnimEventAction hitTargetAction;
-	TkAnimEventAction hitTargetActionInstance;
 
 	public bool alignOrientation = true;
 
@@ -33,6 +32,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 	float launchingSpeed;
 	float launchDuration = 5;
 	bool launching = true;
+	bool hitTarget;
 
 	public float undergroundHeight = 5;
 	public float offset = 10;
@@ -100,15 +100,18 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		TkAnimEventHelper p = eventHelper;
 		if (!p)
 		{
+			p = gameObject.GetComponent<TkAnimEventHelper>();
+		}
+		if (!p)
+		{
 			p = gameObject.AddComponent<TkAnimEventHelper>();
 		}
 
-		if (hitTargetAction != null && !hitTargetActionInstance)
+		if (hitTargetAction != null)
 		{
 			TkAnimEventAction c = TkAnimEventAction.CreateFromPrefab(hitTargetAction, p, animEvent);
 			if (c)
 			{
-				hitTargetActionInstance = c;
 				Vector3 v = projectile.transform.position;
 				// The hit effect is placed offset below the rocket, undoing the height lift added
 				// in posAtTime.
@@ -129,7 +132,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 
 	void Update()
 	{
-		if (launching)
+		if (launching && projectile)
 		{
 			UpdateLaunch();
 		}
@@ -181,8 +184,9 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		}
 		else
 		{
-			if (time > totalTime)
+			if (!hitTarget && time > totalTime)
 			{
+				hitTarget = true;
 				OnHitTarget();
 				
 				// Disable particle render

@@ -426,7 +426,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			if( string.IsNullOrEmpty( prefabName ) )
 			{
 				// An empty entry for this gender falls back to the first gender that has a prefab.
-				for( int i = 0; i < (int)UCivGenderType.COUNT; ++i )
+				for( int i = 0; i < genderModelPrefabs.Length; ++i )
 				{
 					prefabName = genderModelPrefabs[i];
 					if( !string.IsNullOrEmpty( prefabName ) )
@@ -471,7 +471,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			if( string.IsNullOrEmpty( prefabName ) )
 			{
 				// use later fit?
-				for( int i = eraId + 1; i < (int)UCivEraType.COUNT; ++i )
+				for( int i = eraId + 1; i < eraModelPrefabs.Length; ++i )
 				{
 					if( !string.IsNullOrEmpty( eraModelPrefabs[i] ) )
 					{

@@ -52,6 +52,7 @@ public class G_AnimEventTests
         float start = javelin.position.y, top = 0;
         Assert.True(Until(() => { if (!javelin) return true; top = Mathf.Max(top, javelin.position.y); return false; }, 60));
         Assert.True(top > start + 0.2f);
+        Assert.False(u.combatInfo.requestCauseDamage);
         Assert.Equal(1, Count(m, "Hit(Clone)"));
         Vector3 hit = m.transform.Find("Hit(Clone)").position - u.attackTargetPosition;
         Assert.True(new Vector2(hit.x, hit.z).magnitude < 0.6f, hit.ToString());
