@@ -251,8 +251,8 @@ public class TkAudioSystem : MonoBehaviour
         {
             return;
         }
-        // The master bus is counted separately, since GetComponentsInChildren includes it as well;
-        // a soloed master is counted twice.
+        // The master bus is counted separately, and skipped below, since GetComponentsInChildren
+        // includes it as well.
         if (_masterBus.solo)
         {
             soloCount++;
@@ -260,7 +260,7 @@ public class TkAudioSystem : MonoBehaviour
         TkAudioBus[] buses = _masterBus.GetComponentsInChildren<TkAudioBus>();
         foreach (TkAudioBus bus in buses)
         {
-            if (bus.solo)
+            if (bus.solo && bus != _masterBus)
             {
                 soloCount++;
             }

@@ -738,8 +738,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
 		string debugMsg = "CallJavaMethod: " + method;
 		foreach (object arg in args)
 		{
-			// A null argument would throw here, before the call is made.
-			debugMsg += ", " + arg.ToString();
+			debugMsg += ", " + arg;
 		}
 		UCivThreadUtil.LogMT(debugMsg);
 		if (UCivThreadUtil.CanSubmitThreadRequestFromGameThread())

@@ -550,9 +550,9 @@ public class I_NetworkTests : IDisposable
     public void SlipB3_EveryPendingChallengeResultIsResent()
     {
         Boot(null);
-        PlayEvent(false, () => UCivGameUI.instance.ListItemPress(10, 1));
-        Done();
         PlayEvent(false);
+        Done();
+        PlayEvent(false, () => UCivGameUI.instance.ListItemPress(10, 1));
         Boot(Signed, true);
         Assert.True(Sent(UCivNetwork.ChallengeDataDir));
         Assert.Equal(54, Score(UCivNetwork.ChallengeDataDir + "p1.ca"));
