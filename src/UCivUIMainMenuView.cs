@@ -71,6 +71,7 @@ public class UCivUIMainMenuView : UCivUIBaseView
 
         // Test if google console is supported
         bool bGoogleService = false;
+        if (Application.platform == RuntimePlatform.Android)
         using (AndroidJavaClass playerClass = new AndroidJavaClass(UCivGame.androidPackageName + ".UnityPlayerNativeActivity"))
         {
             bGoogleService = playerClass.CallStatic<bool>("IsGooglePlayServiceAvailable");

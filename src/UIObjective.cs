@@ -128,13 +128,18 @@ public class UIObjective : MonoBehaviour
             return;
         }
 
+        // A reopen cancels a pending delayed hide.
+        StopAllCoroutines();
         NGUITools.SetActive(objectiveLabel, !hide);
         NGUITools.SetActive(mObjectBg.gameObject, !hide);
     }
 
     IEnumerator _DelayHide(float time)
     {
-        yield return new WaitForSeconds(time);
+        // Real time, as the open countdown, so the wait also ends while timeScale is paused.
+        float end = Time.realtimeSinceStartup + time;
+        while (Time.realtimeSinceStartup < end)
+            yield return null;
 
         // Guards against the objects being destroyed during the wait.
         if (objectiveLabel && mObjectBg)

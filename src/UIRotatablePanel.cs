@@ -157,12 +157,12 @@ public class UIRotatablePanel : MonoBehaviour
 
         if (m_isSliding)
         {
-            // ConstraintOffset(0) returns how far the current angle is outside the limits. Zero
-            // means it is inside.
+            // ConstraintOffset(0) returns the rotation that brings the angle back inside the
+            // limits. Zero means it is inside.
             m_SlidingDistance = ConstraintOffset(0);
 
-            // When less than one step remains, the leftover is applied exactly and sliding stops.
-            // The step below then still runs once in the direction of the sign of zero.
+            // When less than one step remains, the leftover is applied exactly and sliding stops;
+            // otherwise one step is taken towards the limits.
             if (Mathf.Abs(m_SlidingDistance) < dt)
             {
                 // Final pos.
@@ -173,7 +173,7 @@ public class UIRotatablePanel : MonoBehaviour
             }
 
             // Trace.
-            if (m_SlidingDistance > 0)
+            else if (m_SlidingDistance < 0)
             {
                 OnRotate(-dt);
             }

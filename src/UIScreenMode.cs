@@ -45,8 +45,9 @@ public class UIScreenMode : MonoBehaviour
         // Listen to screen changing events
         UICamera.onScreenResize += ScreenSizeChanged;
 
-        // Save the UICamera
-        uiCamera = UICamera.currentCamera;
+        // Save the UICamera, unless one is set
+        if (uiCamera == null)
+            uiCamera = UICamera.currentCamera;
     }
 
     void OnDestroy()

@@ -53,9 +53,8 @@ public class UISimpleScrollBar : MonoBehaviour
             location = Mathf.Clamp01(index * 1.0f / total);
         }
 
-        // When total is 0, the float division gives infinity, and the int cast of that is not a
-        // usable length.
-        int length = (int)((maxLength * 1.0f) / total);
+        // A total of 0 gives the full length, as a total of 1 does.
+        int length = (int)((maxLength * 1.0f) / Mathf.Max(total, 1));
         if (length < minLength)
         {
             length = minLength;

@@ -74,6 +74,19 @@ public class UISlideBtn : MonoBehaviour
     }
 
     /// <summary>
+    /// A button destroyed while hidden releases the lock registration and input block it took.
+    /// </summary>
+    void OnDestroy()
+    {
+        UICamera.OnLockDelegate -= CancelDelegate;
+        if (mIsHide)
+        {
+            UICamera.mActiveObjList.Remove(mLinkObject);
+            UICamera.mBlockEvent = false;
+        }
+    }
+
+    /// <summary>
     /// Each frame moves the slider value by mOffestVal until it passes 0.01 or 0.99. At 0.05 a
     /// step, a full slide takes about 20 frames.
     /// </summary>

@@ -194,7 +194,7 @@ public class UISlideButton : MonoBehaviour
                     // target by 10 and m_realOffset becomes 80.
                     if (m_offset < maxOffset)
                     {
-                        target.localPosition += new Vector3(maxOffset - m_offset, 0, 0);
+                        target.localPosition += new Vector3(maxOffset - m_realOffset, 0, 0);
                         m_realOffset = maxOffset;
                     }
                 }
@@ -202,7 +202,7 @@ public class UISlideButton : MonoBehaviour
                 {
                     if (m_offset > 0)
                     {
-                        target.localPosition += new Vector3(-m_offset, 0, 0);
+                        target.localPosition += new Vector3(-m_realOffset, 0, 0);
                         m_realOffset = 0;
                     }
                 }

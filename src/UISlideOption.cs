@@ -179,7 +179,7 @@ public class UISlideOption : MonoBehaviour
                     if (m_offset < maxOffset)
                     {
                         // This moves target in world position, not localPosition.
-                        target.position += new Vector3(maxOffset - m_offset, 0, 0);
+                        target.position += new Vector3(maxOffset - m_realOffset, 0, 0);
                         m_realOffset = maxOffset;
                     }
 
@@ -188,7 +188,7 @@ public class UISlideOption : MonoBehaviour
                 {
                     if (m_offset > 0)
                     {
-                        target.position += new Vector3(-m_offset, 0, 0);
+                        target.position += new Vector3(-m_realOffset, 0, 0);
                         m_realOffset = 0;
                     }
                 }

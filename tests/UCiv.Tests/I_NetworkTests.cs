@@ -518,6 +518,7 @@ public class I_NetworkTests : IDisposable
         Assert.True(card.m_panel.enabled && card.foldedContent.activeSelf && !card.expandedContent.activeSelf);
 
         Community(false);
+        Assert.Equal(240, bar.height);
         UIPanelTab[] tabs = { Game.Find(CV + "Tabs/Tournament").GetComponent<UIPanelTab>(), Game.Find(CV + "Tabs/Challenge").GetComponent<UIPanelTab>() };
         Assert.True(tabs[1].tableContent.activeSelf && !tabs[0].tableContent.activeSelf);
         Assert.Equal("2 1 0.5 2", string.Join(" ", tabs[1].tabTitle.depth, tabs[0].tabTitle.depth, tabs[0].tabTitle.alpha, tabs[0].tabSprite.depth));

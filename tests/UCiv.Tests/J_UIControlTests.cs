@@ -349,6 +349,10 @@ public class J_UIControlTests
         Assert.True(coasted > 31f);
         Game.Frames(10);
         Assert.Equal(coasted, angle);
+        dial.ConstraintOffset = a => Mathf.Min(0, coasted - 5.5f - angle);
+        dial.RestrictWithinBounds(false);
+        Game.Frames(10);
+        Assert.Equal(coasted - 5.5f, angle, 3);
     }
 
     [Fact]
