@@ -159,6 +159,8 @@ public class UCivUnit : UCivCppMonoBehaviour
 		if( attr.who == (int)UCivCivType.HUMAN )
 		{
 			unit.SetVisible( EVisibility.All, unit.CanBeSeen() );
+			// Own units take no fog updates, so a unit that cannot be seen yet keeps its fog channel.
+			unit.SetVisible( EVisibility.FogOfWar, true );
 			if( UCivGame.inGame && !unit.isCombatUnit && playSound )
 			{
 				if( unit.IsMilitary() )
@@ -572,7 +574,9 @@ public class UCivUnit : UCivCppMonoBehaviour
 
 	public void OnEraChange( UCivEraType newEra )
 	{
-		UpdateEraModel();
+		// A unit not shown yet gets its era's model when LoadModel first runs.
+		if( model )
+			UpdateEraModel();
 	}
 
 	public void OnUpdateFogOfWar( FogOfWarType fog )

@@ -87,6 +87,8 @@ public class F_UnitTests
         Assert.False(U(0, 0).model.activeSelf);
         Assert.True(U(0, 6).model.activeSelf);
         Assert.False(m);
+        UCivGame.SetEra(1, (int)UCivEraType.Medieval);
+        Assert.Null(U(1, 0).model);
     }
 
     [Fact]
@@ -132,6 +134,7 @@ public class F_UnitTests
         Tap(12, 15);
         Tap(12, 15);
         Assert.True(Until(() => w.attributes.carry == -1 && w.pos.y == 15));
+        Assert.True(w.model && w.model.activeSelf);
         Tap(12, 13);
         Game.Click("UI Root/Anchor/SelectMove");
         Tap(12, 14);
