@@ -886,16 +886,11 @@ public class UCivUIGameView : UCivUIBaseView
 				// Ends up holding the last item built, which the tutorial points at.
 				m_tutorialTechItem = mItem;
 				
-				// In the advisor list a click sends the list position to the advisor menu;
-				// otherwise it sends the tech value itself. The description lookup always uses the
-				// tech value.
-				if( isAdvisor )
-				{
-					m_mapListItemIndex[mItem.name] = iTempIndex;
-					m_mapListOrderIndex[iTechValue] = iTempIndex;
-				}
-				else
-					m_mapListItemIndex[mItem.name] = iTechValue;
+				// A click sends the tech value, or its list position to the advisor menu while the
+				// advisor is up, however the list was built. The description lookup uses the tech
+				// value too.
+				m_mapListItemIndex[mItem.name] = iTechValue;
+				m_mapListOrderIndex[iTechValue] = iTempIndex;
 				
 				m_mapListDesIndex[mItem.name] = iTechValue;
 				++iTempIndex;
@@ -921,7 +916,7 @@ public class UCivUIGameView : UCivUIBaseView
 	}
 
 	/// <summary>
-	/// Returns -1 for a tech not in the last advisor-built list.
+	/// Returns -1 for a tech not in the last built list.
 	/// </summary>
 	public int GetListIndexForTechItem( int techValue )
 	{
@@ -937,7 +932,7 @@ public class UCivUIGameView : UCivUIBaseView
 		if (advisorGroup.gameObject.activeSelf)
 		{
 			UCivAdvisorMenu mAdvisorMenu = GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>();
-			mAdvisorMenu.SendAdvisorMenuEvent(m_mapListItemIndex[go.name]);
+			mAdvisorMenu.SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
 			UCivGameUI.instance.CloseView("AdvisorView");
 		}
 		else
@@ -969,7 +964,7 @@ public class UCivUIGameView : UCivUIBaseView
 				if (advisorGroup.gameObject.activeSelf)
 				{
 					UCivAdvisorMenu mAdvisorMenu = GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>();
-					mAdvisorMenu.SendAdvisorMenuEvent(m_mapListItemIndex[go.name]);
+					mAdvisorMenu.SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
 					UCivGameUI.instance.CloseView("AdvisorView");
 				}
 				else

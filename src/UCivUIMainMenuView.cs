@@ -216,6 +216,18 @@ public class UCivUIMainMenuView : UCivUIBaseView
 	public override void Close()
 	{
 		UCivGameUI.instance.cpp.ShowFaceBookLoginIcon(false);
+		// Closing stops the tip's coroutine, so the tip is put away here.
+		bShowingTip = false;
+		TweenAlpha.Begin(versionTip.gameObject, 0f, 0f);
+		// A close slide cut short by a direct close drops its callbacks, and the menu is put back open.
+		TweenPosition buttonGroupPlay = buttonGroup.GetComponent<TweenPosition>();
+		if (buttonGroupPlay && buttonGroupPlay.enabled)
+		{
+			buttonGroupPlay.onFinished.Clear();
+			TweenPosition.Begin(buttonGroup, 0f, buttonGroupOpen);
+			TweenPosition.Begin(leftBottom, 0f, leftBottomOpen);
+			TweenPosition.Begin(rightBottom, 0f, rightBottomOpen);
+		}
 		base.Close();
 	}
 	

@@ -55,6 +55,13 @@ public class B_MainMenuTests
             Assert.Equal(1f, tip.alpha);
             Game.Frames(380);
             Assert.Equal(0f, tip.alpha);
+            Game.Click(MM + "Buttons/L1/Community");
+            Game.Click(MM + "Buttons/L1/Load");
+            Game.Click("UI Root/Anchor/Return");
+            Assert.Equal(0f, tip.alpha);
+            Game.Click(MM + "Buttons/L1/Community");
+            Game.Frames(20);
+            Assert.Equal(1f, tip.alpha);
         }
         finally
         {
@@ -94,6 +101,16 @@ public class B_MainMenuTests
         Game.Frames(25);
         Assert.Equal("StoreView", View);
         Assert.False(mm.gameObject.activeSelf);
+        Game.Click("UI Root/Anchor/Return");
+        Game.Frames(40);
+        Vector3 open = mm.buttonGroup.transform.localPosition;
+        Game.Click(MM + "Buttons/Store");
+        Game.Frames(5);
+        Game.Click(MM + "Buttons/L1/Load");
+        Game.Click("UI Root/Anchor/Return");
+        Game.Frames(40);
+        Assert.Equal("MainMenuView", View);
+        Assert.Equal(open, mm.buttonGroup.transform.localPosition);
     }
 
     [Fact]

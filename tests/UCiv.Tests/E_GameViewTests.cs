@@ -222,6 +222,13 @@ public class E_GameViewTests
         Assert.Equal("Tech 5 (7)", View.techLabel.text);
         Game.Click(GV + "Tech/Tree");
         Assert.True(Active("UI Root/Anchor/TechTreeView"));
+
+        // The advisor dismissed, its list still chooses by tech.
+        Play("research=3,4\n", "");
+        Assert.True(Game.Until(() => Active("UI Root/Anchor/AdvisorView") && Status(View.techPanel) == UISlideToggleWidget.PanelStatus.Open));
+        Game.Click("UI Root/Anchor/AdvisorView/UCivAdvisorMenu/Ok");
+        Game.Click(GV + "Tech/Grid/TechItem4");
+        Assert.Equal("Tech 4 (6)", View.techLabel.text);
     }
 
     [Fact]
