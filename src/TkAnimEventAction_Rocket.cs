@@ -100,11 +100,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		TkAnimEventHelper p = eventHelper;
 		if (!p)
 		{
-			p = gameObject.GetComponent<TkAnimEventHelper>();
-		}
-		if (!p)
-		{
-			p = gameObject.AddComponent<TkAnimEventHelper>();
+			p = Tk.GetOrAddComponent<TkAnimEventHelper>(gameObject);
 		}
 
 		if (hitTargetAction != null)
