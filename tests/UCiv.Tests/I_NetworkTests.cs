@@ -527,7 +527,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void SlipB1_RelaunchWithTheChallengeOnDiskDoesNotWaitTheFullDelay()
+    public void I3_RelaunchWithTheChallengeOnDiskDoesNotWaitTheFullDelay()
     {
         Boot();
         Boot(Signed, true);
@@ -535,7 +535,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void SlipB2_OfflineHistoryIsReadFromTheOnlineDataFolder()
+    public void I12_OfflineHistoryIsReadFromTheOnlineDataFolder()
     {
         Boot();
         PlayEvent(false);
@@ -548,7 +548,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void SlipB3_EveryPendingChallengeResultIsResent()
+    public void I10_EveryPendingChallengeResultIsResent()
     {
         Boot(null);
         PlayEvent(false);
@@ -562,7 +562,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void Slip11_5_FirstLaunchKeepsTheHistoryBeforeAnyPackage()
+    public void I12_FirstLaunchKeepsTheHistoryBeforeAnyPackage()
     {
         Boot();
         Assert.True(Game.Until(() => File.Exists(UCivNetwork.OnlineDataDir + "p1")));
@@ -570,7 +570,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void Slip11_6_AResentResultReplacesTheWorseRankCache()
+    public void I10_AResentResultReplacesTheWorseRankCache()
     {
         Boot();
         PlayEvent(true);
@@ -585,7 +585,7 @@ public class I_NetworkTests : IDisposable
     }
 
     [Fact]
-    public void SlipB4_ExtraInfoOfADownloadReadsBack()
+    public void I6_ExtraInfoOfADownloadReadsBack()
     {
         string d = Path.Combine(Game.dataPath + "-srv", Chal);
         Directory.CreateDirectory(d);
