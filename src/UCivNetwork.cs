@@ -183,21 +183,21 @@ public class UCivNetwork : UCivCppMonoBehaviour
     public void DownloadAvailableData(System.Action<bool> DownloadEnd = null)
     {
         StartCoroutine(UCivNetworkUtil.instance.GetResponse(urlAddress + "?act=events_available",
-                (jasonText) =>
+                (jsonText) =>
                 {
                     SetStatus(EStatus.FinishDownload);
 
                     if (DownloadEnd == null)
                         DownloadEnd = DownloadCallback;
 
-                    if (jasonText == null)
+                    if (jsonText == null)
                     {
                         DownloadEnd(false);
                         return;
                     }
 
                     EventResource availableEvents;
-                    if (TkJson.Decode(out availableEvents, jasonText))
+                    if (TkJson.Decode(out availableEvents, jsonText))
                     {
                         int count = 0;
                         if (availableEvents.tournments != null)
@@ -1322,12 +1322,12 @@ public class UCivNetwork : UCivCppMonoBehaviour
         {
             // Get current online challenge order.
             StartCoroutine(UCivNetworkUtil.instance.GetResponse(urlAddress + "?act=events_available",
-                (jasonText) =>
+                (jsonText) =>
                 {
                     EventResource availableEvents;
-                    if (jasonText != null)
+                    if (jsonText != null)
                     {
-                        if (TkJson.Decode(out availableEvents, jasonText))
+                        if (TkJson.Decode(out availableEvents, jsonText))
                         {
                             string tournamentID = string.Empty;
                             if (availableEvents.tournments != null && availableEvents.tournments.Length > 0)
