@@ -1606,23 +1606,23 @@ public class UCivNetwork : UCivCppMonoBehaviour
         lfr.player_id = playerID;
         lfr.session_id = sessionID;
 
-        List<string> frineds = new List<string>(8);
+        List<string> friends = new List<string>(8);
 
         foreach (var item in ReceiveMessage.m_googleFriends)
         {
-            frineds.Add(item.playerID);
+            friends.Add(item.playerID);
         }
-        frineds.AddRange(friendIDList);
+        friends.AddRange(friendIDList);
         // Add self.
-        frineds.Add(playerID);
-        lfr.friends.gamecenter = frineds.ToArray();
+        friends.Add(playerID);
+        lfr.friends.gamecenter = friends.ToArray();
 
-        frineds.Clear();
+        friends.Clear();
         foreach (var item in ReceiveMessage.m_facebookFriends)
         {
-            frineds.Add(item.playerID);
+            friends.Add(item.playerID);
         }
-        lfr.friends.facebook = frineds.ToArray();
+        lfr.friends.facebook = friends.ToArray();
 
         string rType = bTournament ? "tournment" : "challenge";
         string send_info = TkJson.Encode(lfr);
