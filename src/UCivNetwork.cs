@@ -51,7 +51,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
     private EStatus currentStatus;
 
     public const string DefaultPlayerID = "temp";
-    public const string RankFileSurfix = ".ca";
+    public const string RankFileSuffix = ".ca";
 
     public static string ipAddress;
     public static bool isSafe;
@@ -841,13 +841,13 @@ public class UCivNetwork : UCivCppMonoBehaviour
         {
             string simpleID = GetSubStringOfPlayerID(playerID);
 
-            string tournamentFileName = TournamentDataDir + simpleID + RankFileSurfix;
+            string tournamentFileName = TournamentDataDir + simpleID + RankFileSuffix;
             if (System.IO.File.Exists(tournamentFileName))
             {
                 StartCoroutine(WaitAndDeleteFile(tournamentFileName));
             }
 
-            string challengeFileName = ChallengeDataDir + simpleID + RankFileSurfix;
+            string challengeFileName = ChallengeDataDir + simpleID + RankFileSuffix;
             if (System.IO.File.Exists(challengeFileName))
             {
                 StartCoroutine(WaitAndDeleteFile(challengeFileName));
@@ -905,7 +905,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 					}
 					else
 					{
-						CreateOrReplaceTournamentResult(simplePID + RankFileSurfix, ts);
+						CreateOrReplaceTournamentResult(simplePID + RankFileSuffix, ts);
 						ProcessHistoryData(OnGetRecordOfHistory);
 						Tk.Log("Send Data Finish:" + deltaText);
 					}
@@ -981,7 +981,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 								ErrorMsg errorMsg = LitJson.JsonMapper.ToObject<ErrorMsg>(deltaText);
 								if (errorMsg.error == null)
 								{
-									CreateOrReplaceTournamentResult(GetSubStringOfPlayerID(playerID) + RankFileSurfix, ts);
+									CreateOrReplaceTournamentResult(GetSubStringOfPlayerID(playerID) + RankFileSuffix, ts);
 									File.Delete(filePath);
 
 									ProcessHistoryData(OnGetRecordOfHistory);
@@ -1037,7 +1037,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
                         }
                         else
                         {
-                            CreateOrReplaceChallengeResult(simplePID + RankFileSurfix, cr);
+                            CreateOrReplaceChallengeResult(simplePID + RankFileSuffix, cr);
                             ProcessHistoryData(OnGetRecordOfHistory);
                             Tk.Log("Send Data Finish:" + deltaText);
                         }
@@ -1135,7 +1135,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
 								if (bestChallenge != -1)
 								{
 									ChallengeResult result = new ChallengeResult(infoList[bestChallenge].challenge_id, infoList[bestChallenge].score, 1);
-									CreateOrReplaceChallengeResult(GetSubStringOfPlayerID(playerID) + RankFileSurfix, result);
+									CreateOrReplaceChallengeResult(GetSubStringOfPlayerID(playerID) + RankFileSuffix, result);
 								}
 							}
 
@@ -1479,7 +1479,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         if (bTournament)
         {
             TournamentInfo info;
-            if (UCivGame.instance.network.GetTournamentInfoFromFile(TournamentDataDir + simpleID + RankFileSurfix, out info))
+            if (UCivGame.instance.network.GetTournamentInfoFromFile(TournamentDataDir + simpleID + RankFileSuffix, out info))
             {
                 LocalRanking = ELocalRank.Tournament;
                 TournamentRankData trd = new TournamentRankData(info.tournment_id, info.score, info.turns, info.civ);
@@ -1495,7 +1495,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         else
         {
             List<ChallengeInfo> info;
-            if (UCivGame.instance.network.GetChallengeInfoFromFile(ChallengeDataDir + simpleID + RankFileSurfix, out info))
+            if (UCivGame.instance.network.GetChallengeInfoFromFile(ChallengeDataDir + simpleID + RankFileSuffix, out info))
             {
                 LocalRanking = ELocalRank.Challenge;
                 ChallengeRankData crd = new ChallengeRankData(info[0].challenge_id, info[0].score, GetHistoryChallengeCount());
