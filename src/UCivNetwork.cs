@@ -1102,7 +1102,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         List<ChallengeInfo> infoList;
         if (GetChallengeInfoFromFile(filePath, out infoList))
         {
-            ChallengeMutliResult cr = new ChallengeMutliResult(infoList);
+            ChallengeMultiResult cr = new ChallengeMultiResult(infoList);
             string send_Info = TkJson.Encode(cr);
 
             StartCoroutine(UCivNetworkUtil.instance.GetResponse(urlAddress + "?act=multi_challenge_completed", send_Info,
@@ -1830,13 +1830,13 @@ public class UCivNetwork : UCivCppMonoBehaviour
         }
     }
 
-    class ChallengeMutliResult
+    class ChallengeMultiResult
     {
         public string player_id;
         public string session_id;
         public ChallengeInfo[] challenges;
 
-        public ChallengeMutliResult(List<ChallengeInfo> infoList)
+        public ChallengeMultiResult(List<ChallengeInfo> infoList)
         {
             player_id = GetPlayerID();
             session_id = GetSessionID();
