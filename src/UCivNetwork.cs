@@ -821,8 +821,8 @@ public class UCivNetwork : UCivCppMonoBehaviour
             {
                 while (reader.BaseStream.Position < fs.Length)
                 {
-                    int version = reader.ReadInt32();
-                    object obj = ByteArrayToObject(reader.ReadBytes(version));
+                    int length = reader.ReadInt32();
+                    object obj = ByteArrayToObject(reader.ReadBytes(length));
                     objs.Add(obj);
                 }
             }
