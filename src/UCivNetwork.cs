@@ -246,13 +246,13 @@ public class UCivNetwork : UCivCppMonoBehaviour
                             }
 
                             // delete outdated files in tournament dir.
-                            string oldestTourID = res.id;
+                            string currentTourID = res.id;
                             var tournamentDir = new System.IO.DirectoryInfo(TournamentDataDir);
                             if (tournamentDir.Exists)
                             {
                                 foreach (var item in tournamentDir.GetDirectories())
                                 {
-                                    if (item.Name != oldestTourID)
+                                    if (item.Name != currentTourID)
                                     {
                                         System.IO.Directory.Delete(item.FullName, true);
                                     }
