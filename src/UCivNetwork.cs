@@ -2107,8 +2107,8 @@ public class UCivNetwork : UCivCppMonoBehaviour
     [UCivCppExport]
     static void UCiv_Create(IntPtr cpp)
     {
-        var inv = UCivGame.instance.GetComponent<UCivNetwork>();
-        inv.CppBinding(cpp);
+        var network = UCivGame.instance.GetComponent<UCivNetwork>();
+        network.CppBinding(cpp);
     }
 
     [UCivCppExport]
