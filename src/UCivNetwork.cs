@@ -1524,21 +1524,21 @@ public class UCivNetwork : UCivCppMonoBehaviour
         }
     }
 
-    public void ProcessParticipentNumber(string id, bool bTournament, Action<string, UILabel> ParticipentProcess, UILabel textLabel)
+    public void ProcessParticipentNumber(string id, bool bTournament, Action<string, UILabel> ParticipantProcess, UILabel textLabel)
     {
         if (bTournament)
         {
             TournamentID tournamentID = new TournamentID(id);
             string send_tID = TkJson.Encode(tournamentID);
 
-            StartCoroutine(UCivNetworkUtil.instance.GetResponse<UILabel>(urlAddress + "?act=participants_tournment", send_tID, ParticipentProcess, textLabel));
+            StartCoroutine(UCivNetworkUtil.instance.GetResponse<UILabel>(urlAddress + "?act=participants_tournment", send_tID, ParticipantProcess, textLabel));
         }
         else
         {
             ChallengeID challengeID = new ChallengeID(id);
             string send_tID = TkJson.Encode(challengeID);
 
-            StartCoroutine(UCivNetworkUtil.instance.GetResponse<UILabel>(urlAddress + "?act=participants_challenge", send_tID, ParticipentProcess, textLabel));
+            StartCoroutine(UCivNetworkUtil.instance.GetResponse<UILabel>(urlAddress + "?act=participants_challenge", send_tID, ParticipantProcess, textLabel));
         }
     }
 
