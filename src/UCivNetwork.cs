@@ -1571,14 +1571,14 @@ public class UCivNetwork : UCivCppMonoBehaviour
         }
     }
 
-    public void ProcessGlobalLeaderboardData(Action<string, bool, UILeaderboard.LeaderboardType> LeaderboardDataProcess, bool bTournament, UILeaderboard.LeaderboardType itemsNumber, int rankBegin, int rankEnd)
+    public void ProcessGlobalLeaderboardData(Action<string, bool, UILeaderboard.LeaderboardType> LeaderboardDataProcess, bool bTournament, UILeaderboard.LeaderboardType leaderboardType, int rankBegin, int rankEnd)
     {
         LeaderboardRankRequest lrr = new LeaderboardRankRequest(rankBegin, rankEnd);
         string type = bTournament ? "tournment" : "challenge";
         string send_info = TkJson.Encode(lrr);
         string requestURL = urlAddress + "?act=leaderboard_" + type;
 
-        StartCoroutine(UCivNetworkUtil.instance.GetResponse<bool, UILeaderboard.LeaderboardType>(requestURL, send_info, LeaderboardDataProcess, bTournament, itemsNumber));
+        StartCoroutine(UCivNetworkUtil.instance.GetResponse<bool, UILeaderboard.LeaderboardType>(requestURL, send_info, LeaderboardDataProcess, bTournament, leaderboardType));
     }
 
 
