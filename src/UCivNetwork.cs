@@ -299,7 +299,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
                 }));
     }
 
-    void DownloadCallback(bool hasNewDownload)
+    void DownloadCallback(bool succeeded)
     {
         SetStatus(UCivNetwork.EStatus.FinishDownload);
     }
