@@ -537,8 +537,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         }
 
         MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
-        string s = totalString.ToString();
-        byte[] hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(s));
+        byte[] hashBytes = md5.ComputeHash(Encoding.UTF8.GetBytes(totalString.ToString()));
 
         StringBuilder sBuilder = new StringBuilder();
         foreach (var item in hashBytes)
