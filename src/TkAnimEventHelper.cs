@@ -14,7 +14,7 @@ public class TkAnimEventHelper : MonoBehaviour
 	///Special switch to control if animation events need to be executed.
 	///When TkAnimEventWindow previewing some TkAnimEvent this will prevent other TkAnimEvent executed.
 	///</summary>
-	[System.NonSerialized] public bool preivewInTkAnimEventWindow = false;
+	[System.NonSerialized] public bool previewInTkAnimEventWindow = false;
 
 	void Awake()
 	{
@@ -36,7 +36,7 @@ public class TkAnimEventHelper : MonoBehaviour
 		if (!enabled) return;
 
 		// Preview conditions
-		if (this.preivewInTkAnimEventWindow != fromTkAnimEventWindow)
+		if (this.previewInTkAnimEventWindow != fromTkAnimEventWindow)
 		{
 			return;
 		}

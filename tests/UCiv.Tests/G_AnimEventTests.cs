@@ -35,7 +35,7 @@ public class G_AnimEventTests
         Assert.Same(m.transform, a.transform.parent);
 
         helper.OnTkAnimEvent(2);
-        helper.preivewInTkAnimEventWindow = true;
+        helper.previewInTkAnimEventWindow = true;
         helper.OnTkAnimEvent(1);
         Until(() => false, 2);
         Assert.Equal(1, Count(m, "SwordTrail(Clone)"));
