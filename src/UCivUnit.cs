@@ -1249,7 +1249,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 	// wait for animation finish, dreath & destry
 	IEnumerator CoDestroy()
 	{
-		beingDestoryed = true;
+		beingDestroyed = true;
 		// An ICBM waits until its launch sequence finishes before it is removed; other units play
 		// their death animation only when a missile is in flight and their model is visible.
 		if( isFiringICBM )
@@ -1270,12 +1270,12 @@ public class UCivUnit : UCivCppMonoBehaviour
 			}
 		}
 		Destroy();
-		beingDestoryed = false;
+		beingDestroyed = false;
 	}
 
 
 	private bool isSelected;
-	private bool beingDestoryed;
+	private bool beingDestroyed;
 
 	private TkAudioSource_PlaybackInstance Sound_Run_Start = null;
 	private TkAudioSource_PlaybackInstance Sound_Run_Loop = null;
@@ -1307,10 +1307,10 @@ public class UCivUnit : UCivCppMonoBehaviour
 			return;
 
 		// Native destruction only sets a flag; the actual teardown runs here on the main thread,
-		// once, guarded by beingDestoryed so the coroutine is not restarted each frame.
+		// once, guarded by beingDestroyed so the coroutine is not restarted each frame.
 		if( mRequestDestroy )
 		{
-			if( !beingDestoryed )
+			if( !beingDestroyed )
 				StartCoroutine( CoDestroy() );
 			return;
 		}
