@@ -615,22 +615,22 @@ public class UCivUnit : UCivCppMonoBehaviour
 		UCivGameUI.instance.unitInfoOn = false;
 		UnitMoveHandler.ShowUnitIndicator( null, false );
 		// Iterating a 2D array visits every slot, including the null ones, hence the null test.
-		foreach( UCivUnit player in UCivUnit.allUnits )
+		foreach( UCivUnit unit in UCivUnit.allUnits )
 		{
-			if( player && player.model && player.model.activeSelf )
+			if( unit && unit.model && unit.model.activeSelf )
 			{
-				mHidingUnits.Add( player );
-				player.SetVisible( EVisibility.Normal, false );
+				mHidingUnits.Add( unit );
+				unit.SetVisible( EVisibility.Normal, false );
 			}
 		}
 	}
 
 	public static void RestoreVisibleUnits()
 	{
-		foreach( UCivUnit player in mHidingUnits )
+		foreach( UCivUnit unit in mHidingUnits )
 		{
-			if( player )
-				player.SetVisible( EVisibility.Normal, true );
+			if( unit )
+				unit.SetVisible( EVisibility.Normal, true );
 		}
 		if( UCivGameUI.instance.selectedUnit != null )
 		{
