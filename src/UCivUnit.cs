@@ -1323,13 +1323,13 @@ public class UCivUnit : UCivCppMonoBehaviour
 		Vector3 dir = moveTarget - oldPos;
 		float dist = dir.magnitude;
 		dir.Normalize();
-		float speed = moveSpeed * dt;
+		float step = moveSpeed * dt;
 		// Steps toward moveTarget at moveSpeed units per second and snaps exactly onto it once the
 		// remaining distance fits in one frame's step, which also zeroes moveSpeed and triggers
 		// the arrival check below.
-		if( speed < dist )
+		if( step < dist )
 		{
-			newPos = oldPos + dir * speed;
+			newPos = oldPos + dir * step;
 		}
 		else
 		{
