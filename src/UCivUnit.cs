@@ -255,7 +255,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			bool isWarrior = (int)attributes.type == (int)UCivUnitType.Barbarian_Temp;
 			if( variation.civBasedAvatars != null && variation.civBasedAvatars.Length > 0 )
 			{
-				string social = UnityEngine.Random.Range( 0, 2 ) == 0 ? "Male" : "Female";
+				string droppedGender = UnityEngine.Random.Range( 0, 2 ) == 0 ? "Male" : "Female";
 
 				// The team's civ selects which avatar part set to keep; other civs' parts are
 				// destroyed unless they are shared with this civ's set, and their slots are
@@ -271,7 +271,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 						if( !part )
 							continue;
 
-						if( isWarrior && part.name.Contains( social ) )
+						if( isWarrior && part.name.Contains( droppedGender ) )
 						{
 							part.SetActive( false );
 							Destroy( part );
@@ -282,16 +282,16 @@ public class UCivUnit : UCivCppMonoBehaviour
 						}
 						else
 						{
-							bool oldPart = false;
+							bool sharedPart = false;
 							foreach( var p in myAvatars )
 							{
 								if( p == part )
 								{
-									oldPart = true;
+									sharedPart = true;
 									break;
 								}
 							}
-							if( !oldPart )
+							if( !sharedPart )
 								Destroy( part );
 							civSet[j] = null;
 						}
