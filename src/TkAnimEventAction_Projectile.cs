@@ -78,9 +78,9 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 	{
 		GameObject eventHelperGameObject = eventHelper.gameObject;
 		if (!eventHelperGameObject) return;
-		Transform eventHelperTransform = eventHelperGameObject.transform.parent;
-		if (!eventHelperTransform) return;
-		UCivUnit u = eventHelperTransform.gameObject.GetComponent<UCivUnit>();
+		Transform eventHelperParent = eventHelperGameObject.transform.parent;
+		if (!eventHelperParent) return;
+		UCivUnit u = eventHelperParent.gameObject.GetComponent<UCivUnit>();
 		if (u)
 		{
 			distance = u.attackTargetPosition - u.transform.position;

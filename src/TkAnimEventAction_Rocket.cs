@@ -82,9 +82,9 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		
 		GameObject eventHelperGameObject = eventHelper.gameObject;
 		if (!eventHelperGameObject) return true;
-		Transform eventHelperTransform = eventHelperGameObject.transform.parent;
-		if (!eventHelperTransform) return true;
-		UCivUnit u = eventHelperTransform.gameObject.GetComponent<UCivUnit>();
+		Transform eventHelperParent = eventHelperGameObject.transform.parent;
+		if (!eventHelperParent) return true;
+		UCivUnit u = eventHelperParent.gameObject.GetComponent<UCivUnit>();
 		if (u)
 		{
 			distance = u.attackTargetPosition - u.transform.position;
