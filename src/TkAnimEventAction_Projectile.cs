@@ -108,12 +108,12 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 		{
 			if (hitTargetAction)
 			{
-				TkAnimEventHelper i = eventHelper;
+				TkAnimEventHelper helper = eventHelper;
 				if (!eventHelper)
 				{
-					i = gameObject.AddComponent<TkAnimEventHelper>();
+					helper = gameObject.AddComponent<TkAnimEventHelper>();
 				}
-				TkAnimEventAction p = TkAnimEventAction.CreateFromPrefab(hitTargetAction, i, animEvent);
+				TkAnimEventAction p = TkAnimEventAction.CreateFromPrefab(hitTargetAction, helper, animEvent);
 				if (p)
 				{
 					hitTargetActionInstance = p;
