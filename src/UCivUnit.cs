@@ -120,7 +120,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 			unitObj.AddComponent<UCivUnit>();
 		}
 		unitObj.layer = defaultLayer;
-		unitObj.name = string.Format("Civ{0}_{1}_Unit{2}_{3}_{4}", attr.who, UCivGame.teamMap[(int)attr.who], attr.index, type, gender == (int)UCivGenderType.MALE ? 'M' : 'F');
+		unitObj.name = string.Format("Civ{0}_{1}_Unit{2}_{3}_{4}", attr.who, UCivGame.teamMap[attr.who], attr.index, type, gender == (int)UCivGenderType.MALE ? 'M' : 'F');
 
 		UCivUnit unit = unitObj.GetComponent<UCivUnit>();
 		unit.tag = "CivUnitTag";
@@ -135,7 +135,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 		unit.staticAttributes = staticAttributes;
 		unit.gender = (UCivGenderType)gender;
 		unit.isCombatUnit = isCombatUnit;
-		unit.color = UCiv.civColor(UCivGame.teamMap[(int)attr.who]);
+		unit.color = UCiv.civColor(UCivGame.teamMap[attr.who]);
 		if( isCombatUnit )
 		{
 			unit.modelOffset = unit.staticAttributes.offsetInCombat;
@@ -252,7 +252,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 		if( variation )
 		{
 			// destroy the parts of other civ
-			bool isWarrior = (int)attributes.type == (int)UCivUnitType.Barbarian_Temp;
+			bool isWarrior = attributes.type == (int)UCivUnitType.Barbarian_Temp;
 			if( variation.civBasedAvatars != null && variation.civBasedAvatars.Length > 0 )
 			{
 				string droppedGender = UnityEngine.Random.Range( 0, 2 ) == 0 ? "Male" : "Female";
@@ -260,7 +260,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 				// The team's civ selects which avatar part set to keep; other civs' parts are
 				// destroyed unless they are shared with this civ's set, and their slots are
 				// cleared either way.
-				int myCiv = UCivGameConstants.civMap[(int)UCivGame.teamMap[(int)attributes.who]];
+				int myCiv = UCivGameConstants.civMap[(int)UCivGame.teamMap[attributes.who]];
 				var myAvatars = variation.civBasedAvatars[myCiv].parts;
 				for( int i = 0; i < (int)UCivCivType.COUNT; i++ )
 				{
