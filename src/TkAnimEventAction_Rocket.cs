@@ -259,7 +259,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		Vector3 p1 = Vector3.zero;
 		for (int i = 0; i <= lineCount; i++)
 		{
-			float t = (float)i / (float)lineCount;
+			float t = (float)i / lineCount;
 			p = p1;
 			p1 = posAtTime(t * totalTime);
 			if (i > 0)
