@@ -32,7 +32,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 
 	public static int defaultLayer = 0;
 	public const int MAX_UNITS = 256;
-	public static UCivUnit[,] allUnits = new UCivUnit[6, 256];
+	public static UCivUnit[,] allUnits = new UCivUnit[UCivGame.CIV_COUNT, MAX_UNITS];
 	public static UCivUnitStaticAttributes[] staticAttributesOfType = new UCivUnitStaticAttributes[(int)UCivUnitType.COUNT];
 	public static bool bShowAll = true;
 
@@ -108,7 +108,7 @@ public class UCivUnit : UCivCppMonoBehaviour
 		UCivUnitType type = (UCivUnitType)( attr.type );
 		Tk.Assert( type >= 0 && type < UCivUnitType.COUNT, "Creating a unit of unsupported type: " + type );
 		Tk.Assert( attr.who >= 0 && attr.who < UCivGame.CIV_COUNT, "Creating a unit of invalid civ index: " + attr.who );
-		Tk.Assert( attr.index >= 0 && attr.index < 256, "Creating a unit of invalid unit index: " + attr.index );
+		Tk.Assert( attr.index >= 0 && attr.index < MAX_UNITS, "Creating a unit of invalid unit index: " + attr.index );
 		Tk.Assert( gender >= 0 && gender < (int)UCivGenderType.COUNT, "Creating a unit of invalid gender: " + gender );
 		UCivUnitStaticAttributes staticAttributes = UCivUnit.GetStaticAttributesOfType( type );
 		string prefabName = type.ToString();
