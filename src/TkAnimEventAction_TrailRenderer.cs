@@ -51,8 +51,7 @@ public class TkAnimEventAction_TrailRenderer : TkAnimEventAction
 	/// </summary>
 	private void SetTrailWidth(TrailRenderer tr, Vector3 sp, Vector3 ep)
 	{
-		var p = (sp + ep)/2;
-		tr.transform.position = p;
+		tr.transform.position = (sp + ep)/2;
 		
 		var d = Vector3.Distance(sp, ep);
 		// Set object width;
