@@ -309,7 +309,7 @@ public class TkAnimEventAction_Projectile : TkAnimEventAction
 		
 		Vector3 p0 = transform.position;
 		Vector3 p1 = p0 + distance;
-		Vector3 extent = new Vector3(1 * 1, 1 * 1, 2 * 1);
+		Vector3 extent = new Vector3(1, 1, 2);
 		Gizmos.matrix = transform.localToWorldMatrix;
 		Gizmos.DrawWireCube(Vector3.zero, extent);
 		Gizmos.matrix = Matrix4x4.identity;

@@ -282,7 +282,7 @@ public class TkAnimEventAction_Rocket : TkAnimEventAction
 		Vector3 p0 = transform.position;
 		Vector3 p1 = p0 + distance;
 		p1.y = p0.y;
-		Vector3 extent = new Vector3(1 * 1, 1 * 1, 2 * 1);
+		Vector3 extent = new Vector3(1, 1, 2);
 		Gizmos.matrix = transform.localToWorldMatrix;
 		Gizmos.DrawWireCube(Vector3.zero, extent);
 		Gizmos.matrix = Matrix4x4.identity;
