@@ -818,7 +818,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
         }
     }
 
-    public void ReuqestCityControl(int cityIndex)
+    public void RequestCityControl(int cityIndex)
     {
         if (UCivThreadUtil.CanSubmitThreadRequestFromMainThread())
         {

@@ -309,7 +309,7 @@ public static class UCivThreadUtil
                 break;
             case EThreadRequestType.CsUICallback: ((Action)a[0])(); break;
             case EThreadRequestType.CppEndTurn: g.ReuqestEndTurn(); break;
-            case EThreadRequestType.CppCityControl: g.ReuqestCityControl((int)a[0]); break;
+            case EThreadRequestType.CppCityControl: g.RequestCityControl((int)a[0]); break;
             case EThreadRequestType.CppShowSpaceStation: g.ShowSpaceStation(); break;
             case EThreadRequestType.CppMoveUnit: u.RequestMove((int)a[1], (int)a[2]); break;
             case EThreadRequestType.CppRequestCityCombat: u.RequestCityCombat((int)a[1], (int)a[2]); break;

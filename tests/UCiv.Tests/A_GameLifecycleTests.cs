@@ -319,7 +319,7 @@ public class A_GameLifecycleTests
             UCivGame g = UCivGame.instance;
             Assert.True(UCivThreadUtil.InGameThread());
             UCivUnit unit = UCivUnit.allUnits[0, 1];
-            g.ReuqestCityControl(0);
+            g.RequestCityControl(0);
             unit.RequestMove(12, 13);
             Game.Frames(60);
             Assert.Equal(11, unit.pos.x);
