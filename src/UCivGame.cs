@@ -164,11 +164,11 @@ public partial class UCivGame : UCivCppMonoBehaviour
 	/// These per-civ arrays are indexed by civ after asserts against UCivType.COUNT, so their
 	/// length of 6 must cover every civ index.
 	/// </summary>
-	public static UCivType[] teamMap = new UCivType[6];
-    public static UCivEraType[] eraMap = new UCivEraType[6];
+	public static UCivType[] teamMap = new UCivType[CIV_COUNT];
+    public static UCivEraType[] eraMap = new UCivEraType[CIV_COUNT];
     public int tutorialGameSeed;
     public UCivType tutorialLeader;
-	public static int[] highWayUrbanInfrastructure = new int[6];
+	public static int[] highWayUrbanInfrastructure = new int[CIV_COUNT];
 
     public AnimationCurve unitMoveSpeedCurve;
     public bool bHasActivatedUnit;
