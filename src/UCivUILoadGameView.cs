@@ -285,7 +285,7 @@ public class UCivUILoadGameView : UCivUIBaseView
 		int civ = UCivSaveData.data[index].civ;
 		// Leader advisors start four entries after the start of UCivAdvisor, so civ 0 maps to
 		// advisor value 4; a negative civ falls back to the bronze advisor.
-		UCivAdvisor advisorID = civ >= 0 ? (UCivAdvisor)(civ + 4) : UCivAdvisor.BronzeAdvisor;
+		UCivAdvisor advisorID = civ >= 0 ? (UCivAdvisor)(civ + UCiv_AdvisorButton.ADVISOR_OFF_SET) : UCivAdvisor.BronzeAdvisor;
 
 		// The advisor model is not shown in iPhone layout.
 		if (UCivGameUI.screenMode != UI.Mode.iPhone)

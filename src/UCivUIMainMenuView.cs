@@ -165,7 +165,7 @@ public class UCivUIMainMenuView : UCivUIBaseView
 		UCivGameUI.instance.bIsPopExitTip = false;
 		UCivAdvisor id = UCivAdvisor.COUNT;
 		if (id == UCivAdvisor.COUNT)
-			id = (UCivAdvisor)(UnityEngine.Random.Range(0, 22) + 4);
+			id = (UCivAdvisor)(UnityEngine.Random.Range(0, (int)UCivType.COUNT) + UCiv_AdvisorButton.ADVISOR_OFF_SET);
 		
 		UCivUIAdvisorView.ShowAdvisorModel(id, false, "Greeting", "HappyIdle");
 		
