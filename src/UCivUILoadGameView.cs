@@ -70,7 +70,7 @@ public class UCivUILoadGameView : UCivUIBaseView
 		UCivSaveData.UpdateData();
 		// Assumes loadListPanel has exactly ten children and UCivSaveData.data has at least ten
 		// entries; GetChild throws otherwise.
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < UCivSaveData.slotCount; i++)
 		{
 			UI.SetChildLabelText(loadListPanel.transform.GetChild(i).gameObject, "SaveTimeLabel", UCivSaveData.data[i].saveTime);
 			// An empty difficulty marks an unused slot, which shows its slot number instead.
@@ -152,7 +152,7 @@ public class UCivUILoadGameView : UCivUIBaseView
 		if (UCivGameUI.screenMode == UI.Mode.iPhone)
 			loadListPanel.transform.localPosition = Vector3.zero;
 
-		for (int i = 0; i < 10; ++i)
+		for (int i = 0; i < UCivSaveData.slotCount; ++i)
 		{
 			GameObject go = UCivGameUI.LoadUIObject("LoadItem");
 			go.name = loadListPanel.name + " " + i;
