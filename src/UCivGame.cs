@@ -649,7 +649,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
                     {
                         continue;
                     }
-                    for (int u = 0; u < (int)UCivUnit.MAX_UNITS; ++u)
+                    for (int u = 0; u < UCivUnit.MAX_UNITS; ++u)
                     {
                         UCivUnit unit = UCivUnit.allUnits[ownerCiv, u];
                         if (unit)
