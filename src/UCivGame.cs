@@ -895,8 +895,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
     {
         if (unitIndex >= 0 && unitIndex < 47)
         {
-            IntPtr ptr = cppData;
-            unitTypesInfoRealTime[unitIndex] = TkReflection.PtrToStructure<UCivUnitTypeInfoRealTime>(ptr);
+            unitTypesInfoRealTime[unitIndex] = TkReflection.PtrToStructure<UCivUnitTypeInfoRealTime>(cppData);
         }        
     }
 

@@ -678,8 +678,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
         InitLanguage();
 		UCiv_CppString refText = UCiv_CppString.Create(text);
 		CsToCpp_UCivLocalizeText(ref refText);
-		text = refText.ToCsStringAndDelete();
-        return text;
+		return refText.ToCsStringAndDelete();
     }
 
     public static string LocalizeTextParamInt(string text, int param)
@@ -687,8 +686,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
         InitLanguage();
 		UCiv_CppString refText = UCiv_CppString.Create(text);
 		CsToCpp_UCivLocalizeTextParamInt(ref refText, param);
-		text = refText.ToCsStringAndDelete();
-        return text;
+		return refText.ToCsStringAndDelete();
     }
 
     /// <summary>

@@ -198,8 +198,7 @@ public class UCivUILoadGameView : UCivUIBaseView
 	
 	public void LoadSlot(GameObject go)
 	{
-		int index = m_mapListItemIndex[go.name];
-		m_iCurrentLoadSlot = index;
+		m_iCurrentLoadSlot = m_mapListItemIndex[go.name];
 
 		// Slots with no leader name are empty and are ignored, so nothing loads from them.
 		if (m_iCurrentLoadSlot < 0 || m_iCurrentLoadSlot > UCivSaveData.data.Length || UCivSaveData.data[m_iCurrentLoadSlot].leaderName == string.Empty)
