@@ -728,7 +728,7 @@ public class UCivUIGameView : UCivUIBaseView
 		UCivGameUI.instance.SendGameViewEvent(UCivUIEvent.GameViewEvent.GetInfoItemState, -1);
 		// Items 0 to 4 switch on diplomacy, city report, how-to-win, government and space project
 		// in that fixed order; the array needs at least five entries.
-		int[] iteams  = UCivGameUI.instance.cityReport.informationItemState;
+		int[] items  = UCivGameUI.instance.cityReport.informationItemState;
 
 		diplomacyButton.SetActive(false);
 		cityReportButton.SetActive(false);
@@ -736,31 +736,31 @@ public class UCivUIGameView : UCivUIBaseView
 		changeGovernmentButton.SetActive(false);
 		spaceProjectButton.SetActive(false);
 		int count =0;
-		if (iteams[0] > 0)
+		if (items[0] > 0)
 		{
 			diplomacyButton.SetActive(true);
 			count ++;
 		}
 
-		if (iteams[1] > 0)
+		if (items[1] > 0)
 		{
 			cityReportButton.SetActive(true);
 			count ++;
 		}
 
-		if (iteams[2] > 0)
+		if (items[2] > 0)
 		{
 			howToWinButton.SetActive(true);
 			count ++;
 		}
 
-		if (iteams[3] > 0)
+		if (items[3] > 0)
 		{
 			changeGovernmentButton.SetActive(true);
 			count ++;
 		}
 
-		if (iteams[4] > 0)
+		if (items[4] > 0)
 		{
 			spaceProjectButton.SetActive(true);
 			count ++;
