@@ -82,7 +82,7 @@ public class UCivUIGameView : UCivUIBaseView
 	private Dictionary<string,int> m_mapListDesIndex;
 	private Dictionary<int,int> m_mapListOrderIndex;
 	
-	public GameObject mEndTrunBtn;
+	public GameObject mEndTurnBtn;
 	
 	[SerializeField]
 	private UISprite m_endTurnIcon;
