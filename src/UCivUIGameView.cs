@@ -836,7 +836,7 @@ public class UCivUIGameView : UCivUIBaseView
 		if (listItems.Count != 0)
 		{
 			List<GameObject> techButtons = new List<GameObject>(8);
-			int iTempIndex = 0;
+			int listIndex = 0;
 			foreach(int iTechValue in listItems)
 			{
 				GameObject mItem = UCivGameUI.LoadUIObject("TechItem");
@@ -846,23 +846,23 @@ public class UCivUIGameView : UCivUIBaseView
 				
 				// costArray is read by list position, not tech value; a negative cost shows
 				// delayed, 0 or 1 uses the singular "turn".
-				if (UCivGameUI.instance.costArray[iTempIndex] < 0)
+				if (UCivGameUI.instance.costArray[listIndex] < 0)
 				{
 					UI.SetChildLabelText(mItem, "Root/Label", 
 					                     control.TechListInfo[iTechValue].ListName + " " + UCivGame.LocalizeText("(delayed)") + " ");
 				}
-				else if (UCivGameUI.instance.costArray[iTempIndex] <= 1)
+				else if (UCivGameUI.instance.costArray[listIndex] <= 1)
 				{
 					UI.SetChildLabelText(mItem, "Root/Label", 
 					                     control.TechListInfo[iTechValue].ListName 
-					                     + " (" + UCivGameUI.instance.costArray[iTempIndex] + " "
+					                     + " (" + UCivGameUI.instance.costArray[listIndex] + " "
 					                     + UCivGame.LocalizeText("turn") + ") ");
 				}
 				else
 				{
 					UI.SetChildLabelText(mItem, "Root/Label", 
 					                     control.TechListInfo[iTechValue].ListName 
-					                     + " (" + UCivGameUI.instance.costArray[iTempIndex] + " "
+					                     + " (" + UCivGameUI.instance.costArray[listIndex] + " "
 					                     + UCivGame.LocalizeText("turns") + ") ");
 				}
 				UI.SetChildSprite(mItem, "Root/TechPic", UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Tech, iTechValue).iconResourceName);
@@ -890,10 +890,10 @@ public class UCivUIGameView : UCivUIBaseView
 				// advisor is up, however the list was built. The description lookup uses the tech
 				// value too.
 				m_mapListItemIndex[mItem.name] = iTechValue;
-				m_mapListOrderIndex[iTechValue] = iTempIndex;
+				m_mapListOrderIndex[iTechValue] = listIndex;
 				
 				m_mapListDesIndex[mItem.name] = iTechValue;
-				++iTempIndex;
+				++listIndex;
 
 			}
 
