@@ -1032,7 +1032,7 @@ public class UCivUIGameView : UCivUIBaseView
 
 			techIcon.spriteName = UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Tech, index).iconResourceName;
 			// targetValue of zero makes this a float division by zero rather than an exception.
-			techProgress.value = (float)currentValue / (float)targetValue;
+			techProgress.value = (float)currentValue / targetValue;
 		}
 	}
 
