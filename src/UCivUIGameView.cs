@@ -931,8 +931,7 @@ public class UCivUIGameView : UCivUIBaseView
 		UCivUIAdvisorView advisorGroup = UCivGameUI.instance.viewGroup.AdvisorView.GetView();
 		if (advisorGroup.gameObject.activeSelf)
 		{
-			UCivAdvisorMenu mAdvisorMenu = GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>();
-			mAdvisorMenu.SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
+			GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>().SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
 			UCivGameUI.instance.CloseView("AdvisorView");
 		}
 		else
@@ -963,8 +962,7 @@ public class UCivUIGameView : UCivUIBaseView
 				UCivUIAdvisorView advisorGroup = UCivGameUI.instance.viewGroup.AdvisorView.GetView();
 				if (advisorGroup.gameObject.activeSelf)
 				{
-					UCivAdvisorMenu mAdvisorMenu = GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>();
-					mAdvisorMenu.SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
+					GameObject.Find("UCivAdvisorMenu").GetComponent<UCivAdvisorMenu>().SendAdvisorMenuEvent(GetListIndexForTechItem(m_mapListItemIndex[go.name]));
 					UCivGameUI.instance.CloseView("AdvisorView");
 				}
 				else
@@ -1150,8 +1148,7 @@ public class UCivUIGameView : UCivUIBaseView
 	public void SetObjectiveTurn(int num, string text)
 	{
 		objectiveTurnLabel.text = num.ToString();
-		UIObjective mObjectivePanel = objectivePanel.GetComponent<UIObjective>();
-		mObjectivePanel.SetTurnsText( text );
+		objectivePanel.GetComponent<UIObjective>().SetTurnsText( text );
 	}
 
 	public void CombatMode(bool show)
