@@ -294,14 +294,14 @@ public class TkAudioBus : MonoBehaviour
 		UpdateSubBusList();
 		playbackCountInHierarchy = playbackInstances.Count;
 		int order = 10;
-		TkAudioBus prev2 = null;
+		TkAudioBus prevSubBus = null;
 		foreach(TkAudioBus bus in subBusList)
 		{
 			// Renumbers siblings each frame in steps of 10 after sorting.
 			bus._order = order;
-			bus.MyUpdate(this, prev2, deltaTime);
+			bus.MyUpdate(this, prevSubBus, deltaTime);
 			playbackCountInHierarchy += bus.playbackCountInHierarchy;
-			prev2 = bus;
+			prevSubBus = bus;
 			order += 10;
 		}
 		
