@@ -156,13 +156,13 @@ public class TkAudioBus : MonoBehaviour
 		// Unassigned buses get one more than the highest id in the tree, and never less than 1001.
 		if (busId == 0)
 		{
-			int i = 1000;
+			int maxId = 1000;
 			TkAudioBus[] buses = TkAudioSystem.instance.masterBus.GetComponentsInChildren<TkAudioBus>();
 			foreach(TkAudioBus bus in buses)
 			{
-				TkMath.MaxIt(ref i, bus.busId);
+				TkMath.MaxIt(ref maxId, bus.busId);
 			}
-			busId = i + 1;
+			busId = maxId + 1;
 		}
 	}
 	
