@@ -44,8 +44,8 @@ public class TkAudioRandomClip : TkIAudioClip
 		}
 		// Capping at one less than the child count leaves at least one clip eligible; with 3
 		// children and NoRepeatLastCount 5, only the last 2 picks are excluded.
-		var no = TkMath.Min(NoRepeatLastCount, list.Count - 1);
-		while (lastPlayList.Count > no) {
+		var noRepeatCount = TkMath.Min(NoRepeatLastCount, list.Count - 1);
+		while (lastPlayList.Count > noRepeatCount) {
 			lastPlayList.RemoveAt(0);
 		}
 
