@@ -55,16 +55,16 @@ public class TkAudioSwitchClip : TkIAudioClip
             return null;
         }
         // The case name must match a child GameObject name exactly.
-        var obj = Tk.FindChild(gameObject, CaseName);
-        if (obj == null)
+        var caseObject = Tk.FindChild(gameObject, CaseName);
+        if (caseObject == null)
         {
             Debug.LogWarning("TkAudioSwitch doesn't have [" + CaseName + "] in [" + src.GetFullname() + "] GameObject " + Tk.Fullname(gameObject));
             return null;
         }
-        var c = obj.GetComponent<TkIAudioClip>();
+        var c = caseObject.GetComponent<TkIAudioClip>();
         if (!c)
         {
-            Debug.LogWarning("TkIAudioClip Component is missing in " + obj.name);
+            Debug.LogWarning("TkIAudioClip Component is missing in " + caseObject.name);
             return null;
         }
         return c.GetSingleClip(previewInEditor);
