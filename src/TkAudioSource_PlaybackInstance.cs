@@ -50,8 +50,7 @@ public class TkAudioSource_PlaybackInstance : MonoBehaviour
 
 	void Awake()
 	{
-		var group = TkAudioSystem.instance.PlaybackInstanceGroup;
-		transform.parent = group.transform;
+		transform.parent = TkAudioSystem.instance.PlaybackInstanceGroup.transform;
 		DontDestroyOnLoad(gameObject);
 		gameObject.hideFlags = 
 			HideFlags.DontSaveInEditor
