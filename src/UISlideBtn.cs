@@ -29,7 +29,7 @@ public class UISlideBtn : MonoBehaviour
 
 
     //滑动中的偏移值
-    private float mOffestVal = 0.05f;
+    private float mOffsetVal = 0.05f;
 
     /// <summary>
     /// 配置目标Label
@@ -87,7 +87,7 @@ public class UISlideBtn : MonoBehaviour
     }
 
     /// <summary>
-    /// Each frame moves the slider value by mOffestVal until it passes 0.01 or 0.99. At 0.05 a
+    /// Each frame moves the slider value by mOffsetVal until it passes 0.01 or 0.99. At 0.05 a
     /// step, a full slide takes about 20 frames.
     /// </summary>
     void Update()
@@ -97,11 +97,11 @@ public class UISlideBtn : MonoBehaviour
             //显示状态
             if (mIsHide)
             {
-                mSelf.value -= mOffestVal;
+                mSelf.value -= mOffsetVal;
             }
             else//隐藏状态
             {
-                mSelf.value += mOffestVal;
+                mSelf.value += mOffsetVal;
             }
 
             //是否到达最终状态 结束滑动
