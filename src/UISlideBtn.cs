@@ -35,7 +35,7 @@ public class UISlideBtn : MonoBehaviour
     /// 配置目标Label
     /// 滑动结束后显示指定Label
     /// </summary>
-    public GameObject m_targetLable;
+    public GameObject m_targetLabel;
     #endregion
 
     #region 序列化变量
@@ -108,9 +108,9 @@ public class UISlideBtn : MonoBehaviour
             if (mSelf.value < 0.01f)
             {
                 mIsActive = false;
-                if (m_targetLable != null)
+                if (m_targetLabel != null)
                 {
-                    NGUITools.SetActive(m_targetLable, true);
+                    NGUITools.SetActive(m_targetLabel, true);
                 }
             }
             // Input stays blocked from Hide(true) until the slide reaches the high end. Only then
@@ -119,9 +119,9 @@ public class UISlideBtn : MonoBehaviour
             {
                 mIsActive = false;
                 UICamera.mBlockEvent = false;
-                if (m_targetLable != null)
+                if (m_targetLabel != null)
                 {
-                    NGUITools.SetActive(m_targetLable, false);
+                    NGUITools.SetActive(m_targetLabel, false);
                 }
             }
         }
@@ -148,9 +148,9 @@ public class UISlideBtn : MonoBehaviour
             UICamera.mBlockEvent = hide;
         }
 
-        if (m_targetLable != null && !hide)
+        if (m_targetLabel != null && !hide)
         {
-            NGUITools.SetActive(m_targetLable, false);
+            NGUITools.SetActive(m_targetLabel, false);
         }
 
         // The order matters. The direction flag and the active flag must be set before Update runs
