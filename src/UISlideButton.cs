@@ -277,7 +277,7 @@ public class UISlideButton : MonoBehaviour
     {
         // Picks the option whose local x is nearest x. On a tie the earlier index wins. With no
         // options nothing changes and no callback fires.
-        Transform target = null;
+        Transform nearest = null;
         float minDis = float.MaxValue;
         for (int i = 0; i < options.Length; i++)
         {
@@ -286,14 +286,14 @@ public class UISlideButton : MonoBehaviour
             if (dis < minDis)
             {
                 minDis = dis;
-                target = btn;
+                nearest = btn;
                 selectedIndex = i;
             }
         }
-        if (target != null)
+        if (nearest != null)
         {
-            TweenPosition.Begin(indicator, 0.1f, target.localPosition).method = UITweener.Method.EaseOut;
-            changeOffset(target.localPosition.x);
+            TweenPosition.Begin(indicator, 0.1f, nearest.localPosition).method = UITweener.Method.EaseOut;
+            changeOffset(nearest.localPosition.x);
             if (OnValueChange != null)
                 OnValueChange(selectedIndex);
         }

@@ -252,7 +252,7 @@ public class UISlideOption : MonoBehaviour
     /// <param name="x">模拟位置，类似点击</param>
     void centerOn(float x)
     {
-        Transform target = null;
+        Transform nearest = null;
         float minDis = float.MaxValue;
         // With several children equally near, the first in hierarchy order wins.
         for (int i = 0; i < optionRoot.transform.childCount; i++)
@@ -262,17 +262,17 @@ public class UISlideOption : MonoBehaviour
             if (dis < minDis)
             {
                 minDis = dis;
-                target = btn;
+                nearest = btn;
             }
         }
-        if (target != null)
+        if (nearest != null)
         {
-            TweenPosition.Begin(indicator, 0.1f, target.localPosition).method = UITweener.Method.EaseOut;
-            changeOffset(target.localPosition.x);
+            TweenPosition.Begin(indicator, 0.1f, nearest.localPosition).method = UITweener.Method.EaseOut;
+            changeOffset(nearest.localPosition.x);
 			
 			// Here the state index assumes options are 105 units apart. This matches the click
 			// path only when the collider width is 105.
-			generatorView.setVariatorState(this.gameObject.name ,Mathf.RoundToInt(target.localPosition.x/105));
+			generatorView.setVariatorState(this.gameObject.name ,Mathf.RoundToInt(nearest.localPosition.x/105));
         
 		}
     }

@@ -280,7 +280,7 @@ public class UISlideSetting : MonoBehaviour
     /// <param name="x">模拟位置，类似点击</param>
     private void centerOn(float x)
     {
-        Transform target = null;
+        Transform nearest = null;
         float minDis = float.MaxValue;
         for (int i = 0; i < optionRoot.transform.childCount; i++)
         {
@@ -289,13 +289,13 @@ public class UISlideSetting : MonoBehaviour
             if (dis < minDis)
             {
                 minDis = dis;
-                target = btn;
+                nearest = btn;
             }
         }
-        if (target != null)
+        if (nearest != null)
         {
-            TweenPosition.Begin(indicator, 0.1f, target.localPosition).method = UITweener.Method.EaseOut;
-            changeOffset(target.localPosition.x);
+            TweenPosition.Begin(indicator, 0.1f, nearest.localPosition).method = UITweener.Method.EaseOut;
+            changeOffset(nearest.localPosition.x);
         }
     }
 
