@@ -173,12 +173,12 @@ public class UISlideButton : MonoBehaviour
                 // 获取距离限制的世界坐标
                 Vector3 newLoc = currentRay.GetPoint(dist);
                 // 世界位置，转换为本区域的逻辑坐标
-                Vector3 sourceLocalLoc = gameObject.transform.InverseTransformPoint(newLoc);
+                Vector3 newLocalLoc = gameObject.transform.InverseTransformPoint(newLoc);
                 // Both points go into this object's local space before subtracting, so move is in
                 // the same units as the options' localPosition.
-                Vector3 desLocalLoc = gameObject.transform.InverseTransformPoint(mLastPos);
+                Vector3 lastLocalLoc = gameObject.transform.InverseTransformPoint(mLastPos);
                 //物体轨迹最大值
-                Vector3 move = sourceLocalLoc - desLocalLoc;
+                Vector3 move = newLocalLoc - lastLocalLoc;
                 //跟新为最后的移动的位置
                 mLastPos = newLoc;
                 //逻辑区域进行缩放
