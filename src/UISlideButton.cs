@@ -264,9 +264,8 @@ public class UISlideButton : MonoBehaviour
     /// <param name="x"></param>
     void changeOffset(float x)
     {
-        float ret = x;
-        m_offset = ret;
-        m_realOffset = ret;
+        m_offset = x;
+        m_realOffset = x;
     }
 
     /// <summary>
