@@ -232,7 +232,7 @@ public class UILongPressMove : MonoBehaviour
 
                     // Selection only counts as a change when the selected unit differs. In that
                     // case the terrain panel is suppressed by setting isShowTerrain.
-                    int layer = UCivGameUI.instance.SelectTile(m_tile);
+                    UCivGameUI.instance.SelectTile(m_tile);
 
                     if (oldSelectedUnit != UCivGameUI.instance.selectedUnit)
                     {
