@@ -21,7 +21,7 @@ public class UILongPressMove : MonoBehaviour
     bool isDragged;
 
     bool isPressed;
-    bool isPress;
+    bool isHeld;
     bool isFill;
 
     bool isShowTerrain;
@@ -37,7 +37,7 @@ public class UILongPressMove : MonoBehaviour
     {
         isDragged = false;
         isFill = false;
-        isPress = false;
+        isHeld = false;
         isShowTerrain = false;
 
         pressedTime = 0;
@@ -63,13 +63,13 @@ public class UILongPressMove : MonoBehaviour
             if (m_tile != null)
             {
                 // The meter starts only after clickTime. A release before then counts as a short
-                // press, because isPress is still false.
+                // press, because isHeld is still false.
                 if (pressedTime > clickTime)
                 {
-                    if (!isPress)
+                    if (!isHeld)
                     {
                         OnShortPressExpired();
-                        isPress = true;
+                        isHeld = true;
                     }
 
                     bg.SetActive(true);
@@ -126,7 +126,7 @@ public class UILongPressMove : MonoBehaviour
             {
                 if (!isDragged)
                 {
-                    if (!isPress)
+                    if (!isHeld)
                     {
                         OnShortPressed(tile);
                     }
@@ -146,7 +146,7 @@ public class UILongPressMove : MonoBehaviour
 
             isDragged = false;
             isFill = false;
-            isPress = false;
+            isHeld = false;
 
             // The counter is cleared only when a single touch remains. This assumes touchCount
             // still includes the finger being lifted.
