@@ -153,7 +153,7 @@ public class UIRotatablePanel : MonoBehaviour
     void Update()
     {
         // The spring back steps a fixed one unit of angle per frame, not a time-based amount.
-        float dt = 1;
+        float step = 1;
 
         if (m_isSliding)
         {
@@ -163,7 +163,7 @@ public class UIRotatablePanel : MonoBehaviour
 
             // When less than one step remains, the leftover is applied exactly and sliding stops;
             // otherwise one step is taken towards the limits.
-            if (Mathf.Abs(m_SlidingDistance) < dt)
+            if (Mathf.Abs(m_SlidingDistance) < step)
             {
                 // Final pos.
                 OnRotate(m_SlidingDistance);
@@ -175,11 +175,11 @@ public class UIRotatablePanel : MonoBehaviour
             // Trace.
             else if (m_SlidingDistance < 0)
             {
-                OnRotate(-dt);
+                OnRotate(-step);
             }
             else
             {
-                OnRotate(dt);
+                OnRotate(step);
             }
         }
     }
