@@ -93,13 +93,13 @@ public class UICityInfo : MonoBehaviour
     /// </summary>
     public void UpdateProductionProgress(int current, int target, int increment)
     {
-        productionProgress.value = (float)current / (float)target;
-        mProductionIncrement.fillAmount = (float)(current + increment) / (float)target;
+        productionProgress.value = (float)current / target;
+        mProductionIncrement.fillAmount = (float)(current + increment) / target;
     }
 
     public void UpdateFoodProgress(int current, int target, int increment)
     {
-        foodProgress.GetComponent<UISprite>().fillAmount = (float)current / (float)target;
-        mFoodIncrement.fillAmount = (float)(current + increment) / (float)target;
+        foodProgress.GetComponent<UISprite>().fillAmount = (float)current / target;
+        mFoodIncrement.fillAmount = (float)(current + increment) / target;
     }
 }

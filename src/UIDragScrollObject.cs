@@ -106,7 +106,7 @@ public class UIDragScrollObject : MonoBehaviour {
         transform.localRotation = Quaternion.Euler(mRotateRatio);
 
         // A UIPanel is required on this object.
-        UIPanel panel = (UIPanel)gameObject.GetComponent<UIPanel>();
+        UIPanel panel = gameObject.GetComponent<UIPanel>();
         panel.alpha = mAlphaRatio;
         // Items nearer the centre draw on top. Example: offset 50 gives depth 25, offsets of 200
         // or more give 10.

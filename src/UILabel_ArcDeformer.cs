@@ -80,7 +80,7 @@ public class UILabel_ArcDeformer : UILabel_Effect
 
 		// Samples a straight line 500 * scale wide, centered on center, for the preview.
 		for (int i = 0; i < numGizmosLineVertices; ++i)
-			v[i] = new Vector3( (((float)i / (numGizmosLineVertices-1f))-0.5f) * 0.5f * scale * baseScale, 0, 0) + center;
+			v[i] = new Vector3( ((i / (numGizmosLineVertices-1f))-0.5f) * 0.5f * scale * baseScale, 0, 0) + center;
 
 		Gizmos.color = Color.white;
 		OnDrawGizmos_SampleLine(v, Vector3.zero);
