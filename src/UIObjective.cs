@@ -13,7 +13,7 @@ public class UIObjective : MonoBehaviour
     public GameObject objectiveLabel;
     public GameObject objectiveTurnHint;
 
-    bool isOpenning;
+    bool isOpening;
     float openTime;
     bool hasObjective;
 
@@ -38,7 +38,7 @@ public class UIObjective : MonoBehaviour
 	// Update is called once per frame
 	void Update () 
     {
-        if (isOpenning)
+        if (isOpening)
         {
             // RealTime is used so the countdown keeps running even when timeScale is paused.
             if (openTime > 0)
@@ -48,7 +48,7 @@ public class UIObjective : MonoBehaviour
             else
             {
                 objectiveBG.GetComponent<UISlideToggleWidget>().SetOpen(false, true);
-                isOpenning = false;
+                isOpening = false;
                 openTime = 0;
 
                 // Show hint.
@@ -97,7 +97,7 @@ public class UIObjective : MonoBehaviour
 
         openTime = time;
         objectiveBG.GetComponent<UISlideToggleWidget>().SetOpen(true, true);
-        isOpenning = true;
+        isOpening = true;
 
         gameObject.SetActive(true);
 
