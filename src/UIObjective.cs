@@ -55,7 +55,7 @@ public class UIObjective : MonoBehaviour
                 TweenAlpha.Begin(objectiveTurnHint.gameObject, turnAppearTime, 1.0f);
 
                 // Highlight.
-                HightLightBG(false);
+                HighlightBG(false);
 
                 HideContent(true);
             }
@@ -105,7 +105,7 @@ public class UIObjective : MonoBehaviour
         TweenAlpha.Begin(objectiveTurnHint.gameObject, turnDisappearTime, 0);
 
         // Highlight.
-        HightLightBG(true);
+        HighlightBG(true);
 
         bNeedUpdateSize = true;
     }
@@ -161,10 +161,10 @@ public class UIObjective : MonoBehaviour
         }
     }
 
-    void HightLightBG(bool bHightLighted)
+    void HighlightBG(bool bHighlighted)
     {
-        normalBG.SetActive(!bHightLighted);
-        highlightBG.SetActive(bHightLighted);
+        normalBG.SetActive(!bHighlighted);
+        highlightBG.SetActive(bHighlighted);
     }
 
 
