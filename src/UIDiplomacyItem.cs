@@ -71,11 +71,11 @@ public class UIDiplomacyItem : MonoBehaviour
             // Resets a highlight left from an earlier press when the row is reused.
             SetHighlight(false);
             unknownLeader.gameObject.SetActive(false);
-            UCivGameReport.ItemInfo info = UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Leader, civIndex);
-            leaderName.text = info.displayTitle;
-            leaderPortrait.spriteName = info.iconResourceName;
-            UCivGameReport.ItemInfo info2 = UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Civilization, civIndex);
-            civName.text = info2.displayTitle;
+            UCivGameReport.ItemInfo leaderInfo = UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Leader, civIndex);
+            leaderName.text = leaderInfo.displayTitle;
+            leaderPortrait.spriteName = leaderInfo.iconResourceName;
+            UCivGameReport.ItemInfo civInfo = UCivGameReport.GetItemInfo(UCivGameReport.ItemInfoType.Civilization, civIndex);
+            civName.text = civInfo.displayTitle;
             leaderPortrait.gameObject.SetActive(true);
 
             governmentLabel.text = governmentText;
