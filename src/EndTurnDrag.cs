@@ -24,7 +24,7 @@ public class EndTurnDrag : MonoBehaviour
 		if (pressed)
 			mDrag = Vector2.zero;
 		else if (mDrag.magnitude >= kEndTurnDistance && UCivGameUI.instance.AllowUserTouch())
-			UCivGame.instance.ReuqestEndTurn();
+			UCivGame.instance.RequestEndTurn();
 	}
 
 	void OnDrag(Vector2 delta)

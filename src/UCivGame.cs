@@ -796,7 +796,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
         }
     }
 
-    public void ReuqestEndTurn()
+    public void RequestEndTurn()
     {
         // From the main thread the UI is reset and the end-turn is sent to the game thread. In
         // single-thread mode native code is paused and the event goes through the UI.

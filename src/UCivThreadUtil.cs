@@ -308,7 +308,7 @@ public static class UCivThreadUtil
                 g.UpdateSpaceStationData((int[])a[0], (string)a[1], (string)a[2], (string)a[3], (string)a[4], (string)a[5], (string)a[6], (string)a[7], (float)a[8], (bool)a[9]);
                 break;
             case EThreadRequestType.CsUICallback: ((Action)a[0])(); break;
-            case EThreadRequestType.CppEndTurn: g.ReuqestEndTurn(); break;
+            case EThreadRequestType.CppEndTurn: g.RequestEndTurn(); break;
             case EThreadRequestType.CppCityControl: g.RequestCityControl((int)a[0]); break;
             case EThreadRequestType.CppShowSpaceStation: g.ShowSpaceStation(); break;
             case EThreadRequestType.CppMoveUnit: u.RequestMove((int)a[1], (int)a[2]); break;

@@ -283,7 +283,7 @@ public class UCivUIGameView : UCivUIBaseView
 		else if( vkEvent.Triggered( keyBinding.endTurn ) )
 		{
 			UCivUITopDisplayView.mInstance.ShowConfirmBox("Proceed to next turn?",
-				"Confirm", "Cancel", delegate() { UCivGame.instance.ReuqestEndTurn(); }, null );
+				"Confirm", "Cancel", delegate() { UCivGame.instance.RequestEndTurn(); }, null );
 		}
 		else if( vkEvent.Triggered( keyBinding.unitControl ) )
 		{

@@ -172,7 +172,7 @@ public class A_GameLifecycleTests
         Assert.Equal("GameMusic_Ancient", playing("BGM"));
         Assert.Equal("Nature", playing("AMBIENT"));
         ui.SelectUnit(UCivUnit.allUnits[0, 1]);
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.Null(ui.selectedUnit);
         Assert.True(ui.howToWinButton.activeSelf);
         Assert.False(UCivUIGameView.mInstance.endturnWidget.activeSelf);
@@ -231,7 +231,7 @@ public class A_GameLifecycleTests
             Game.Frames(1);
             Assert.False(UCivThreadUtil.GameThreadSuspended);
         }
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Game.Until(() => UCivThreadUtil.suspendReason == "CsGameSleep"));
         float start = Time.time;
         Assert.True(Game.Until(() => UCivThreadUtil.suspendReason != "CsGameSleep"));
@@ -243,7 +243,7 @@ public class A_GameLifecycleTests
     {
         PlaySlot(Game.Slot.Replace("turn=1\n", "turn=19\n"));
         GameObject mask = UCivUITopDisplayView.mInstance.endTurnMask.mask;
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Game.Until(() => mask.activeSelf));
         Assert.Equal(0, PlayerPrefs.GetInt("bCivRevRateThisGame"));
         Assert.True(Game.Until(() => !mask.activeSelf));
@@ -323,7 +323,7 @@ public class A_GameLifecycleTests
             unit.RequestMove(12, 13);
             Game.Frames(60);
             Assert.Equal(11, unit.pos.x);
-            g.ReuqestEndTurn();
+            g.RequestEndTurn();
             Assert.Equal(2, g.GetCurrentTurn());
             Assert.True(Game.Until(() => unit.pos.x == 12));
         }

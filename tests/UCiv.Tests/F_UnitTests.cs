@@ -59,7 +59,7 @@ public class F_UnitTests
         Assert.Equal("Civ0_Charlie_Unit5_Worker_M", U(0, 5).gameObject.name);
         Assert.Contains("Prefab of unit 'Worker' not found", Game.Log);
 
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Until(() => U(0, 7)));
         Assert.Equal("Civ0_Charlie_Unit7_Swordsman_M", U(0, 7).gameObject.name);
         Assert.Equal("Tile_9_12", U(0, 7).transform.parent.name);

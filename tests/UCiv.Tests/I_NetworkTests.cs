@@ -130,7 +130,7 @@ public class I_NetworkTests : IDisposable
     static void EndTurn()
     {
         int turn = UCivGame.instance.GetCurrentTurn();
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() > turn));
     }
 
@@ -398,7 +398,7 @@ public class I_NetworkTests : IDisposable
         PlayCard(true);
         EndTurn();
         EndTurn();
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Game.Until(() => Game.Log.Contains("Event " + Tour + " over")));
         // The core's end reaches the main thread on the next frame, which sends the result; its answer comes a frame later.
         Game.Frames(1);

@@ -37,7 +37,7 @@ public class K_CityBannerAndCombatTests
         UICityInfo banner = UCivCity.allCities[0].cityBanner;
         Assert.NotNull(UCivCity.allCities[1].cityBanner);
         Assert.Equal(0.9f, banner.productionProgress.value, 3);
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Until(() => banner.productionProgress.value == 1f / 20));
         Assert.Equal(2f / 30, banner.foodProgress.GetComponent<UISprite>().fillAmount, 3);
 

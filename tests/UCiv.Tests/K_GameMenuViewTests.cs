@@ -40,7 +40,7 @@ public class K_GameMenuViewTests
     public void K7_SaveViewSavesTheRunningGameIntoTheTappedSlotWhichLoadsAsSaved()
     {
         Play();
-        UCivGame.instance.ReuqestEndTurn();
+        UCivGame.instance.RequestEndTurn();
         Assert.True(Game.Until(() => UCivGame.instance.GetCurrentTurn() == 2));
         Game.Frames(30);
         Game.Click(GV + "Setting/Save");
