@@ -387,7 +387,7 @@ public partial class UCivGame : UCivCppMonoBehaviour
         // On resume, the server compatibility check runs only when a network is reachable.
         if (!pauseStatus && Application.internetReachability != NetworkReachability.NotReachable)
         {
-            network.GetCompatabilityFromServer();
+            network.GetCompatibilityFromServer();
         }
         if (!pauseStatus)
         {

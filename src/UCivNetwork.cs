@@ -150,7 +150,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         urlAddress = string.Format("{0}://{1}:8080/", connectType, ipAddress);
         Tk.Log ("urlAddress: " + urlAddress);
 
-        GetCompatabilityFromServer();
+        GetCompatibilityFromServer();
     }
 
     static bool bCompatible = true;
@@ -160,7 +160,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         return bCompatible;
     }
 
-    public void GetCompatabilityFromServer()
+    public void GetCompatibilityFromServer()
     {
         //Version Check
         if (!string.IsNullOrEmpty(urlAddress))
