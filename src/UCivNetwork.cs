@@ -1523,7 +1523,7 @@ public class UCivNetwork : UCivCppMonoBehaviour
         }
     }
 
-    public void ProcessParticipentNumber(string id, bool bTournament, Action<string, UILabel> ParticipantProcess, UILabel textLabel)
+    public void ProcessParticipantNumber(string id, bool bTournament, Action<string, UILabel> ParticipantProcess, UILabel textLabel)
     {
         if (bTournament)
         {

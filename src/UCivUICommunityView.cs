@@ -159,7 +159,7 @@ public class UCivUICommunityView : UCivUIBaseView
 			bool finished = !isTournament && mNetwork.IsInChallengeHistory(id);
 			card.normalBG.SetActive(!finished);
 			card.highlightBG.SetActive(finished);
-			mNetwork.ProcessParticipentNumber(id, isTournament, OnParticipants, card.participantsLabel);
+			mNetwork.ProcessParticipantNumber(id, isTournament, OnParticipants, card.participantsLabel);
 		}
 		historyLabel.text = mNetwork.GetHistoryChallengeCount().ToString();
 	}
