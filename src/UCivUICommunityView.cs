@@ -305,7 +305,7 @@ public class UCivUICommunityView : UCivUIBaseView
 	/// <summary>
 	/// Springs the list so that an expanded challenge item sits at the top of its scroll view.
 	/// </summary>
-	public void ResetChallgengeItemPos(GameObject item)
+	public void ResetChallengeItemPos(GameObject item)
 	{
 		UIScrollView scroll = NGUITools.FindInParents<UIScrollView>(item);
 		if (scroll == null || scroll.panel == null)

@@ -53,7 +53,7 @@ public class UIResizableItem : MonoBehaviour
         {
             UCivUICommunityView CommunityWindow = NGUITools.FindInParents<UCivUICommunityView>(gameObject);
             // Assumes a UCivUICommunityView parent exists; if it is missing, this throws.
-            CommunityWindow.ResetChallgengeItemPos(gameObject);
+            CommunityWindow.ResetChallengeItemPos(gameObject);
         }
         SetVisibility(toFolded);
 
