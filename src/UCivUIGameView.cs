@@ -79,7 +79,6 @@ public class UCivUIGameView : UCivUIBaseView
 	private bool isShowTurnTip = false;
 
 	private Dictionary<string,int> m_mapListItemIndex;
-	private Dictionary<string,int> m_mapListDesIndex;
 	private Dictionary<int,int> m_mapListOrderIndex;
 	
 	public GameObject mEndTurnBtn;
@@ -200,7 +199,6 @@ public class UCivUIGameView : UCivUIBaseView
 		ShowEndturnTip(false);
 
 		m_mapListItemIndex = new Dictionary<string, int>();
-		m_mapListDesIndex = new Dictionary<string, int>();
 		m_mapListOrderIndex = new Dictionary<int,int>();
 
 		HideTutorialWidget();
@@ -887,12 +885,11 @@ public class UCivUIGameView : UCivUIBaseView
 				m_tutorialTechItem = mItem;
 				
 				// A click sends the tech value, or its list position to the advisor menu while the
-				// advisor is up, however the list was built. The description lookup uses the tech
-				// value too.
+				// advisor is up, however the list was built. The description is looked up by the same
+				// tech value.
 				m_mapListItemIndex[mItem.name] = iTechValue;
 				m_mapListOrderIndex[iTechValue] = listIndex;
 				
-				m_mapListDesIndex[mItem.name] = iTechValue;
 				++listIndex;
 
 			}
@@ -951,7 +948,7 @@ public class UCivUIGameView : UCivUIBaseView
 		if (isPressed)
 		{
 			UI.SetChildLabelText(UCivGameUI.instance.descriptionPanel, "Label", 
-			                     UCivGameUI.instance.control.TechListInfo[m_mapListDesIndex[go.name]].ListDes);
+			                     UCivGameUI.instance.control.TechListInfo[m_mapListItemIndex[go.name]].ListDes);
 		}
 		else
 		{
