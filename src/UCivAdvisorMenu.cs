@@ -64,7 +64,7 @@ public class UCivAdvisorMenu : UCivCppMonoBehaviour
         if (chooseTech != 0 && gv)
         {
             UCivGameUI.instance.control.GetCityControlList(0, 6);
-            gv.updateTechListPanel(UCivGameUI.instance.cityControlListItem, true);
+            gv.updateTechListPanel(UCivGameUI.instance.cityControlListItem);
             gv.SetTechPanelVisibility(true);
             gv.OpenCloseSlidingPanel(gv.techPanel, true, true);
         }

@@ -571,7 +571,7 @@ public class UCivUIGameView : UCivUIBaseView
 		// Fills the city control list for this range before the tech list is rebuilt from
 		// cityControlListItem.
 		UCivGameUI.instance.control.GetCityControlList(0, 6);
-		updateTechListPanel( UCivGameUI.instance.cityControlListItem, false );
+		updateTechListPanel( UCivGameUI.instance.cityControlListItem );
 		if( techPanel.GetComponent<UISlideToggleWidget>().status == UISlideToggleWidget.PanelStatus.IsClosing )
 			ClearNavigationList();
 	}
@@ -821,7 +821,7 @@ public class UCivUIGameView : UCivUIBaseView
 		techPanel.SetActive(isVisible);
 	}
 
-	public void updateTechListPanel(List<int> listItems, bool isAdvisor)
+	public void updateTechListPanel(List<int> listItems)
 	{
 		UIGrid grid = mTechGrid.GetComponent<UIGrid>();
 		if (grid == null) NGUIDebug.Log("grid is null");
